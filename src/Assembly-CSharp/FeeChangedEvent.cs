@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class FeeChangedEvent : GameEvent
+{
+	public int Fee;
+
+	public FeeChangedEvent(int fee)
+	{
+		Fee = fee;
+	}
+}

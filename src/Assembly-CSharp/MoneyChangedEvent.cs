@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class MoneyChangedEvent : GameEvent
+{
+	public int Money;
+
+	public MoneyChangedEvent(int money)
+	{
+		Money = money;
+	}
+}

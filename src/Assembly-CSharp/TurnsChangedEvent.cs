@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class TurnsChangedEvent : GameEvent
+{
+	public int Turns;
+
+	public TurnsChangedEvent(int turns)
+	{
+		Turns = turns;
+	}
+}

@@ -1,0 +1,91 @@
+using System;
+using ralnoBex.Delegates;
+using UnityEngine = UnityEngine;
+
+public class ReputationTutorial : TalkCloud
+{
+    public ReputationTutorial()
+    {
+        return;
+    }
+    
+    public static TalkCloud Create(UnityEngine::GameObject parent, UnityEngine::Vector3 localPosition)
+    {
+        StackPanel _stack = new UnityEngine::GameObject("Panel").AddComponent<StackPanel>();
+        _stack.SortingOrder = 3;
+        _stack.Offset = 30;
+        _stack.Margin = 15;
+        _stack.Load();
+        
+        for (int i = 1; i < 5; i++)
+        {
+            KText _text = new UnityEngine::GameObject("Text").AddComponent<KText>();
+            _text.FontPath = "Fonts/OfficinaSerifC-Bold";
+            _text.Text = LangLibrary.GetText("Tutorial.RepHint" + i);
+            if (i == 3)
+                _text.Text = String.Format(Help.MoneyFormat, _text.Text, 20000);
+            _text.Color = UnityEngine::Color.white;
+            _text.HorizontalAlignment = TextLabel.HorizontalAlignment.Left;
+            _text.VerticalAlignment = TextLabel.VerticalAlignment.Center;
+            _text.FontSize = 30;
+            _text.MaxWidth = (int)(Help.TargetScreenSize.x * 0.65f);
+            _text.Load();
+            if (i == 2)
+            {
+                StackPanel _stack1 = new UnityEngine::GameObject("WarningHint").AddComponent<StackPanel>();
+                _stack1.Offset = 15;
+                _stack1.SortingOrder = 3;
+                _stack1.AddChild(_text);
+                KText _xs = new UnityEngine::GameObject("xs").AddComponent<KText>();
+                _xs.HorizontalAlignment = TextLabel.HorizontalAlignment.Left;
+                _xs.VerticalAlignment = TextLabel.VerticalAlignment.Center;
+                _xs.FontSize = 40;
+                _xs.FontPath = "Fonts/OfficinaSerifC-Bold";
+                _xs.Color = Palette.Red;
+                _xs.Text = String.Empty;
+                
+                for (int j = 0; j < 3; j++)
+                    _xs.Text += "X";
+                _xs.Load();
+                _stack1.AddChild(_xs);
+                _stack1.Sort();
+                _stack.AddChild(_stack1);
+            }
+            else if (i == 3)
+            {
+                StackPanel _stack1 = new UnityEngine::GameObject("WarningHint").AddComponent<StackPanel>();
+                _stack1.Offset = 15;
+                _stack1.SortingOrder = 3;
+                _stack1.AddChild(_text);
+                KText _xs = new UnityEngine::GameObject("xs").AddComponent<KText>();
+                _xs.HorizontalAlignment = TextLabel.HorizontalAlignment.Left;
+                _xs.VerticalAlignment = TextLabel.VerticalAlignment.Center;
+                _xs.FontSize = 40;
+                _xs.FontPath = "Fonts/OfficinaSerifC-Bold";
+                _xs.Color = Palette.Gold;
+                _xs.Text = String.Format(Help.MoneyFormat, "X = {0:N0}", 20000);
+                _xs.Load();
+                _stack1.AddChild(_xs);
+                _stack1.Sort();
+                _stack.AddChild(_stack1);
+            }
+            else _stack.AddChild(_text);
+        }
+        
+        _stack.Sort();
+        
+        TalkCloud _cloud = TalkCloud.Create(parent, _stack, localPosition,
+                                            atlasName:"Atlases/Gameplay/Gameplay",
+                                            atlasSpriteName:"Cloud",
+                                            backgroundColor:Palette.Darkness,
+                                            anchored:true,
+                                            anchorPresent:false,
+                                            peakVisible:true,
+                                            leftPeak:true,
+                                            peakAnchor:tk2dBaseSprite.Anchor.UpperLeft);
+        
+        _cloud.AnimateIn(null);
+        
+        return _cloud;
+    }
+}
