@@ -5,7 +5,7 @@ using System.Linq;
 using Alpha;
 using ralnoBex.Ads;
 using TouchScript.Gestures;
-using RealPlayer = Alpha.Player.RealPlayer;
+using static Alpha.Player;
 
 public class Gameplay : UnityObject, IBackCatcher
 {

@@ -1,6 +1,6 @@
 using UnityEngine;
 using Alpha;
-using Alpha.Player;
+using static Alpha.Player;
 
 public class TitledCounter : KCounterText
 {

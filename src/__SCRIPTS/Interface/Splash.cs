@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using Alpha;
-using Alpha.Player;
+using static Alpha.Player;
 using UnityEngine;
 
 public class Splash : KGUI, IGameState

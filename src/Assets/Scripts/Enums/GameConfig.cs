@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Globalization;
 using System.Text;
-using Alpha.Player;
+using static Alpha.Player;
 using ralnoBex.AppConfigurator;
 using UnityEngine;
 using NiceJson;

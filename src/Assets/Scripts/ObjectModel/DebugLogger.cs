@@ -1,4 +1,4 @@
-using Alpha.Player;
+using static Alpha.Player;
 using System.IO;
 using UnityEngine;
 

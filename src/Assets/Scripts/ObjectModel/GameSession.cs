@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using Alpha.Player;
+using static Alpha.Player;
 using UnityEngine;
 
 /// <summary>

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using SmartLocalization;
 using Alpha;
-using Alpha.Player;
+using static Alpha.Player;
 using ralnoBex.InAppPurchases;
 using ralnoBex;
 using Utils;

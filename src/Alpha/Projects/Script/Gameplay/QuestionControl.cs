@@ -5,7 +5,7 @@ using Alpha;
 using Alpha.Map;
 using ralnoBex.GameCenter;
 using UnityEngine;
-using Alpha.Player;
+using static Alpha.Player;
 
 /// <summary>
 /// Represents question window

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using ralnoBex.GameCenter;
 using Alpha;
 using UnityEngine;
-using Alpha.Player;
+using static Alpha.Player;
 using ralnoBex;
 
 public class MMStatisticPage : MMPage

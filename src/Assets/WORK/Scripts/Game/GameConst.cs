@@ -1,4 +1,4 @@
-using Alpha.Player;
+using static Alpha.Player;
 using UnityEngine;
 
 public static class GameConst

@@ -1,6 +1,6 @@
 using UnityEngine;
 using Alpha;
-using Alpha.Player;
+using static Alpha.Player;
 using TouchScript.Gestures;
 
 public class TalkCloud : UnityObject

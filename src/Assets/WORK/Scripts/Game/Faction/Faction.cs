@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Alpha;
-using Alpha.Player;
+using static Alpha.Player;
 
 public class Faction : ISerializable
 {

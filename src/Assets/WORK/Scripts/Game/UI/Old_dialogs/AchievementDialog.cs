@@ -1,5 +1,5 @@
 using Alpha;
-using Alpha.Player;
+using static Alpha.Player;
 using UnityEngine;
 using ralnoBex.Social;
 

@@ -1,0 +1,1 @@
+// The Unity engine stand-in: see README.
