@@ -11,7 +11,7 @@ public class KFullwidthButton : KSimpleButton
 		{
 			if (!IsManualFlip)
 			{
-				Alpha.Animations.HorizontalFlip(this, null);
+				Animations.HorizontalFlip(this, null);
 			}
 		};
 	}

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Alpha;
 
 public class TutorialHand : KSprite
 {

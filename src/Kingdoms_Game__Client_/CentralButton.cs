@@ -1,6 +1,7 @@
 using UnityEngine;
 using Alpha;
 using System;
+using Action = System.Action;
 
 public class CentralButton : KSpriteButton
 {

@@ -344,7 +344,7 @@ public class Gameplay : UnityObject, IBackCatcher
             }));
         };
         AudioClip clip = SoundManager.Instance.GetClip("Audio/SFX/security_button");
-        Animations.DropDown(_optionalButton, 1f, callbackAfter: null, callbackBefore: null, soundEffect: clip);
+        Animations.DropDown(_optionalButton, 1f, callBack: null, action: null, sfx: clip);
 
         if (RealPlayer.BuySecurityTutorial && !RealPlayer.AttemptTutorial)
         {
@@ -1031,7 +1031,7 @@ public class Gameplay : UnityObject, IBackCatcher
 
         if (GameSession.Current.Disasters.War.IsActive && GameSession.Current.Factions.Army.Reputation <= 0)
         {
-            SceneController.Instance.DialogsPool.ShowDialog(Dialogs.WarDefeat());
+            SceneController.Instance.DialogsPool.ShowDialog(Dialogs.WarDefeat(null));
             SceneController.Instance.DialogsPool.ShowDialog(Dialogs.GameOver(true, GameEnding.WarLost));
             RealPlayer.WarsDefeated++;
             return true;

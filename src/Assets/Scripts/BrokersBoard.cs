@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Alpha;
 using TouchScript.Gestures;
 using UnityEngine;
+using Action = System.Action;
 
 public class BrokersBoard : KGUI, IBackCatcher, IGameState
 {

@@ -3,6 +3,7 @@ using Alpha;
 using SmartLocalization;
 using TouchScript.Gestures;
 using UnityEngine;
+using Action = System.Action;
 
 public class GalleryControl : KGUI, IBackCatcher, IGameState {
 	public static readonly int[] IDS = new int[]{1, 6, 16, 5, 8, 14, 9, 13, 20, 19, 10, 25, 4, 12, 23, 22, 18, 17, 7, 21, 11, 3, 2, 15};

@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using Alpha;
+using Action = System.Action;
 
 public class MainMenuController : KGUI, IBackCatcher
 {

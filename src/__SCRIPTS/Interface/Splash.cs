@@ -3,6 +3,7 @@ using System.Collections;
 using Alpha;
 using static Alpha.Player;
 using UnityEngine;
+using Action = System.Action;
 
 public class Splash : KGUI, IGameState
 {
@@ -61,7 +62,7 @@ public class Splash : KGUI, IGameState
             _icon.transform.parent = transform;
             _icon.Color = new Color(1.0f, 1.0f, 1.0f, 0.0f);
             _icon.transform.localPosition = new Vector3(0.0f, 26.0f, -0.2f);
-            if (_activeDisorder != null && _activeDisorder.Type == Disorder.Types.RedZone)
+            if (_activeDisorder != null && _activeDisorder.Type == Disorder.Types.Revolution)
             {
                 _icon.transform.localPosition = new Vector3(0.0f, -74.0f, -0.2f);
                 _icon.Load("Atlases/Endings/Endings", "RedZone" + faction.KeyName);

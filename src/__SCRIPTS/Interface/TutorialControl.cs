@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using Alpha;
 using TouchScript.Gestures;
 using UnityEngine;
+using Action = System.Action;
 
 public class TutorialControl : KGUI, IBackCatcher
 {

@@ -16,12 +16,12 @@ public class GameConfig : AppConfigService
 
 	public override string ServiceName { get { return SVC_NAME; } }
 	
-	protected override void StartService(AppConfigurator configurator)
+	protected override void StartService(ralnoBex.AppConfigurator.AppConfigurator configurator)
 	{
 		ParseAndSetup(configurator.Config.GetNode (SVC_NAME).Json);
 	}
 	
-	protected override IEnumerator UpdatePackage(AppConfigurator configurator, AppConfigPackage package)
+	protected override IEnumerator UpdatePackage(ralnoBex.AppConfigurator.AppConfigurator configurator, AppConfigPackage package)
 	{
 		using (var www = new WWW(configurator.Url + "/" + package.PackageName))
 		{

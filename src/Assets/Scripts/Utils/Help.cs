@@ -3,6 +3,7 @@ using System.Globalization;
 using Alpha;
 using SmartLocalization;
 using UnityEngine;
+using Random = System.Random;
 
 public static class Help
 {

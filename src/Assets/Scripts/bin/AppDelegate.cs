@@ -76,7 +76,7 @@ public class AppDelegate : AppDelegateBase
 			gcAchievement.Value = (int)(gcAchievement.Progress * gcAchievement.Count);
 
 			if(!uxGameCenter.Instance.SynchronizationInProgress && achievement.Completed)
-				SceneController.Instance.DialogsPool.ShowDialog(Dialogs.Achievement(gcAchievement));
+				SceneController.Instance.DialogsPool.ShowDialog(Dialogs.Achievement(gcAchievement, null));
 		};
 		
 		uxGameCenter.Instance.LeaderboardChanged += (uxLeaderboard leaderboard) => 
@@ -149,7 +149,7 @@ public class AppDelegate : AppDelegateBase
 			QuestControl.Instance.HideButtonImmediately();
 		else if (QuestManager.Instance.NewQuestCreated) {
 			QuestControl.Instance.ShowButton();
-			QuestControl.Instance.Show(silent: true);
+			QuestControl.Instance.Show(animate: false);
 		}
 	}
 	

@@ -279,7 +279,7 @@ public class DataTreeNode
 		return SetValueWithPath(key, value, DataTypes.Node, create);
 	}
 	
-	public bool GetBoolean(string key, bool defaultValue)
+	public bool GetBoolean(string key, bool defaultValue = false)
 	{
 		return GetValueWithPath<bool>(key, DataTypes.Boolean, defaultValue);
 	}
@@ -309,7 +309,7 @@ public class DataTreeNode
 		return SetValueWithPath(key, value, DataTypes.Char, create);
 	}
 	
-	public int GetInt32(string key, int defaultValue)
+	public int GetInt32(string key, int defaultValue = 0)
 	{
 		return GetValueWithPath<int>(key, DataTypes.Int32, defaultValue);
 	}
@@ -329,7 +329,7 @@ public class DataTreeNode
 		return SetValueWithPath(key, value, DataTypes.UInt32, create);
 	}
 	
-	public long GetInt64(string key, long defaultValue)
+	public long GetInt64(string key, long defaultValue = 0)
 	{
 		return GetValueWithPath<long>(key, DataTypes.Int64, defaultValue);
 	}
@@ -359,7 +359,7 @@ public class DataTreeNode
 		return SetValueWithPath(key, value, DataTypes.Float, create);
 	}
 	
-	public string GetString(string key, string defaultValue)
+	public string GetString(string key, string defaultValue = null)
 	{
 		return GetValueWithPath<string>(key, DataTypes.String, defaultValue);
 	}

@@ -97,7 +97,7 @@ public abstract class MMPage : KGUI
 	        {
 	            if (FB.IsLoggedIn)
 	            {
-					FacebookHelper.RequestUserData(() => {FacebookHelper.RequestScores(null);});
+					FacebookHelper.RequestUserData(() => {FacebookHelper.RequestScores();});
 					
 					if (Player.RealPlayer.FBFirstLogin)
 					{

@@ -6,6 +6,7 @@ using Alpha.Map;
 using ralnoBex.GameCenter;
 using UnityEngine;
 using static Alpha.Player;
+using Action = System.Action;
 
 /// <summary>
 /// Represents question window

@@ -7,6 +7,7 @@ using ralnoBex.Ads;
 using ralnoBex.GameCenter;
 using ralnoBex.Social;
 using UnityEngine;
+using Action = System.Action;
 
 public class ResultControl : KGUI, IGameState, IBackCatcher
 {

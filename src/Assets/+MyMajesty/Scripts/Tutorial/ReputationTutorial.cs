@@ -75,14 +75,10 @@ public class ReputationTutorial : TalkCloud
         _stack.Sort();
         
         TalkCloud _cloud = TalkCloud.Create(parent, _stack, localPosition,
-                                            atlasName:"Atlases/Gameplay/Gameplay",
-                                            atlasSpriteName:"Cloud",
-                                            backgroundColor:Palette.Darkness,
-                                            anchored:true,
-                                            anchorPresent:false,
-                                            peakVisible:true,
-                                            leftPeak:true,
-                                            peakAnchor:tk2dBaseSprite.Anchor.UpperLeft);
+                                            atlas:"Atlases/Gameplay/Gameplay",
+                                            sprite:"Cloud",
+                                            cloudColor:Palette.Darkness,
+                                            anchor:tk2dBaseSprite.Anchor.UpperLeft);
         
         _cloud.AnimateIn(null);
         

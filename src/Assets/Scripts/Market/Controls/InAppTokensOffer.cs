@@ -2,6 +2,7 @@ using System;
 using Alpha;
 using UnityEngine;
 using ralnoBex.InAppPurchases;
+using Action = System.Action;
 
 public class InAppTokensOffer : InAppOffer 
 {

@@ -14,7 +14,7 @@ namespace Alpha
         private int[] _answerIds;
         private int _score;
 
-        public Achievement(Achievements name, int count, int score, bool oneSession, params int[] answers)
+        public Achievement(Achievements name, int count, int score, bool oneSession = false, params int[] answers)
             : base(uxAssembly.Instance.GetAchievementId(name))
         {
             _caption = string.Format("Ach.{0}.Title", name);

@@ -6,7 +6,7 @@ public static class Dialogs
 {
 	public static YesNoDialog FbLogout(DialogHandler result)
 	{
-		YesNoDialog result2 = YesNoDialog.Create(LangLibrary.GetText("Logout.Title"), LangLibrary.GetText("Logout.Text"), "FbLogout", canClose: false, result, null);
+		YesNoDialog result2 = YesNoDialog.Create(LangLibrary.GetText("Logout.Title"), LangLibrary.GetText("Logout.Text"), "FbLogout", isRed: false, result, null);
 		result2.YesButton.Text = LangLibrary.GetText("Dialog.No");
 		result2.NoButton.Text = LangLibrary.GetText("Dialog.Yes");
 		result2.DefaultCloseAnswer = DialogResult.Positive;
@@ -16,7 +16,7 @@ public static class Dialogs
 
 	public static YesNoDialog PopularPassion(Faction faction, DialogHandler result, int who = -1)
 	{
-		YesNoDialog result2 = YesNoDialog.Create(LangLibrary.GetText("Passion.Title"), LangLibrary.GetPassionText(faction, who), "Passion", canClose: false, result, "Audio/SFX/crowd_demonstration");
+		YesNoDialog result2 = YesNoDialog.Create(LangLibrary.GetText("Passion.Title"), LangLibrary.GetPassionText(faction, who), "Passion", isRed: false, result, "Audio/SFX/crowd_demonstration");
 		result2.DefaultCloseAnswer = DialogResult.Positive;
 		LoadConfetti(result2);
 		if (RealPlayer.PassionTutorial)
@@ -31,7 +31,7 @@ public static class Dialogs
 
 	public static YesNoDialog UseConsul(DialogHandler result)
 	{
-		YesNoDialog result2 = YesNoDialog.Create(LangLibrary.GetText("Consul.UseTitle"), LangLibrary.GetText("Consul.UseText"), "UseConsul", canClose: false, result, "Audio/SFX/use_hint");
+		YesNoDialog result2 = YesNoDialog.Create(LangLibrary.GetText("Consul.UseTitle"), LangLibrary.GetText("Consul.UseText"), "UseConsul", isRed: false, result, "Audio/SFX/use_hint");
 		
 
 		return result2;
@@ -39,7 +39,7 @@ public static class Dialogs
 
 	public static OkDialog StartWar(DialogHandler result)
 	{
-		OkDialog result2 = OkDialog.Create(LangLibrary.GetText("War.Title"), LangLibrary.GetText("War.Text"), "War", canClose: true, result, "Audio/SFX/event_war_start");
+		OkDialog result2 = OkDialog.Create(LangLibrary.GetText("War.Title"), LangLibrary.GetText("War.Text"), "War", isRed: true, result, "Audio/SFX/event_war_start");
 		if (RealPlayer.WarTutorial)
 		{
 			RealPlayer.WarTutorial = false;
@@ -52,7 +52,7 @@ public static class Dialogs
 
 	public static OkDialog WarDefeat(DialogHandler result)
 	{
-		OkDialog okDialog = OkDialog.Create(LangLibrary.GetText("War.DefeatTitle"), LangLibrary.GetText("War.DefeatText"), "Lose", canClose: true, result, "Audio/SFX/event_war_lost");
+		OkDialog okDialog = OkDialog.Create(LangLibrary.GetText("War.DefeatTitle"), LangLibrary.GetText("War.DefeatText"), "Lose", isRed: true, result, "Audio/SFX/event_war_lost");
 		okDialog.Art.transform.Translate(0f, 10f, 0f);
 		
 		return okDialog;
@@ -60,7 +60,7 @@ public static class Dialogs
 
 	public static OkDialog WarVictory(DialogHandler result)
 	{
-		OkDialog okDialog = OkDialog.Create(LangLibrary.GetText("War.VictoryTitle"), LangLibrary.GetText("War.VictoryText"), "Victory", canClose: true, result, "Audio/SFX/event_war_won");
+		OkDialog okDialog = OkDialog.Create(LangLibrary.GetText("War.VictoryTitle"), LangLibrary.GetText("War.VictoryText"), "Victory", isRed: true, result, "Audio/SFX/event_war_won");
 		
 		LoadConfetti(okDialog);
 		
@@ -105,12 +105,12 @@ public static class Dialogs
 
 	public static PurchaseDialog BuyConsul(DialogHandler result)
 	{
-		return PurchaseDialog.Create(LangLibrary.GetText("Consul.BuyTitle"), LangLibrary.GetText("Consul.BuyText"), "BuyConsul", canClose: true, result, PuchaseButton.Resource.Stars, 100);
+		return PurchaseDialog.Create(LangLibrary.GetText("Consul.BuyTitle"), LangLibrary.GetText("Consul.BuyText"), "BuyConsul", isRed: true, result, PuchaseButton.Resource.Stars, 100, 1);
 	}
 
 	public static PurchaseDialog BuyMoney(int multiplier, DialogHandler result)
 	{
-		PurchaseDialog purchaseDialog = PurchaseDialog.Create(LangLibrary.GetText("NoMoney.Title"), LangLibrary.GetText("NoMoney.Text"), "NoMoney", canClose: true, result, PuchaseButton.Resource.Stars, 50, multiplier);
+		PurchaseDialog purchaseDialog = PurchaseDialog.Create(LangLibrary.GetText("NoMoney.Title"), LangLibrary.GetText("NoMoney.Text"), "NoMoney", isRed: true, result, PuchaseButton.Resource.Stars, 50, multiplier);
 		purchaseDialog.Art.transform.Translate(0f, -50f, 0f);
 		KText kText = new GameObject("Bonus").AddComponent<KText>();
 		kText.transform.parent = purchaseDialog.Art.transform;
@@ -132,7 +132,7 @@ public static class Dialogs
 
 	public static PurchaseDialog BuySecurity(DialogHandler result)
 	{
-		PurchaseDialog purchaseDialog = PurchaseDialog.Create(LangLibrary.GetText("Security.BuyTitle"), LangLibrary.GetText("Security.BuyText"), "BuySecurity", canClose: true, result, PuchaseButton.Resource.Stars, 50);
+		PurchaseDialog purchaseDialog = PurchaseDialog.Create(LangLibrary.GetText("Security.BuyTitle"), LangLibrary.GetText("Security.BuyText"), "BuySecurity", isRed: true, result, PuchaseButton.Resource.Stars, 50, 1);
 		purchaseDialog.Art.transform.Translate(0f, -60f, 0f);
 		
 		return purchaseDialog;

@@ -9,7 +9,7 @@ public class ExitGameDialog : YesNoDialog
 	public static ExitGameDialog Create(DialogHandler result)
 	{
 		ExitGameDialog exitGameDialog = new GameObject("ExitGameDialog").AddComponent<ExitGameDialog>();
-		exitGameDialog.Load(null, LangLibrary.GetText("Exit.Text"), null, canClose: false, result, null, playSfx: false);
+		exitGameDialog.Load(null, LangLibrary.GetText("Exit.Text"), null, isRed: false, result, null);
 		exitGameDialog.Load();
 		
 		return exitGameDialog;

@@ -105,7 +105,7 @@ public class FullVersionDialog : BaseAnimationDialog
 			_indicator = new GameObject("Waiting").AddComponent<UIWaitingIndicator>();
 			_indicator.LayerId = Layer;
 			_indicator.transform.parent = _okButton.transform;
-			_indicator.transform.localPosition = Help.Translate(_okButton.Label.transform.localPosition, 0f, -10f);
+			_indicator.transform.localPosition = Help.Translate(_okButton.Label.transform.localPosition, 0f, -10f, 0f);
 			_indicator.transform.localScale = new Vector3(1f, 1f, 1f);
 			_indicator.Color = new Color(0f, 0f, 0f, 1f);
 		}

@@ -29,7 +29,7 @@ public class GameOverDialog : PopupDialog
 			text = "Overpowered" + faction.KeyName;
 			break;
 		}
-		gameOverDialog.Load(LangLibrary.GetText("Revolution.Title"), LangLibrary.GetText("Ending." + text), text, canClose: false, delegate
+		gameOverDialog.Load(LangLibrary.GetText("Revolution.Title"), LangLibrary.GetText("Ending." + text), text, isRed: false, delegate
 		{
 			Help.EndGame(text);
 		}, "Audio/SFX/Endings/" + text, true);

@@ -12,7 +12,7 @@ public class NpcDialog : OkDialog
 		NpcDialog npcDialog = new GameObject("NpcDialog").AddComponent<NpcDialog>();
 		npcDialog.SetCustomArtAtlas("Atlases/NPC/NPC");
 		npcDialog._npcUnlocked = RealPlayer.GetNpcUnlocked(npc);
-		npcDialog.Load(LangLibrary.GetText("Person." + npc), npcDialog._npcUnlocked ? LangLibrary.GetText("Person.About" + npc) : LangLibrary.GetText("Persons.NewText"), npc.ToString(), canClose: false, result, "Audio/SFX/historic_figure_appear", playSfx: false);
+		npcDialog.Load(LangLibrary.GetText("Person." + npc), npcDialog._npcUnlocked ? LangLibrary.GetText("Person.About" + npc) : LangLibrary.GetText("Persons.NewText"), npc.ToString(), isRed: false, result, "Audio/SFX/historic_figure_appear");
 		npcDialog.Load();
 		
 		return npcDialog;

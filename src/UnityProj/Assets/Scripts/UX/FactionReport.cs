@@ -6,6 +6,7 @@ using UnityEngine;
 using Object = UnityEngine.Object;
 using Vector2 = UnityEngine.Vector2;
 using Vector3 = UnityEngine.Vector3;
+using Action = System.Action;
 
 /// <summary>
 /// Panel with information about faction 

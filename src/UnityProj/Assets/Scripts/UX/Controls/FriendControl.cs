@@ -53,7 +53,7 @@ public class FriendControl : KSprite
 		_icon = new GameObject ("Avatar").AddComponent<SpriteRenderer>();
 		_icon.transform.parent = transform;
 		_icon.transform.localPosition = new Vector3 (3f, 13f, 0.1f);
-		_icon.sprite = Sprite.Create (avatar, new Rect (0.0f, 0.0f, avatar.width, avatar.height), new Vector2 (0.5f, 0.5f));
+		_icon.sprite = UnityEngine.Sprite.Create (avatar, new Rect (0.0f, 0.0f, avatar.width, avatar.height), new Vector2 (0.5f, 0.5f));
 
 		//Create text object
 		_turns = new GameObject("Turns").AddComponent<KText>();

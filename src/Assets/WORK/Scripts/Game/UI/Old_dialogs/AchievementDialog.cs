@@ -29,11 +29,11 @@ public class AchievementDialog:PopupDialog
 
 		Art = new GameObject("Icon").AddComponent<KSprite>();
 		Art.transform.parent = Back.transform;
-		Art.gameObject.layer = DEFAULT_LAYER;
+		Art.gameObject.layer = LAYER;
 		Art.Load("Atlases/Dialogs/Dialogs", "AchievementIcon");
 
 		Title = new GameObject("Title").AddComponent<KText>();
-		Title.gameObject.layer = DEFAULT_LAYER;
+		Title.gameObject.layer = LAYER;
 		Title.transform.parent = Back.transform;
 		Title.FontPath = "Fonts/OfficinaSerifC-Bold";
 		Title.FontSize = 40;
@@ -46,20 +46,20 @@ public class AchievementDialog:PopupDialog
 
 		Highlight = new GameObject("AchievementBack").AddComponent<KSprite>();
 		Highlight.transform.parent = Back.transform;
-		Highlight.gameObject.layer = DEFAULT_LAYER;
+		Highlight.gameObject.layer = LAYER;
 		Highlight.transform.localPosition = new Vector3(0, 83f, -0.1f);
 		Highlight.Color = Palette.DarkDialogRed;
 		Highlight.Load("Atlases/Dialogs/Dialogs", "Highlight");
 
 		Achievement = new GameObject("AchievementView").AddComponent<AchievementView>();
-		Achievement.Layer = DEFAULT_LAYER;
+		Achievement.Layer = LAYER;
 		Achievement.transform.parent = Highlight.transform;
 		Achievement.transform.localPosition = new Vector3(0, 0, -0.1f);
 		Achievement.Load(achievement, Highlight.Size * 0.85f);
 
 
 		ShareButton = new GameObject("ShareButton").AddComponent<SocialButton>();
-		ShareButton.Layer = DEFAULT_LAYER;
+		ShareButton.Layer = LAYER;
 		ShareButton.transform.parent = Back.transform;
 		ShareButton.transform.localPosition = new Vector3(0, -190f, -0.1f);
 		ShareButton.CollectionPath = "Atlases/Dialogs/Dialogs";
@@ -76,12 +76,12 @@ public class AchievementDialog:PopupDialog
 		var coinsAtlasPath = "Atlases/Quest/Quest"; 
 		_crystals = new GameObject("Crystals").AddComponent<KSprite>();
 		_crystals.transform.parent = Back.transform;
-		_crystals.Layer = DEFAULT_LAYER;
+		_crystals.Layer = LAYER;
 		_crystals.transform.localPosition = new Vector3(0, -80, -0.1f);
 		_crystals.Load(coinsAtlasPath, achievement.Score >= 40 ? "tokensBundle2" : "tokensBundle1");
 
 		var t = new GameObject("Count").AddComponent<KText>();
-		t.gameObject.layer = DEFAULT_LAYER;
+		t.gameObject.layer = LAYER;
 		t.transform.parent = _crystals.transform;
 		t.transform.localPosition = new Vector3(achievement.Score >= 40 ? 75 : 54, 0, -4f);
 		t.HorizontalAlignment = TextLabel.HorizontalAlignment.Left;
@@ -93,9 +93,9 @@ public class AchievementDialog:PopupDialog
 
 		OnOpened += (sender, e) =>
 		{
-			MoneyPuff.Show(MoneyPuff.Types.Crystals, achievement.Score, _crystals.transform.position.Translate(Z:-5), 
+			MoneyPuff.Show(MoneyPuff.Types.Crystals, achievement.Score, _crystals.transform.position.Translate(0, 0, -5), 
 				Gameplay.Instance.CoinsPosition, 0f ,
-				() => RealPlayer.StarCoins += achievement.Score, DEFAULT_LAYER);
+				() => RealPlayer.StarCoins += achievement.Score, LAYER);
 		};
 	}
 
