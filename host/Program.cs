@@ -1,10 +1,24 @@
-// host/: the part of the Unity host that loads the game's scenes and runs its frames.
+// host/: the program's start: boots the game, then runs the commands typed on standard input.
+using System;
+using System.IO;
+using UnityEngine;
+
 namespace Host
 {
     public static class Program
     {
         public static int Main(string[] args)
         {
+            string dataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "MyMajesty");
+            int at = Array.IndexOf(args, "--data");
+            if (at >= 0 && at + 1 < args.Length) dataPath = args[at + 1];
+            Game.Start(dataPath);
+            string line;
+            while (!EngineHost.QuitRequested && (line = Console.In.ReadLine()) != null)
+            {
+                Console.Out.Write(Game.Run(line));
+                if (line.Trim() == "quit") break;
+            }
             return 0;
         }
     }

@@ -5,9 +5,11 @@ namespace Tests
     public class BuildTests
     {
         [Fact]
-        public void HostStarts()
+        public void MainMenuShows()
         {
-            Assert.Equal(0, Host.Program.Main(new string[0]));
+            Host.Game.Start(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "mm-" + System.Guid.NewGuid()));
+            UnityEngine.EngineHost.RunSeconds(3);
+            Assert.Contains("Campaign", Host.Game.Screen());
         }
     }
 }

@@ -1,0 +1,7 @@
+public enum GameOfferResultCode
+{
+    Accepted,
+    Declined,
+    Failed,
+    Timeout
+}

@@ -1,0 +1,8 @@
+namespace Alpha
+{
+    // What SceneController.TakeScreenshot captures.
+    public enum ViewType
+    {
+        World
+    }
+}

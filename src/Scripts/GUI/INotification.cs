@@ -1,0 +1,4 @@
+// A notification control (NotificationControl); nothing asks more of it.
+public interface INotification
+{
+}

@@ -1,0 +1,7 @@
+public enum MainMenuPages
+{
+    General,
+    Achievements,
+    Statistic,
+    Options
+}

@@ -1,0 +1,16 @@
+using System;
+
+namespace ralnoBex.Assemblies {
+	[Serializable]
+	public class uxAssemblyExtension {
+		//--------------------------------
+
+		public bool Enabled;
+
+		public uxAssemblyExtension() {
+		}
+
+		//--------------------------------
+	}
+
+} // namespace ralnoBex.Assemblies

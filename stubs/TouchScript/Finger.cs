@@ -1,0 +1,45 @@
+// Stand-in for TouchScript's input: a finger put on a named object by host/ and the tests.
+using System.Collections.Generic;
+using System.Linq;
+using TouchScript.Gestures;
+using UnityEngine;
+
+namespace TouchScript
+{
+    public static class Finger
+    {
+        /// <summary>Press then release: the press, release and tap gestures of the object and its parents.</summary>
+        public static bool Tap(GameObject target) { return Touch(target, true, true); }
+
+        public static bool Press(GameObject target) { return Touch(target, true, false); }
+
+        public static bool Release(GameObject target) { return Touch(target, false, true); }
+
+        /// <summary>False when touches are off, the object is inactive, or no gesture takes the touch.</summary>
+        static bool Touch(GameObject target, bool press, bool release)
+        {
+            if (!TouchManager.Instance.enabled || target == null || !target.activeInHierarchy)
+                return false;
+            var gestures = new List<Gesture>();
+            for (var transform = target.transform; transform != null; transform = transform.parent)
+                gestures.AddRange(transform.GetComponents<Gesture>());
+            Camera camera = Camera.main;
+            Vector2 position = camera != null ? camera.WorldToScreenPoint(target.transform.position) : target.transform.position;
+            bool taken = false;
+            if (press)
+                foreach (var gesture in gestures)
+                    if (Live(gesture))
+                        taken |= gesture.TouchBegan(position);
+            if (release)
+                foreach (var gesture in gestures.OrderBy(gesture => gesture is TapGesture ? 1 : 0))
+                    if (Live(gesture))
+                        taken |= gesture.TouchEnded(position);
+            return taken;
+        }
+
+        static bool Live(Gesture gesture)
+        {
+            return gesture != null && gesture.enabled && gesture.gameObject.activeInHierarchy;
+        }
+    }
+}

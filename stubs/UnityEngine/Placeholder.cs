@@ -1,1 +1,0 @@
-// The Unity engine stand-in: see README.
