@@ -1,4 +1,5 @@
 // Stand-in for Unity's UnityEngine: Object (the null rules of destroyed objects, Destroy, Instantiate, Find).
+#pragma warning disable SYSLIB0050 // IsNotSerialized and IsSerializable: Unity's serialization rules
 using System;
 using System.Collections;
 using System.Collections.Generic;
