@@ -18,7 +18,7 @@ namespace TouchScript
         /// <summary>False when touches are off, the object is inactive, or no gesture takes the touch.</summary>
         static bool Touch(GameObject target, bool press, bool release)
         {
-            if (!TouchManager.Instance.enabled || target == null || !target.activeInHierarchy)
+            if (!TouchManager.Instance.enabled || target == null || !target.activeInHierarchy || Covered(target))
                 return false;
             var gestures = new List<Gesture>();
             for (var transform = target.transform; transform != null; transform = transform.parent)
@@ -35,6 +35,23 @@ namespace TouchScript
                     if (Live(gesture))
                         taken |= gesture.TouchEnded(position);
             return taken;
+        }
+
+        // A layer before the object's own (the dialogs' modal camera) takes the touch where its collider spans the screen.
+        static bool Covered(GameObject target)
+        {
+            foreach (var layer in TouchManager.Instance.Layers)
+            {
+                if (layer == null || !layer.enabled || !layer.gameObject.activeInHierarchy)
+                    continue;
+                for (var transform = target.transform; transform != null; transform = transform.parent)
+                    if (transform == layer.transform)
+                        return false;
+                var collider = layer.GetComponent<Collider2D>();
+                if (collider != null && collider.enabled)
+                    return true;
+            }
+            return false;
         }
 
         static bool Live(Gesture gesture)
