@@ -75,6 +75,15 @@ namespace Host
                 if (child.gameObject.activeSelf) Describe(child, depth + 1, text);
         }
 
+        // "NAME DX DY": a finger swept across the object by that screen vector (a flick, or a pan that drags it).
+        static string Swipe(string verb, string argument, Func<GameObject, Vector2, bool> finger)
+        {
+            string[] words = argument.Split(' ');
+            string name = string.Join(" ", words.Take(words.Length - 2));
+            var vector = new Vector2(float.Parse(words[words.Length - 2], CultureInfo.InvariantCulture), float.Parse(words[words.Length - 1], CultureInfo.InvariantCulture));
+            return Touch(name, target => finger(target, vector)) ? "" : "nothing takes a " + verb + " on " + name + "\n";
+        }
+
         // Runs one typed command; gives what it prints.
         public static string Run(string line)
         {
@@ -87,6 +96,8 @@ namespace Host
                 case "tap": return Touch(argument, Finger.Tap) ? "" : "nothing takes a tap on " + argument + "\n";
                 case "press": return Touch(argument, Finger.Press) ? "" : "nothing takes a press on " + argument + "\n";
                 case "release": return Touch(argument, Finger.Release) ? "" : "nothing takes a release on " + argument + "\n";
+                case "flick": return Swipe("flick", argument, Finger.Flick);
+                case "pan": return Swipe("pan", argument, Finger.Pan);
                 case "back": EngineHost.PressBackKey(); EngineHost.RunFrames(1); return "";
                 case "wait": EngineHost.RunSeconds(float.Parse(argument, CultureInfo.InvariantCulture)); return "";
                 case "pause": EngineHost.Pause(true); EngineHost.RunFrames(1); return "";

@@ -1003,7 +1003,7 @@ public class Gameplay : UnityObject, IBackCatcher
                 CentralButton.Hide();
                 var control = new GameObject("Report").AddComponent<ReportControl>();
                 control.transform.parent = transform;
-                control.LoadOverflow(Factions.ORDER[i], GameSession.Current);
+                control.LoadOverflow(System.Array.IndexOf(Factions.ORDER, i), GameSession.Current);
                 return true;
             }
 

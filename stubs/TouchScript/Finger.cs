@@ -15,10 +15,38 @@ namespace TouchScript
 
         public static bool Release(GameObject target) { return Touch(target, false, true); }
 
+        /// <summary>A quick swipe across the object by a screen vector: the flick gestures of the object and its parents.</summary>
+        public static bool Flick(GameObject target, Vector2 screenVector)
+        {
+            if (!Reachable(target))
+                return false;
+            bool taken = false;
+            for (var transform = target.transform; transform != null; transform = transform.parent)
+                foreach (var flick in transform.GetComponents<FlickGesture>())
+                    if (Live(flick))
+                        taken |= flick.Flick(screenVector);
+            return taken;
+        }
+
+        /// <summary>A finger dragged from the object by a screen vector: the pan gestures of the object and its parents.</summary>
+        public static bool Pan(GameObject target, Vector2 screenVector)
+        {
+            if (!Reachable(target))
+                return false;
+            Camera camera = Camera.main;
+            Vector2 from = camera != null ? camera.WorldToScreenPoint(target.transform.position) : target.transform.position;
+            bool taken = false;
+            for (var transform = target.transform; transform != null; transform = transform.parent)
+                foreach (var pan in transform.GetComponents<Gestures.Simple.SimplePanGesture>())
+                    if (Live(pan))
+                        taken |= pan.Pan(from, from + screenVector);
+            return taken;
+        }
+
         /// <summary>False when touches are off, the object is inactive, or no gesture takes the touch.</summary>
         static bool Touch(GameObject target, bool press, bool release)
         {
-            if (!TouchManager.Instance.enabled || target == null || !target.activeInHierarchy || Covered(target))
+            if (!Reachable(target))
                 return false;
             var gestures = new List<Gesture>();
             for (var transform = target.transform; transform != null; transform = transform.parent)
@@ -35,6 +63,11 @@ namespace TouchScript
                     if (Live(gesture))
                         taken |= gesture.TouchEnded(position);
             return taken;
+        }
+
+        static bool Reachable(GameObject target)
+        {
+            return TouchManager.Instance.enabled && target != null && target.activeInHierarchy && !Covered(target);
         }
 
         // A layer before the object's own (the dialogs' modal camera) takes the touch where its collider spans the screen.

@@ -121,9 +121,20 @@ namespace TouchScript.Gestures
         public GestureDirection Direction { get; set; }
         public Vector2 ScreenFlickVector { get; private set; }
 
-#pragma warning disable CS0067
         public event EventHandler<EventArgs> Flicked;
-#pragma warning restore CS0067
+
+        /// <summary>A quick swipe by the given screen vector; false if it goes against the gesture's direction.</summary>
+        internal bool Flick(Vector2 vector)
+        {
+            float x = Mathf.Abs(vector.x), y = Mathf.Abs(vector.y);
+            if (Direction == GestureDirection.Horizontal && x < y || Direction == GestureDirection.Vertical && y < x)
+                return false;
+            ScreenFlickVector = vector;
+            Recognize();
+            if (Flicked != null)
+                Flicked(this, EventArgs.Empty);
+            return true;
+        }
     }
 
     public class PanGesture : Simple.SimplePanGesture
@@ -140,5 +151,22 @@ namespace TouchScript.Gestures.Simple
         public Axis ThresholdAxis { get; set; }
         public Vector3 LocalDeltaPosition { get; private set; }
         public Vector3 WorldDeltaPosition { get; private set; }
+
+        /// <summary>A finger put down at one screen point and dragged to another: Began, Changed, then Ended.</summary>
+        internal bool Pan(Vector2 from, Vector2 to)
+        {
+            Camera camera = Camera.main;
+            Vector3 worldFrom = camera != null ? camera.ScreenToWorldPoint(from) : (Vector3)from;
+            Vector3 worldTo = camera != null ? camera.ScreenToWorldPoint(to) : (Vector3)to;
+            TouchBegan(from);
+            WorldDeltaPosition = LocalDeltaPosition = Vector3.zero;
+            SetState(GestureState.Began);
+            TouchEnded(to);
+            WorldDeltaPosition = worldTo - worldFrom;
+            LocalDeltaPosition = transform.InverseTransformPoint(worldTo) - transform.InverseTransformPoint(worldFrom);
+            SetState(GestureState.Changed);
+            Recognize();
+            return true;
+        }
     }
 }

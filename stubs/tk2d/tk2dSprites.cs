@@ -13,6 +13,12 @@ public class tk2dBaseSprite : MonoBehaviour
     public bool FlipY;
     public int SortingOrder;
 
+    // As tk2d's RequireComponent: a sprite is drawn by a MeshRenderer on its object.
+    void Awake()
+    {
+        if (GetComponent<MeshRenderer>() == null) gameObject.AddComponent<MeshRenderer>();
+    }
+
     public bool SetSprite(tk2dSpriteCollectionData newCollection, string spriteName)
     {
         Collection = newCollection;

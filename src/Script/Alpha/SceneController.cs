@@ -55,6 +55,10 @@ namespace Alpha
             if (camera == null) camera = gameObject.AddComponent<Camera>();
             tk2dCamera = GetComponent<tk2dCamera>();
             if (tk2dCamera == null) tk2dCamera = gameObject.AddComponent<tk2dCamera>();
+            // As tk2d sets it up: one pixel a world unit, the screen's lower-left corner at the world's origin.
+            camera.orthographic = true;
+            camera.orthographicSize = tk2dCamera.nativeResolutionHeight / 2f;
+            transform.position = new Vector3(tk2dCamera.nativeResolutionWidth / 2f, tk2dCamera.nativeResolutionHeight / 2f, transform.position.z);
             GrayscaleEffect = gameObject.AddComponent<GrayscaleEffect>();
             GrayscaleEffect.enabled = false;
         }

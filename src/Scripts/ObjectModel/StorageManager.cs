@@ -51,7 +51,7 @@ public static class Storage
 				fileStream = _storage.OpenFile(realName, FileMode.Open);
 		}
 		if(fileStream == null)
-			return true;
+			return !forceOld;
 
 		try
 		{

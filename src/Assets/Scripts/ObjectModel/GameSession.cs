@@ -172,7 +172,7 @@ public class GameSession : ISerializable
 
     public void ResetCoinsBundleSaleTime()
     {
-        RealPlayer.CoinsBundleOfferTimeStamp = RealPlayer.SafeUtcNow;
+        RealPlayer.CoinsBundleOfferTimeStamp = RealPlayer.SafeUtcNow.ToLocalTime();
     }
 
     public static GameSession Current;

@@ -140,6 +140,9 @@ public class ReportControl : KGUI, IGameState
             20f - TITLE_HEIGHT - _header.Size.y) / GameSession.Current.Factions.Length);
         if (isActiveConsul)
         {
+            Answer spared = answer.Value;
+            spared.Reputation = (int[])spared.Reputation.Clone(); // the question keeps its own changes
+            answer = spared;
             for (int i = 0; i < GameSession.Current.Factions.Length; i++)
             {
                 if (answer.Value.Reputation[i] < 0)
@@ -397,7 +400,8 @@ public class ReportControl : KGUI, IGameState
 
         yield return new WaitForSeconds(DELAY * (GameSession.Current.Factions.Length + 3));
 
-        FactionReport military = _table[3];
+        int armyRow = Array.IndexOf(Factions.ORDER, (int)Names.Army);
+        FactionReport military = _table[armyRow];
         military.SetInput(false);
         var pos = military.transform.localPosition;
         military.RunAction(new ActionEaseBackOut(new ActionScaleTo(1.2f, 0.5f, Axes.All)));
@@ -423,7 +427,7 @@ public class ReportControl : KGUI, IGameState
                     military.transform.localPosition = pos;
                     military.transform.Translate(0, 0, -DELAY);
                     military.Load(GameSession.Current.Factions.Army, Palette.Millitary, 0);
-                    _table[3] = military;
+                    _table[armyRow] = military;
 
                     float delay = DELAY * 5;
                     foreach (var item in military.Items)
