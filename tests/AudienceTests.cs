@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Alpha;
 using TouchScript;
 using UnityEngine;
@@ -12,9 +11,6 @@ namespace Tests
     // The audience, the petition, the consul, the report and the turn (jobs J-D1..J-H2), and the rules they rest on.
     public class AudienceTests
     {
-        static string Text(string path) => Host.Game.FindAll(path).Single().GetComponent<TextLabel>().Text;
-
-        static bool Shown(string path) => Host.Game.FindAll(path).Any();
 
         static bool DialogOpen(string name) => EngineHost.AllObjects.Any(o => o.name == name && o.GetComponent<Dialog>() != null);
 
@@ -35,7 +31,7 @@ namespace Tests
         {
             Start(dataPath);
             Player.RealPlayer.SkipTutorial();
-            typeof(Help).GetField("_random", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new System.Random(1));
+            SetRandom(new System.Random(1));
             Tap("Campaign");
             Wait(3);
         }

@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using Alpha;
 using UnityEngine;
 using Xunit;
@@ -12,12 +11,6 @@ namespace Tests
     {
         static GameSession Session => GameSession.Current;
         static Player Profile => Player.RealPlayer;
-
-        // Help.Random is unseeded: tests fix its draws (which question a faction asks, where the star hides, ...).
-        static void SetRandom(System.Random random)
-        {
-            typeof(Help).GetField("_random", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, random);
-        }
 
         // Every roll of chance succeeds.
         class CertainRandom : System.Random
@@ -52,12 +45,6 @@ namespace Tests
             Tap("ContinueButton");
             Wait(seconds);
         }
-
-        static bool Shown(string nameOrPath) => Host.Game.FindAll(nameOrPath).Count > 0;
-
-        static string Text(string path) => Host.Game.FindAll(path).Single().GetComponent<TextLabel>().Text;
-
-        static string Sprite(string path) => Host.Game.FindAll(path).Single().GetComponent<tk2dBaseSprite>().SpriteName;
 
         static int[] Reputations() => Enumerable.Range(0, 6).Select(i => Session.Factions[i].Reputation).ToArray();
 

@@ -74,6 +74,33 @@ namespace Tests
             return Host.Game.Screen();
         }
 
+        public static void Back()
+        {
+            Host.Game.Run("back");
+        }
+
+        public static bool Shown(string nameOrPath)
+        {
+            return Host.Game.FindAll(nameOrPath).Count > 0;
+        }
+
+        // The text / sprite of the one active object at that name or path.
+        public static string Text(string nameOrPath)
+        {
+            return Host.Game.FindAll(nameOrPath).Single().GetComponent<TextLabel>().Text;
+        }
+
+        public static string Sprite(string nameOrPath)
+        {
+            return Host.Game.FindAll(nameOrPath).Single().GetComponent<tk2dBaseSprite>().SpriteName;
+        }
+
+        // Help.Random is unseeded: tests fix its draws (which question a faction asks, where the star hides, ...).
+        public static void SetRandom(System.Random random)
+        {
+            typeof(Help).GetField("_random", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, random);
+        }
+
         // No exception escaped the game's code.
         public static void NoErrors()
         {

@@ -12,25 +12,11 @@ namespace Tests
     // The main menu and its Options, Achievements and Statistics pages (jobs J-A1..J-A5, J-B1..J-B5, J-C1..J-C3).
     public class MainMenuTests
     {
-        static string Text(string path)
-        {
-            return Host.Game.FindAll(path).Single().GetComponent<TextLabel>().Text;
-        }
-
-        static string Sprite(string path)
-        {
-            return Host.Game.FindAll(path).Single().GetComponent<tk2dBaseSprite>().SpriteName;
-        }
 
         // A statistics row, scrolled into view or not.
         static string Row(string name)
         {
             return EngineHost.AllObjects.Single(o => o.name == name && o.GetComponent<TitledCounter>() != null).GetComponent<TextLabel>().Text;
-        }
-
-        static bool Shown(string path)
-        {
-            return Host.Game.FindAll(path).Any();
         }
 
         static bool DialogOpen()

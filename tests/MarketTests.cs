@@ -181,7 +181,7 @@ namespace Tests
             {
                 StartReign(dataPath);
                 // Fixed draws: the petitions asked and the staged interstitial's period.
-                typeof(Help).GetField("_random", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, new System.Random(1));
+                SetRandom(new System.Random(1));
                 UnityEngine.Random.InitState(1);
                 var ads = AndroidPlugin.Instance<AppodealPlugin>();
                 Assert.True(ads.BannerShown);

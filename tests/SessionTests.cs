@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Alpha;
 using AndroidPlugins;
 using UnityEngine;
@@ -15,32 +14,11 @@ namespace Tests
     {
         static readonly string[] Factions = { "Nobles", "Clergy", "Sages", "People", "Rascals", "Army" };
 
-        static void Back()
-        {
-            Host.Game.Run("back");
-        }
-
-        static bool Shown(string nameOrPath)
-        {
-            return Host.Game.FindAll(nameOrPath).Count > 0;
-        }
-
-        static string Text(string path)
-        {
-            return Host.Game.FindAll(path).Single().GetComponent<TextLabel>().Text;
-        }
-
-        // Help.Random draws the petitions and the hidden star: a fixed seed makes the reign play the same each run.
-        static void Seed(int seed)
-        {
-            typeof(Help).GetField("_random", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new System.Random(seed));
-        }
-
         // A new reign with every tutorial already done, as a returning player's profile holds it.
         static void StartReignWithoutTutorials(string dataPath)
         {
             Start(dataPath);
-            Seed(1);
+            SetRandom(new System.Random(1));
             Player.RealPlayer.SkipTutorial();
             Tap("Campaign");
             Wait(3);
@@ -65,7 +43,7 @@ namespace Tests
         static void FollowTutor(string dataPath)
         {
             Start(dataPath);
-            Seed(1);
+            SetRandom(new System.Random(1));
             Tap("Campaign");
             foreach (string key in new[] { "Welcome", "About", "Money", "Turns", "Fractions", "Audience" })
             {

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using Alpha;
 using UnityEngine;
 using Xunit;
@@ -12,21 +11,6 @@ namespace Tests
     public class SideScreensTests
     {
         const int SEED = 1;
-
-        static bool Shown(string nameOrPath)
-        {
-            return Host.Game.FindAll(nameOrPath).Count > 0;
-        }
-
-        static string Text(string path)
-        {
-            return Host.Game.FindAll(path).Single().GetComponent<TextLabel>().Text;
-        }
-
-        static string Sprite(string path)
-        {
-            return Host.Game.FindAll(path).Single().GetComponent<tk2dBaseSprite>().SpriteName;
-        }
 
         // A new reign with every tutorial already done, as a returning player's profile holds it.
         static void StartReign(string dataPath)
@@ -41,7 +25,7 @@ namespace Tests
         static void StartProfile(string dataPath)
         {
             Start(dataPath);
-            typeof(Help).GetField("_random", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new System.Random(SEED));
+            SetRandom(new System.Random(SEED));
             Player.RealPlayer.SkipTutorial();
         }
 
@@ -54,11 +38,6 @@ namespace Tests
             Wait(4);
             Tap("ContinueButton");
             Wait(4);
-        }
-
-        static void Back()
-        {
-            Host.Game.Run("back");
         }
 
         static bool Flick(string nameOrPath, Vector2 vector)
