@@ -66,6 +66,13 @@ namespace Tests
             Wait(4);
             Assert.Equal(GameSession.States.Question, GameSession.Current.State);
             Assert.False(Shown("Hand"));
+
+            // He asks for an answer: the player answers while he speaks, and he leaves then; the report's tutor comes, then Next opens.
+            WaitUntil(() => Shown("Tutor/Cloud/Text") && Text("Tutor/Cloud/Text") == LangLibrary.GetText("Tutorial.Question"), 5);
+            bool answered = false;
+            WaitUntil(() => answered = answered || Host.Game.Touch("Question/NoButton", TouchScript.Finger.Tap), 1);
+            WaitUntil(() => Screen().Contains(LangLibrary.GetText("Tutorial.Report")), 5);
+            WaitUntil(() => Sprite("ContinueButton") == "NextButton", 15);
             EngineHost.Pause(true);
             NoErrors();
         }
@@ -74,7 +81,7 @@ namespace Tests
         {
             Start(dataPath);
             Assert.False(Player.RealPlayer.IsMainTutorial);
-            Assert.Equal(GameSession.States.Question, GameSession.Current.State);
+            Assert.Equal(GameSession.States.Report, GameSession.Current.State);
             Assert.DoesNotContain(LangLibrary.GetText("Tutorial.Welcome"), Screen());
             NoErrors();
         }

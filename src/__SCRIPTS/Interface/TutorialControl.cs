@@ -160,6 +160,7 @@ public class TutorialControl : KGUI, IBackCatcher
     public void Destroy()
     {
         _destroying = true;
+        _instance = null;
         BackButtonHelper.Instance.Free(this);
         Cloud.Destroy(() =>
             {
