@@ -18,6 +18,14 @@ namespace Tests
             public override double NextDouble() => 0;
         }
 
+        // Hands out the given draws of Next(n) in turn.
+        class Draws : System.Random
+        {
+            readonly System.Collections.Generic.Queue<int> _draws;
+            public Draws(params int[] draws) { _draws = new System.Collections.Generic.Queue<int>(draws); }
+            public override int Next(int maxValue) => _draws.Dequeue();
+        }
+
         // A new reign with every tutorial done and every guest met (no guest's dialog comes first).
         static void BeginReign(string dataPath)
         {
@@ -113,7 +121,7 @@ namespace Tests
             });
         }
 
-        // A plot that ripens this turn, as a loaded session could hold it (nothing in the game creates one).
+        // A plot that ripens this turn.
         static void RipenPlot(string dataPath)
         {
             BeginReign(dataPath);
@@ -151,7 +159,7 @@ namespace Tests
         }
 
         [Fact]
-        public void PlotBribedEndsPlot()
+        public void PlotBribedInTheRedTurnsToRevolution()
         {
             Run(dataPath =>
             {
@@ -161,8 +169,9 @@ namespace Tests
                 Wait(4);
                 Assert.Equal(6, Session.Factions.Clergy.Reputation);
                 Assert.Equal(1, Profile.TotalBribes);
+                Session.Factions.Clergy.Reputation = 3;
                 Next();
-                Assert.Null(Session.Factions.Clergy.ActiveDisorder);
+                Assert.Equal(Disorder.Types.Revolution, Session.Factions.Clergy.ActiveDisorder.Type);
                 Assert.Equal(money - 300000 - 100000, Session.Money);
                 Assert.Equal(GameSession.States.Audience, Session.State);
                 NoErrors();
@@ -218,6 +227,7 @@ namespace Tests
                 Assert.Equal(1, Profile.SecurityKilled);
                 Assert.Equal(4, Session.Turns);
                 Assert.NotEqual(Disorder.Types.Attempt, Session.Factions.Clergy.ActiveDisorder.Type);
+                Assert.True(Shown("CentralButton"));
                 NoErrors();
             });
         }
@@ -435,8 +445,8 @@ namespace Tests
             });
         }
 
-        // New disorders: a red faction revolts in as many turns as its reputation (at least 1); one jailed twice sends an
-        // assassin once out; a bribed plot becomes a revolution; the Army is left alone at war.
+        // New disorders: a red faction plots or revolts at even odds, a revolt in as many turns as its reputation (at least 1);
+        // one jailed twice sends an assassin once out; a bribed plot becomes a revolution; the Army is left alone at war.
         [Fact]
         public void DisordersBreakOut()
         {
@@ -453,9 +463,12 @@ namespace Tests
                 f.Rascals.ActiveDisorder = new Disorder(Disorder.Types.Plot) { DisorderHappend = true };
                 Session.Disasters.War.IsActive = true;
                 f.Army.Reputation = 2;
+                SetRandom(new Draws(1, 0));
                 Assert.False(Gameplay.Instance.CheckDisorders());
-                Assert.Equal(new[] { 1, 3 }, new[] { f.Clergy.ActiveDisorder.TurnsLeft, f.People.ActiveDisorder.TurnsLeft });
-                Assert.Equal(2, Session.RedFactionsCount);
+                Assert.Equal(1, f.Clergy.ActiveDisorder.TurnsLeft);
+                Assert.Equal(Disorder.Types.Plot, f.People.ActiveDisorder.Type);
+                Assert.Equal(GameConst.DISORDER_TURNS, f.People.ActiveDisorder.TurnsLeft);
+                Assert.Equal(1, Session.RedFactionsCount);
                 Assert.Equal(Disorder.Types.Attempt, f.Sages.ActiveDisorder.Type);
                 Assert.Equal(0, f.Sages.JailedCounter);
                 Assert.Null(f.Elite.ActiveDisorder);

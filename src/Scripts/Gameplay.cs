@@ -721,6 +721,8 @@ public class Gameplay : UnityObject, IBackCatcher
                     faction.JailedCounter = 0;
                 }
                 // Проверяем недовольство
+                else if (faction.Reputation <= 3 && Help.Random.Next(2) == 0)
+                    faction.ActiveDisorder = new Disorder(Disorder.Types.Plot);
                 else if (faction.Reputation <= 3)
                 {
                     faction.PopularPassion = 0;
@@ -1011,7 +1013,7 @@ public class Gameplay : UnityObject, IBackCatcher
                 continue;
 
             if (faction.ActiveDisorder.Type == Disorder.Types.Attempt && faction.Reputation <= 3 ||
-                faction.ActiveDisorder.Type == Disorder.Types.Plot && faction.ActiveDisorder.TurnsLeft <= 0)
+                faction.ActiveDisorder.Type == Disorder.Types.Plot && faction.ActiveDisorder.TurnsLeft <= 0 && !faction.ActiveDisorder.DisorderHappend)
             {
                 ShowSplash(faction);
                 return true;

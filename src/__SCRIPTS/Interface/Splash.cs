@@ -182,6 +182,7 @@ public class Splash : KGUI, IGameState
                     Gameplay.Instance.KillSecurity();
                     _activeDisorder.TurnsLeft = 0;
                     GameSession.Current.LastAudienceFaction = null;
+                    Gameplay.Instance.CentralButton.Show(true);
                     Gameplay.Instance.StartNextTurn(false, false);
                 }
                 else SceneController.Instance.DialogsPool.ShowDialog(Dialogs.GameOver(true, GameEnding.AssassinationAttempt));
