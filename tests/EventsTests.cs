@@ -344,6 +344,8 @@ namespace Tests
                 BeginReign(dataPath);
                 Session.Factions.Elite.Reputation = 19;
                 Hear("Nobles", "YesButton");
+                Tap("NewAchievement/CloseButton"); // Adored
+                Wait(2);
                 Tap("AnswerResult/OkButton"); // this answer tells its outcome first
                 Wait(7);
                 Assert.Equal(GameConst.REPUTATION_MAX_TWICE, Session.Factions.Elite.Reputation);

@@ -369,7 +369,6 @@ namespace Tests
             {
                 StartReign(dataPath);
                 AchievementProgress.IncreaseBy(Achievements.Thinker, 499);
-                GooglePlayGamesPlugin.SignInForTests();
                 Wait(6);
                 Tap("Clergy");
                 Wait(8);
@@ -402,7 +401,6 @@ namespace Tests
                 var games = AndroidPlugin.Instance<GooglePlayGamesPlugin>();
                 string board = uxAssembly.Instance.LeaderboardID_Turns;
                 games.Saved[board] = 40;
-                GooglePlayGamesPlugin.SignInForTests();
                 Wait(6);
                 Assert.Equal(40, RealPlayer.LongestRule);
                 Tap("No gold/CloseButton");
@@ -532,7 +530,6 @@ namespace Tests
                 var games = AndroidPlugin.Instance<GooglePlayGamesPlugin>();
                 games.Saved[thinker.Id] = 5;
                 games.Saved[anarchy.Id] = 50;
-                GooglePlayGamesPlugin.SignInForTests();
                 Wait(6);
                 Assert.Equal(0.2f, thinker.Progress);
                 Assert.Equal(20, games.Saved[thinker.Id]);

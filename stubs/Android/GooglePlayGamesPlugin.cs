@@ -1,4 +1,5 @@
-// Stand-in for the Google Play Games Android plugin of ralnoBex (com.ralnobex.gamecenter.uxGameCenter): sign-in never succeeds, unless a test signs in.
+// Stand-in for the Google Play Games Android plugin of ralnoBex (com.ralnobex.gamecenter.uxGameCenter): as on a phone, the phone's
+// own account signs in when the game starts the service; requests are answered with the values that the game has submitted.
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json;
@@ -10,21 +11,13 @@ namespace AndroidPlugins
     public class GooglePlayGamesPlugin : AndroidPlugin
     {
         const string Bridge = "uxGameCenter";
-        const int Ok = 0, NotConnected = -100;
+        const int Ok = 0;
         int _nextRequestId;
-        bool _signedIn;
 
         public bool Started { get; private set; }
 
         // What Google Play keeps for the player: achievement percentages and leaderboard scores by id.
         public readonly Dictionary<string, long> Saved = new Dictionary<string, long>();
-
-        // For tests: the player signs in; requests are answered from then on.
-        public static void SignInForTests()
-        {
-            Instance<GooglePlayGamesPlugin>()._signedIn = true;
-            UnityPlayer.UnitySendMessage(Bridge, "OnServiceConnected", "");
-        }
 
         public override object CallStatic(string method, object[] args) { return method == "getInstance" ? this : null; }
 
@@ -32,8 +25,8 @@ namespace AndroidPlugins
         {
             switch (method)
             {
-                case "start": Started = true; return null;
-                case "isConnected": return _signedIn;
+                case "start": Started = true; UnityPlayer.UnitySendMessage(Bridge, "OnServiceConnected", ""); return null;
+                case "isConnected": return Started;
                 case "getPlayerNickname": return "";
                 case "loadAchievements": return Answer("OnAchievementsReceived", Saved.Keys);
                 case "submitAchievements": return Answer("OnAchievementsSubmitted", Save((string[])args[0], ((int[])args[1]).Select(value => (long)value).ToArray()));
@@ -48,19 +41,17 @@ namespace AndroidPlugins
 
         IEnumerable<string> Save(string[] ids, long[] values)
         {
-            if (!_signedIn)
-                return ids;
             for (int i = 0; i < ids.Length; i++)
                 Saved[ids[i]] = Saved.TryGetValue(ids[i], out long saved) && saved > values[i] ? saved : values[i];
             return ids;
         }
 
-        // Every request is refused while the player is not signed in; once signed in it succeeds with the saved values.
+        // Every request succeeds with the saved values.
         int Answer(string message, IEnumerable<string> ids)
         {
             int requestId = _nextRequestId++;
-            var data = _signedIn && ids != null ? ids.Select(id => new { oId = id, oVal = Saved[id] }).ToArray() : null;
-            UnityPlayer.UnitySendMessage(Bridge, message, JsonSerializer.Serialize(new { rId = requestId, rc = _signedIn ? Ok : NotConnected, data = data }));
+            var data = ids != null ? ids.Select(id => new { oId = id, oVal = Saved[id] }).ToArray() : null;
+            UnityPlayer.UnitySendMessage(Bridge, message, JsonSerializer.Serialize(new { rId = requestId, rc = Ok, data = data }));
             return requestId;
         }
     }
