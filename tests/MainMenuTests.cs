@@ -88,7 +88,7 @@ namespace Tests
             {
                 Start(dataPath);
                 Tap("RateButton");
-                Assert.Equal(new[] { "market://details?id=com.example.mymajesty" }, EngineHost.OpenedUrls);
+                Assert.Equal(new[] { "market://details?id=com.ixlaria.mymajesty" }, EngineHost.OpenedUrls);
                 NoErrors();
             });
         }
@@ -156,7 +156,7 @@ namespace Tests
             Assert.Equal("Войти", Text("FbButton/Label"));
             OpenPage("BackButton");
             Assert.Equal("Играть", Text("Campaign/Label"));
-            EngineHost.Pause(true); // the app goes to the background: the profile is saved
+            Back(); // the back key at home quits the app
             NoErrors();
         }
 

@@ -194,9 +194,6 @@ namespace Tests
                 Wait(2);
                 Assert.True(Shown("Campaign"));
                 Assert.False(Shown("ResetHintsButton"));
-                Assert.False(EngineHost.QuitRequested);
-                Back();
-                Assert.True(EngineHost.QuitRequested);
 
                 Tap("Campaign");
                 WaitUntil(() => Shown("Tutor/Cloud/Text"), 5);

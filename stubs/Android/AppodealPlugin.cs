@@ -1,4 +1,5 @@
-// Stand-in for the Appodeal Android plugin of ralnoBex (com.ralnobex.ads.uxAppodeal): every ad type started is loaded, a shown ad plays to its end.
+// Stand-in for the Appodeal Android plugin of ralnoBex (com.ralnobex.ads.uxAppodeal): every ad type started is loaded, a shown ad plays to
+// its end; what the phone shows is logged.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -8,6 +9,7 @@ namespace AndroidPlugins
     public class AppodealPlugin : AndroidPlugin
     {
         const string Bridge = "uxAppodeal";
+        static readonly string[] Kinds = { "interstitial", "skippable video", "rewarded video" };
 
         public string AppKey { get; private set; }
         public int LoadedTypes { get; private set; }
@@ -24,10 +26,11 @@ namespace AndroidPlugins
                 case "isLoaded": return (LoadedTypes & (int)args[0]) != 0;
                 case "show":
                     ShownAds.Add((int)args[0]);
+                    Debug.Log("ad: " + Kinds[System.Numerics.BitOperations.TrailingZeroCount((int)args[0])] + " played");
                     UnityPlayer.UnitySendMessage(Bridge, "OnAdClosed", "true");
                     break;
-                case "showBanner": BannerShown = true; break;
-                case "hideBanner": BannerShown = false; break;
+                case "showBanner": BannerShown = true; Debug.Log("ad: banner shown"); break;
+                case "hideBanner": BannerShown = false; Debug.Log("ad: banner hidden"); break;
             }
             return null;
         }

@@ -1,5 +1,6 @@
 // Stand-in for the Google Play Games Android plugin of ralnoBex (com.ralnobex.gamecenter.uxGameCenter): as on a phone, the phone's
-// own account signs in when the game starts the service; requests are answered with the values that the game has submitted.
+// own account signs in when the game starts the service; requests are answered with the values that the game has submitted; its views
+// are logged.
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json;
@@ -18,6 +19,7 @@ namespace AndroidPlugins
 
         // What Google Play keeps for the player: achievement percentages and leaderboard scores by id.
         public readonly Dictionary<string, long> Saved = new Dictionary<string, long>();
+        readonly HashSet<string> _leaderboards = new HashSet<string>();
 
         public override object CallStatic(string method, object[] args) { return method == "getInstance" ? this : null; }
 
@@ -30,11 +32,17 @@ namespace AndroidPlugins
                 case "getPlayerNickname": return "";
                 case "loadAchievements": return Answer("OnAchievementsReceived", Saved.Keys);
                 case "submitAchievements": return Answer("OnAchievementsSubmitted", Save((string[])args[0], ((int[])args[1]).Select(value => (long)value).ToArray()));
-                case "showAchievements": return Answer("OnAchievementsViewClosed", null);
+                case "showAchievements":
+                    Debug.Log("Play Games: achievements " + string.Join(", ", Saved.Where(saved => !_leaderboards.Contains(saved.Key)).Select(saved => saved.Key + " " + saved.Value + "%")));
+                    return Answer("OnAchievementsViewClosed", null);
                 // The caller hands its string[] of ids as the params array itself: each id is an argument.
                 case "loadLeaderboards": return Answer("OnLeaderboardsReceived", args.Cast<string>().Where(Saved.ContainsKey));
-                case "submitLeaderboards": return Answer("OnLeaderboardsSubmitted", Save((string[])args[0], (long[])args[1]));
-                case "showLeaderboards": return Answer("OnLeaderboardsViewClosed", null);
+                case "submitLeaderboards":
+                    _leaderboards.UnionWith((string[])args[0]);
+                    return Answer("OnLeaderboardsSubmitted", Save((string[])args[0], (long[])args[1]));
+                case "showLeaderboards":
+                    Debug.Log("Play Games: leaderboards " + string.Join(", ", _leaderboards.Select(id => id + " " + Saved[id])));
+                    return Answer("OnLeaderboardsViewClosed", null);
             }
             return null;
         }

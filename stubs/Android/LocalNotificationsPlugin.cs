@@ -1,4 +1,4 @@
-// Stand-in for the local notifications Android plugin of ralnoBex (com.ralnobex.notifications.uxLocalNotifications): notifications are kept in a list.
+// Stand-in for the local notifications Android plugin of ralnoBex (com.ralnobex.notifications.uxLocalNotifications): notifications are logged and kept in a list.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -26,12 +26,13 @@ namespace AndroidPlugins
             switch (method)
             {
                 case "init": Initialized = true; break;
-                case "clear": Scheduled.Clear(); break;
+                case "clear": Scheduled.Clear(); Debug.Log("notifications cleared"); break;
                 case "schedule":
                     var key = (string)args[0];
                     Scheduled.RemoveAll(n => n.Key == key);
                     Scheduled.Add(new LocalNotification { Key = key, Text = (string)args[1], Badge = (int)args[2],
                         DateUtc = DateTimeOffset.FromUnixTimeMilliseconds((long)args[3]).UtcDateTime });
+                    Debug.Log("notification " + key + " at " + Scheduled[Scheduled.Count - 1].DateUtc.ToLocalTime().ToString("yyyy-MM-dd HH:mm") + ": " + args[1]);
                     break;
             }
             return null;

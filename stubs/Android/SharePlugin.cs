@@ -1,4 +1,4 @@
-// Stand-in for the native share Android plugin of ralnoBex (com.ralnobex.social.uxShareUtil): what is shared is recorded in a list.
+// Stand-in for the native share Android plugin of ralnoBex (com.ralnobex.social.uxShareUtil): what is shared is logged and recorded in a list.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -20,7 +20,10 @@ namespace AndroidPlugins
         public override object Call(string method, object[] args)
         {
             if (method == "share")
+            {
                 Shared.Add(new SharedItem { Text = (string)args[0], WithImage = (bool)args[1] });
+                Debug.Log("share: " + ((string)args[0]).Replace("\n", "\\n") + ((bool)args[1] ? " (with image)" : ""));
+            }
             return null;
         }
     }

@@ -19,9 +19,10 @@ namespace UnityEngine
         public static bool isPlaying { get { return true; } }
         public static int targetFrameRate { get; set; }
 
-        public static void OpenURL(string url) { EngineHost.OpenedUrls.Add(url); }
+        public static void OpenURL(string url) { EngineHost.OpenedUrls.Add(url); Debug.Log("OpenURL " + url); }
 
-        public static void Quit() { EngineHost.QuitRequested = true; }
+        // As Android ends an app: its activity is paused, then destroyed.
+        public static void Quit() { EngineHost.Pause(true); EngineHost.Quit(); EngineHost.QuitRequested = true; }
     }
 
     // Kept in playerprefs.txt (JSON, type-tagged values) in Application.persistentDataPath, written on every change.
