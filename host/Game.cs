@@ -33,11 +33,27 @@ namespace Host
             EngineHost.RunFrames(1);
         }
 
-        // An object's name, or a path Parent/Child; the active objects only.
+        // An object's name, or a path Parent/Child; the active objects only. A name or path ending in #N gives the Nth of them, in the
+        // order that screen prints them.
         public static List<GameObject> FindAll(string nameOrPath)
         {
+            int hash = nameOrPath.LastIndexOf('#'), nth;
+            if (hash < 0 || !int.TryParse(nameOrPath.Substring(hash + 1), out nth)) nth = 0;
+            else nameOrPath = nameOrPath.Substring(0, hash);
             string[] names = nameOrPath.Split('/');
-            return EngineHost.AllObjects.Where(gameObject => gameObject.activeInHierarchy && Matches(gameObject.transform, names)).ToList();
+            List<GameObject> found = EngineHost.AllObjects.Where(gameObject => gameObject.activeInHierarchy && Matches(gameObject.transform, names)).ToList();
+            if (nth == 0) return found;
+            List<GameObject> inOrder = EngineHost.AllObjects.Where(o => o.transform.parent == null && o.activeInHierarchy)
+                .SelectMany(o => InScreenOrder(o.transform)).Where(found.Contains).ToList();
+            return inOrder.Skip(nth - 1).Take(1).ToList();
+        }
+
+        static IEnumerable<GameObject> InScreenOrder(Transform transform)
+        {
+            yield return transform.gameObject;
+            foreach (Transform child in transform)
+                if (child.gameObject.activeSelf)
+                    foreach (GameObject gameObject in InScreenOrder(child)) yield return gameObject;
         }
 
         static bool Matches(Transform transform, string[] names)

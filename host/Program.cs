@@ -12,6 +12,8 @@ namespace Host
             string dataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "MyMajesty");
             int at = Array.IndexOf(args, "--data");
             if (at >= 0 && at + 1 < args.Length) dataPath = args[at + 1];
+            at = Array.IndexOf(args, "--web");
+            if (at >= 0 && at + 1 < args.Length) WWW.WebFolder = Path.GetFullPath(args[at + 1]);
             Game.Start(dataPath);
             string line;
             while (!EngineHost.QuitRequested && (line = Console.In.ReadLine()) != null)

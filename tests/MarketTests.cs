@@ -31,7 +31,7 @@ namespace Tests
 
         static void TapOffer(string path, int index)
         {
-            Assert.True(TouchScript.Finger.Tap(Host.Game.FindAll(path)[index]), "nothing takes a tap on " + path);
+            Tap(path + "#" + (index + 1));
             Wait(4);
         }
 

@@ -153,10 +153,11 @@ namespace Tests
         }
 
         [Fact]
-        public void ConfigFallsBackToCachedOrShippedCopy()
+        public void ConfigUpdatedFromTheWebAndCached()
         {
             var dir = NewDataPath();
             Run(ShippedConfigUsed, dir);
+            Run(WebConfigLoaded, dir);
             Run(CachedConfigUsed, dir);
         }
 
@@ -167,8 +168,21 @@ namespace Tests
             Assert.Equal(8, GameConfig.StagedInterstitialMin);
             Assert.Equal(12, GameConfig.StagedInterstitialMax);
             Assert.False(File.Exists(Path.Combine(dataPath, "appconfig.dat")), "nothing came from the network, nothing is cached");
-            using (var writer = new BinaryWriter(File.Create(Path.Combine(dataPath, "appconfig.dat"))))
-                writer.Write("{\"gameconfig\": {\"stagedInterstitialMin\": 3, \"stagedInterstitialMax\": 5}, \"versions\": {\"gameconfig\": 4}}");
+            NoErrors();
+        }
+
+        // The config server (a folder of this machine, as host/'s --web gives it) lists a newer gameconfig package.
+        static void WebConfigLoaded(string dataPath)
+        {
+            string server = Path.Combine(dataPath, "web", "appconfdata.example", "mymajesty");
+            Directory.CreateDirectory(server);
+            File.WriteAllText(Path.Combine(server, "index.json"), "{\"packages\": [{\"service\": \"gameconfig\", \"name\": \"gameconfig4\", \"version\": 4}]}");
+            File.WriteAllText(Path.Combine(server, "gameconfig4"), "{\"stagedInterstitialMin\": 3, \"stagedInterstitialMax\": 5}");
+            WWW.WebFolder = Path.Combine(dataPath, "web");
+            Start(dataPath);
+            Assert.Equal(4, AppConfigurator.Instance.Config.GetVersion("gameconfig"));
+            Assert.Equal(3, GameConfig.StagedInterstitialMin);
+            Assert.True(File.Exists(Path.Combine(dataPath, "appconfig.dat")));
             NoErrors();
         }
 
