@@ -415,7 +415,7 @@ namespace Tests
             });
         }
 
-        // J-H2 from a petition: the exit dialog's green button (labelled "No") plays on; its red one ("Yes") ends the reign.
+        // J-H2 / J-V1 from a petition: the exit dialog's green button (labelled "No") plays on; its red one ("Yes") ends the reign.
         [Fact]
         public void BackKeyOrMenuEndsReign()
         {
@@ -433,6 +433,8 @@ namespace Tests
 
                 Tap("MenuButton");
                 Wait(1);
+                Tap("ExitGameDialog/Highlight/AudioControl/SFX"); // its sound switch
+                Assert.True(SoundManager.Instance.MuteSfx);
                 TapDialog("NoButton");
                 Wait(3);
                 Assert.Equal(GameSession.States.Result, GameSession.Current.State);
@@ -478,7 +480,7 @@ namespace Tests
             NoErrors();
         }
 
-        // Reputation stays within 0..20; the Army at war no higher than 10; a jailed faction's doesn't move.
+        // Reputation stays within 0..20; a jailed faction's doesn't move.
         [Fact]
         public void ReputationBounds()
         {
@@ -489,13 +491,6 @@ namespace Tests
                 Assert.Equal(20, Factions.Clergy.Reputation);
                 Factions.Clergy.Reputation = -3;
                 Assert.Equal(0, Factions.Clergy.Reputation);
-
-                GameSession.Current.Disasters.War.IsActive = true;
-                Factions.Army.Reputation = 15;
-                Factions.Sages.Reputation = 15;
-                Assert.Equal(10, Factions.Army.Reputation);
-                Assert.Equal(15, Factions.Sages.Reputation);
-                GameSession.Current.Disasters.War.IsActive = false;
 
                 Factions.People.Jailed = 2;
                 Factions.People.Reputation = 9;

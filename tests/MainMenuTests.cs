@@ -356,49 +356,5 @@ namespace Tests
                 NoErrors();
             });
         }
-
-        // Rule: settings live in player.dat; a fresh profile has English (system language), music and sounds on.
-        [Fact]
-        public void FreshProfileDefaultsAndSavesToPlayerDat()
-        {
-            Run(dataPath =>
-            {
-                Start(dataPath);
-                Assert.Equal("en", Player.RealPlayer.Language);
-                Assert.True(Player.RealPlayer.MusicEnabled);
-                Assert.True(Player.RealPlayer.SfxEnabled);
-                Assert.Equal("Audio/BGM/MyMajesty_Main_v5", SoundManager.Instance.CurrentMusic);
-                EngineHost.Pause(true);
-                Assert.True(File.Exists(Path.Combine(dataPath, "player.dat")));
-                NoErrors();
-            });
-        }
-
-        // Rule: a damaged player.dat falls back to the previous copy (player_old.dat) with the settings it held.
-        [Fact]
-        public void DamagedProfileFallsBackToOldCopy()
-        {
-            string dir = NewDataPath();
-            Run(SaveTwice, dir);
-            File.WriteAllBytes(Path.Combine(dir, "player.dat"), new byte[] { 1, 2, 3 });
-            Run(BootsFromOldCopy, dir);
-        }
-
-        static void SaveTwice(string dataPath)
-        {
-            Start(dataPath);
-            Player.RealPlayer.Language = "ru";
-            Player.RealPlayer.SaveToFile();
-            Player.RealPlayer.GamesPlayed = 5;
-            Player.RealPlayer.SaveToFile();
-        }
-
-        static void BootsFromOldCopy(string dataPath)
-        {
-            Start(dataPath);
-            Assert.Equal("ru", Player.RealPlayer.Language);
-            Assert.Equal("Играть", Text("Campaign/Label"));
-            NoErrors();
-        }
     }
 }

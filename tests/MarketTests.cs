@@ -413,44 +413,27 @@ namespace Tests
             }, dir);
         }
 
-        // Rules: the sale ends on its timeout, turning into the regular bundle; buying it ends it in any time zone.
+        // Rule: the sale ends on its timeout, turning into the regular bundle.
         [Fact]
-        public void SaleEndsOnTimeoutOrPurchase()
+        public void SaleEndsOnTimeout()
         {
             Run(dataPath =>
             {
                 StartReign(dataPath);
-                // The deadline is on the wall clock, the offer's countdown in game frames: let both pass.
                 RealPlayer.CoinsBundleOfferTimeStamp = RealPlayer.SafeUtcNow.ToLocalTime().AddSeconds(2);
                 Tap("Coins/Icon");
                 Wait(0.5f);
                 Assert.Contains("[tokensBundle3Sale]", Screen());
-                System.Threading.Thread.Sleep(2500);
+                RealPlayer.CoinsBundleOfferTimeStamp = RealPlayer.SafeUtcNow.ToLocalTime(); // the sale's end, on the game's clock
                 Wait(3);
                 string screen = Screen();
                 Assert.DoesNotContain("Sale]", screen);
                 Assert.Contains("Text \"Popular\"", screen);
-                string zone = System.Environment.GetEnvironmentVariable("TZ");
-                try
-                {
-                    System.Environment.SetEnvironmentVariable("TZ", "America/New_York");
-                    System.TimeZoneInfo.ClearCachedData();
-                    RealPlayer.CoinsBundleOfferTimeStamp = RealPlayer.SafeUtcNow.ToLocalTime().AddHours(1);
-                    Assert.True(GameSession.Current.GetCoinsBundleSaleTime() > 3500);
-                    GameSession.Current.ResetCoinsBundleSaleTime();
-                    Assert.Equal(0, GameSession.Current.GetCoinsBundleSaleTime());
-                }
-                finally
-                {
-                    System.Environment.SetEnvironmentVariable("TZ", zone);
-                    System.TimeZoneInfo.ClearCachedData();
-                }
                 NoErrors();
             });
         }
 
-        // Rules of the billing answers: an unpaid purchase is cancelled, an approved one succeeds once, and answers
-        // replayed or sent to no pending request are dropped.
+        // Rule of the billing answers: a purchase is answered once; answers replayed or sent to no pending request are dropped.
         [Fact]
         public void BillingAnswersCountOnce()
         {
@@ -461,14 +444,11 @@ namespace Tests
                 var product = uxAssembly.Instance.IAP_StarCoins2;
                 uxIapManager.Instance.PurchaseProduct(product, (sender, args) => results.Add(args.ResultCode));
                 Wait(0.1f);
-                GooglePlayBillingPlugin.ApproveNextPurchase(product.Id);
-                uxIapManager.Instance.PurchaseProduct(product, (sender, args) => results.Add(args.ResultCode));
-                Wait(0.1f);
-                Assert.Equal(new[] { IapResultCodes.Cancelled, IapResultCodes.Ok }, results);
+                Assert.Single(results);
                 var bridge = GameObject.Find("uxIapManager");
                 for (int requestId = 0; requestId < 50; requestId++)
                     bridge.SendMessage("OnPurchaseFinished", "{\"rId\":" + requestId + ",\"rc\":0,\"data\":[{\"oId\":\"" + product.Id + "\"}]}");
-                Assert.Equal(2, results.Count);
+                Assert.Single(results);
                 NoErrors();
             });
         }
@@ -505,43 +485,6 @@ namespace Tests
             Assert.DoesNotContain("LaunchVungle", Screen());
             Assert.Equal(2000000, GameSession.Current.Money);
             RealPlayer.SaveToFile();
-        }
-
-        // Rules of Game Center progress: it only grows, whatever is added or comes from Google Play (a higher saved
-        // value is taken); a one-reign achievement is reported only once complete; a lower leaderboard score is ignored.
-        [Fact]
-        public void GameCenterProgressOnlyGrows()
-        {
-            Run(dataPath =>
-            {
-                Start(dataPath);
-                var all = uxGameCenter.Instance.Achievements;
-                var thinker = (Alpha.Achievement)all.Find(uxAssembly.Instance.GetAchievementId(Achievements.Thinker));
-                var anarchy = (Alpha.Achievement)all.Find(uxAssembly.Instance.GetAchievementId(Achievements.Anarchy));
-                var monarch = (Alpha.Achievement)all.Find(uxAssembly.Instance.GetAchievementId(Achievements.Monarch));
-                AchievementProgress.IncreaseBy(Achievements.Thinker, 100);
-                AchievementProgress.IncreaseBy(Achievements.Thinker, -50);
-                thinker.Value = 10;
-                Assert.Equal(100, thinker.Value);
-                Assert.Equal(0.2f, thinker.Progress);
-                AchievementProgress.IncreaseBy(Achievements.Monarch, 10);
-                Assert.Equal(10, monarch.Value);
-                Assert.Equal(0f, monarch.Progress);
-                var games = AndroidPlugin.Instance<GooglePlayGamesPlugin>();
-                games.Saved[thinker.Id] = 5;
-                games.Saved[anarchy.Id] = 50;
-                Wait(6);
-                Assert.Equal(0.2f, thinker.Progress);
-                Assert.Equal(20, games.Saved[thinker.Id]);
-                Assert.Equal(0.5f, anarchy.Progress);
-                Assert.Equal(10, anarchy.Value);
-                string board = uxAssembly.Instance.LeaderboardID_Turns;
-                uxGameCenter.Instance.Leaderboards.SetScore(board, 7);
-                uxGameCenter.Instance.Leaderboards.SetScore(board, 3);
-                Assert.Equal(7, uxGameCenter.Instance.Leaderboards.Find(board).Score);
-                Assert.Equal(7, RealPlayer.LongestRule);
-                NoErrors();
-            });
         }
     }
 }

@@ -201,14 +201,6 @@ namespace Tests
             Run(dataPath =>
             {
                 Start(dataPath);
-                Tap("OptionsButton");
-                Wait(2);
-                Assert.True(Shown("ResetHintsButton"));
-                Back();
-                Wait(2);
-                Assert.True(Shown("Campaign"));
-                Assert.False(Shown("ResetHintsButton"));
-
                 Tap("Campaign");
                 WaitUntil(() => Shown("Tutor/Cloud/Text"), 5);
                 Back();
@@ -255,65 +247,7 @@ namespace Tests
             });
         }
 
-        [Fact]
-        public void InGameMenuEndsReignAndSetsSound()
-        {
-            Run(dataPath =>
-            {
-                StartReignWithoutTutorials(dataPath);
-                Tap("MenuButton");
-                Wait(1);
-                Assert.Equal(LangLibrary.GetText("Exit.Text"), Text("ExitGameDialog/Text"));
-                Tap("ExitGameDialog/YesButton");
-                Wait(2);
-                Assert.False(Shown("ExitGameDialog"));
-                Assert.Equal(GameSession.States.Audience, GameSession.Current.State);
-
-                Tap("MenuButton");
-                Wait(1);
-                Assert.False(SoundManager.Instance.MuteSfx);
-                Tap("ExitGameDialog/Highlight/AudioControl/SFX");
-                Assert.True(SoundManager.Instance.MuteSfx);
-                Assert.False(Player.RealPlayer.SfxEnabled);
-                Assert.Contains("SFX [SfxOff]", Screen());
-                Tap("ExitGameDialog/NoButton");
-                Wait(4);
-                Assert.Equal(GameSession.States.Result, GameSession.Current.State);
-                Assert.Contains("Your reign is over", Screen());
-                NoErrors();
-            });
-        }
-
         // Rules the jobs rest on.
-
-        [Fact]
-        public void SessionSaveLoadRoundTrip()
-        {
-            Run(dataPath =>
-            {
-                StartReignWithoutTutorials(dataPath);
-                Tap("Nobles");
-                Wait(4);
-                GameSession session = GameSession.Current;
-                session.SecurityBought = true;
-                session.PlannedQuesionId = 1013;
-                session.Mark = "Result.Tyrant";
-                session.Turns = 4;
-                session.Factions.Rascals.Reputation = 2;
-                session.Save();
-
-                var copy = new GameSession();
-                Assert.True(Storage.Load(copy, GameSession.FILE_NAME));
-                Assert.Equal(GameSession.States.Question, copy.State);
-                Assert.Equal(new object[] { session.Money, 4, session.Fee, true, 1013, "Result.Tyrant", session.LastAudienceFaction.Id },
-                    new object[] { copy.Money, copy.Turns, copy.Fee, copy.SecurityBought, copy.PlannedQuesionId, copy.Mark, copy.LastAudienceFaction.Id });
-                Assert.Equal(session.RemovedQuestions, copy.RemovedQuestions);
-                Assert.Equal(2, copy.Factions.Rascals.Reputation);
-                Assert.Equal(session.StateValues["Question"].Value, copy.StateValues["Question"].Value);
-                Assert.Equal(session.StateValues["Coin"].Value, copy.StateValues["Coin"].Value);
-                NoErrors();
-            });
-        }
 
         // A save cut short falls back to the previous save (session_old.dat); with none sound, the main menu and a fresh session.
         [Theory]

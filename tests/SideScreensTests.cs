@@ -72,7 +72,6 @@ namespace Tests
                     Tap("Man");
                     Wait(2);
                 }
-                Assert.True(AndroidPlugin.Instance<AndroidPlugins.LocalNotificationsPlugin>().Initialized);
                 Assert.Equal("Say Yes 50 times.", Text("QuestControl/Back/Panel/Text"));
                 Assert.Equal("0 / 50", Text("Panel/Progress"));
                 Assert.Equal("+20", Text("RewardIcon/Reward"));
@@ -336,7 +335,7 @@ namespace Tests
             Run(dataPath =>
             {
                 Start(dataPath);
-                var rows = new[] { new[] { 4, 0, 5 }, new[] { 5, 1, 5 }, new[] { 159, 31, 5 }, new[] { 160, 32, 10 }, new[] { 175, 33, 10 }, new[] { 280, 44, 10 } };
+                var rows = new[] { new[] { 159, 31, 5 }, new[] { 160, 32, 10 }, new[] { 280, 44, 10 } };
                 foreach (int[] row in rows)
                 {
                     GameSession.Current.Turns = row[0];

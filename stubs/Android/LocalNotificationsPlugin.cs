@@ -16,7 +16,6 @@ namespace AndroidPlugins
     [JavaClass("com.ralnobex.notifications.uxLocalNotifications")]
     public class LocalNotificationsPlugin : AndroidPlugin
     {
-        public bool Initialized { get; private set; }
         public readonly List<LocalNotification> Scheduled = new List<LocalNotification>();
 
         public override object CallStatic(string method, object[] args) { return method == "getInstance" ? this : null; }
@@ -25,7 +24,6 @@ namespace AndroidPlugins
         {
             switch (method)
             {
-                case "init": Initialized = true; break;
                 case "clear": Scheduled.Clear(); Debug.Log("notifications cleared"); break;
                 case "schedule":
                     var key = (string)args[0];

@@ -36,11 +36,6 @@ namespace Facebook.Unity
     public class AccessToken
     {
         public static AccessToken CurrentAccessToken { get; internal set; }
-
-        public string TokenString { get; internal set; }
-        public string UserId { get; internal set; }
-        public DateTime ExpirationTime { get; internal set; }
-        public IEnumerable<string> Permissions { get; internal set; }
     }
 
     class Result : ILoginResult, IAccessTokenRefreshResult, IGraphResult
@@ -79,7 +74,7 @@ namespace Facebook.Unity
             _testUserId = userId;
             _testToken = token;
             _testUserName = name;
-            SignIn(null);
+            SignIn();
         }
 
         static void Deliver<T>(FacebookDelegate<T> callback, T result) where T : IResult
@@ -102,40 +97,28 @@ namespace Facebook.Unity
 
         public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
         {
-            Deliver(callback, (ILoginResult)LogIn(permissions));
+            Deliver(callback, (ILoginResult)LogIn());
         }
 
         public static void LogInWithPublishPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
         {
-            Deliver(callback, (ILoginResult)LogIn(permissions));
+            Deliver(callback, (ILoginResult)LogIn());
         }
 
-        static Result LogIn(IEnumerable<string> permissions)
+        static Result LogIn()
         {
             if (_testUserId == null)
                 return new Result { Cancelled = true, RawResult = "{\"cancelled\":true}" };
-            var token = SignIn(permissions);
             return new Result
             {
-                AccessToken = token,
-                RawResult = "{\"access_token\":\"" + token.TokenString + "\",\"user_id\":\"" + token.UserId + "\"}"
+                AccessToken = SignIn(),
+                RawResult = "{\"access_token\":\"" + _testToken + "\",\"user_id\":\"" + _testUserId + "\"}"
             };
         }
 
-        static AccessToken SignIn(IEnumerable<string> permissions)
+        static AccessToken SignIn()
         {
-            var granted = new List<string>();
-            if (AccessToken.CurrentAccessToken != null)
-                granted.AddRange(AccessToken.CurrentAccessToken.Permissions);
-            if (permissions != null)
-                granted.AddRange(permissions);
-            AccessToken.CurrentAccessToken = new AccessToken
-            {
-                TokenString = _testToken,
-                UserId = _testUserId,
-                ExpirationTime = DateTime.UtcNow.AddDays(60),
-                Permissions = granted
-            };
+            AccessToken.CurrentAccessToken = new AccessToken();
             return AccessToken.CurrentAccessToken;
         }
 
@@ -193,7 +176,7 @@ namespace Facebook.Unity
             public static void RefreshCurrentAccessToken(FacebookDelegate<IAccessTokenRefreshResult> callback = null)
             {
                 var result = IsLoggedIn
-                    ? new Result { AccessToken = SignIn(null), RawResult = "{\"access_token\":\"" + _testToken + "\"}" }
+                    ? new Result { AccessToken = SignIn(), RawResult = "{\"access_token\":\"" + _testToken + "\"}" }
                     : Error(2500, "No access token to refresh.");
                 Deliver(callback, (IAccessTokenRefreshResult)result);
             }

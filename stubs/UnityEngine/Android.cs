@@ -22,10 +22,7 @@ namespace UnityEngine
         static AndroidPlugin() { EngineHost.Resetting += () => _instances.Clear(); }
 
         public virtual object CallStatic(string method, object[] args) { return null; }
-        public virtual object GetStatic(string field) { return null; }
-        public virtual AndroidPlugin NewObject(object[] args) { return this; }
         public virtual object Call(string method, object[] args) { return null; }
-        public virtual object Get(string field) { return null; }
 
         // The world's instance registered under a Java class name.
         public static AndroidPlugin ForClass(string javaClassName)
@@ -64,11 +61,6 @@ namespace UnityEngine
             Plugin = ClassPlugin;
         }
 
-        public AndroidJavaObject(string className, params object[] args) : this(className, true)
-        {
-            Plugin = ClassPlugin.NewObject(Unwrap(args));
-        }
-
         // AndroidJavaObject arguments reach the plugin as their AndroidPlugin.
         static object[] Unwrap(object[] args)
         {
@@ -90,8 +82,6 @@ namespace UnityEngine
         public T Call<T>(string methodName, params object[] args) { return Convert<T>(Plugin.Call(methodName, Unwrap(args))); }
         public void CallStatic(string methodName, params object[] args) { ClassPlugin.CallStatic(methodName, Unwrap(args)); }
         public T CallStatic<T>(string methodName, params object[] args) { return Convert<T>(ClassPlugin.CallStatic(methodName, Unwrap(args))); }
-        public T Get<T>(string fieldName) { return Convert<T>(Plugin.Get(fieldName)); }
-        public T GetStatic<T>(string fieldName) { return Convert<T>(ClassPlugin.GetStatic(fieldName)); }
 
         public void Dispose() { }
     }

@@ -31,8 +31,6 @@ namespace UnityEngine
 
     public sealed class Texture2D : Texture
     {
-        Color[] _pixels;
-
         public Texture2D() : this(64, 64) { }
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
 
@@ -40,14 +38,9 @@ namespace UnityEngine
         {
             base.width = width;
             base.height = height;
-            format = textureFormat;
-            _pixels = new Color[width * height];
         }
 
-        public TextureFormat format { get; private set; }
-
-        public Color GetPixel(int x, int y) { return _pixels[y * width + x]; }
-        public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < width && y < height) _pixels[y * width + x] = color; }
+        public void SetPixel(int x, int y, Color color) { }
         public void Apply(bool updateMipmaps = true, bool makeNoLongerReadable = false) { }
     }
 
@@ -107,13 +100,11 @@ namespace UnityEngine
             name = source.name;
             shader = source.shader;
             color = source.color;
-            mainTexture = source.mainTexture;
             _properties = new Dictionary<string, object>(source._properties);
         }
 
         public Shader shader { get; set; }
         public Color color { get; set; }
-        public Texture mainTexture { get; set; }
 
         public void SetFloat(string name, float value) { _properties[name] = value; }
         public float GetFloat(string name) { object v; return _properties.TryGetValue(name, out v) ? (float)v : 0; }

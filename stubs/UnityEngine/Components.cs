@@ -4,18 +4,13 @@ using UnityEngine.Rendering;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
-
     // Plain orthographic maths over the camera's pixel rect on the Screen.
     public sealed class Camera : Behaviour
     {
         public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 5;
         public float depth { get; set; }
-        public int cullingMask { get; set; } = -1;
         public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
-        public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0);
-        public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
 
         public Rect pixelRect { get { return new Rect(rect.x * Screen.width, rect.y * Screen.height, rect.width * Screen.width, rect.height * Screen.height); } }
 
@@ -51,35 +46,24 @@ namespace UnityEngine
         }
     }
 
-    // A clip counts as playing until its length (scaled by pitch) has passed in Time.time.
+    // A clip counts as playing until its length has passed in Time.time.
     public sealed class AudioSource : Behaviour
     {
         float _endTime;
         float _oneShotEndTime;
-        float _pausedRemaining = -1;
         bool _playing;
 
         public AudioClip clip { get; set; }
         public bool loop { get; set; }
         public float volume { get; set; } = 1;
-        public float pitch { get; set; } = 1;
         public bool mute { get; set; }
 
-        public bool isPlaying
-        {
-            get
-            {
-                if (_pausedRemaining >= 0)
-                    return false;
-                return (_playing && (loop || Time.time < _endTime)) || Time.time < _oneShotEndTime;
-            }
-        }
+        public bool isPlaying { get { return (_playing && (loop || Time.time < _endTime)) || Time.time < _oneShotEndTime; } }
 
-        float Length(AudioClip audioClip) { return audioClip == null ? 0 : audioClip.length / (pitch > 0 ? pitch : 1); }
+        float Length(AudioClip audioClip) { return audioClip == null ? 0 : audioClip.length; }
 
         public void Play()
         {
-            _pausedRemaining = -1;
             _playing = clip != null;
             _endTime = Time.time + Length(clip);
         }
@@ -94,22 +78,7 @@ namespace UnityEngine
         public void Stop()
         {
             _playing = false;
-            _pausedRemaining = -1;
             _oneShotEndTime = 0;
-        }
-
-        public void Pause()
-        {
-            if (_playing && _pausedRemaining < 0)
-                _pausedRemaining = System.Math.Max(0, _endTime - Time.time);
-        }
-
-        public void UnPause()
-        {
-            if (_pausedRemaining < 0)
-                return;
-            _endTime = Time.time + _pausedRemaining;
-            _pausedRemaining = -1;
         }
     }
 
@@ -161,7 +130,6 @@ namespace UnityEngine
     {
         Mesh _mesh;
 
-        public Mesh sharedMesh { get { return _mesh; } set { _mesh = value; } }
         public Mesh mesh { get { if (_mesh == null) _mesh = new Mesh(); return _mesh; } set { _mesh = value; } }
     }
 

@@ -74,21 +74,6 @@ namespace UnityEngine
         public override string ToString() { return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1})", x, y, z); }
     }
 
-    public struct Vector4
-    {
-        public float x;
-        public float y;
-        public float z;
-        public float w;
-
-        public Vector4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
-
-        public static implicit operator Vector4(Vector3 v) { return new Vector4(v.x, v.y, v.z, 0); }
-        public static implicit operator Vector3(Vector4 v) { return new Vector3(v.x, v.y, v.z); }
-        public static implicit operator Vector4(Color c) { return new Vector4(c.r, c.g, c.b, c.a); }
-        public static implicit operator Color(Vector4 v) { return new Color(v.x, v.y, v.z, v.w); }
-    }
-
     public struct Quaternion
     {
         public float x;
@@ -178,12 +163,6 @@ namespace UnityEngine
             return new Matrix4x4(System.Numerics.Matrix4x4.CreateScale(scale.x, scale.y, scale.z)
                 * System.Numerics.Matrix4x4.CreateFromQuaternion(new System.Numerics.Quaternion(rotation.x, rotation.y, rotation.z, rotation.w))
                 * System.Numerics.Matrix4x4.CreateTranslation(position.x, position.y, position.z));
-        }
-
-        public Vector3 MultiplyPoint(Vector3 point)
-        {
-            System.Numerics.Vector3 p = System.Numerics.Vector3.Transform(new System.Numerics.Vector3(point.x, point.y, point.z), _value);
-            return new Vector3(p.X, p.Y, p.Z);
         }
 
         public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b) { return new Matrix4x4(b._value * a._value); }

@@ -224,30 +224,24 @@ namespace UnityEngine
     public static class Time
     {
         internal const float FrameLength = 1f / 60;
-        static double _time, _unscaledTime;
+        static double _time;
 
         public static float deltaTime { get; private set; } = FrameLength;
-        public static float unscaledDeltaTime { get; private set; } = FrameLength;
         public static float time { get { return (float)_time; } }
-        public static float realtimeSinceStartup { get { return (float)_unscaledTime; } }
-        public static float timeScale { get; set; } = 1;
         public static int frameCount { get; private set; }
         internal static double exactTime { get { return _time; } }
 
         internal static void Reset()
         {
-            _time = _unscaledTime = 0;
-            deltaTime = unscaledDeltaTime = FrameLength;
-            timeScale = 1;
+            _time = 0;
+            deltaTime = FrameLength;
             frameCount = 0;
         }
 
         internal static void Advance()
         {
             frameCount++;
-            deltaTime = FrameLength * timeScale;
             _time += deltaTime;
-            _unscaledTime += FrameLength;
         }
     }
 

@@ -260,6 +260,5 @@ namespace UnityEngine
             }
         }
 
-        public bool isActiveAndEnabled { get { return _enabled && gameObject.activeInHierarchy; } }
     }
 }

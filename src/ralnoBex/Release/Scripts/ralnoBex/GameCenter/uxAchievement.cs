@@ -1,7 +1,7 @@
 using UnityEngine;
 
 namespace ralnoBex.GameCenter {
-	// Progress from 0 to 1; Google Play holds it as a percentage (LocalValue, RemoteValue).
+	// Progress from 0 to 1; Google Play holds it as a percentage (LocalValue).
 	public class uxAchievement : uxGameCenterObject {
 		//--------------------------------
 
@@ -29,7 +29,6 @@ namespace ralnoBex.GameCenter {
 		public bool Completed { get { return _local >= 1f; } }
 
 		public int LocalValue { get { return (int)(_local * MaxValue); } }
-		public int RemoteValue { get { return _remote; } }
 
 		//--------------------------------
 

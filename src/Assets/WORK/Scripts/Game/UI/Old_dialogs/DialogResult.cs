@@ -9,6 +9,5 @@ public enum DialogResult
     Ok = Positive,
     OK = Positive,
     Okay = Positive,
-    Yes = Positive,
-    No = Negative
+    Yes = Positive
 }
