@@ -43,17 +43,21 @@ namespace Host
             string[] names = nameOrPath.Split('/');
             List<GameObject> found = EngineHost.AllObjects.Where(gameObject => gameObject.activeInHierarchy && Matches(gameObject.transform, names)).ToList();
             if (nth == 0) return found;
-            List<GameObject> inOrder = EngineHost.AllObjects.Where(o => o.transform.parent == null && o.activeInHierarchy)
-                .SelectMany(o => InScreenOrder(o.transform)).Where(found.Contains).ToList();
-            return inOrder.Skip(nth - 1).Take(1).ToList();
+            return OnScreen().Select(shown => shown.transform.gameObject).Where(found.Contains).Skip(nth - 1).Take(1).ToList();
         }
 
-        static IEnumerable<GameObject> InScreenOrder(Transform transform)
+        // The active objects, each with its depth, in the order that screen prints them.
+        static IEnumerable<(Transform transform, int depth)> OnScreen()
         {
-            yield return transform.gameObject;
+            return EngineHost.AllObjects.Where(o => o.transform.parent == null && o.activeInHierarchy).SelectMany(o => Below(o.transform, 0));
+        }
+
+        static IEnumerable<(Transform transform, int depth)> Below(Transform transform, int depth)
+        {
+            yield return (transform, depth);
             foreach (Transform child in transform)
                 if (child.gameObject.activeSelf)
-                    foreach (GameObject gameObject in InScreenOrder(child)) yield return gameObject;
+                    foreach (var shown in Below(child, depth + 1)) yield return shown;
         }
 
         static bool Matches(Transform transform, string[] names)
@@ -73,8 +77,8 @@ namespace Host
         public static string Screen()
         {
             var text = new StringBuilder();
-            foreach (GameObject gameObject in EngineHost.AllObjects.Where(o => o.transform.parent == null && o.activeInHierarchy))
-                Describe(gameObject.transform, 0, text);
+            foreach (var (transform, depth) in OnScreen())
+                Describe(transform, depth, text);
             if (SoundManager.Instance.CurrentMusic != null) text.AppendLine("music: " + SoundManager.Instance.CurrentMusic);
             return text.ToString();
         }
@@ -87,8 +91,6 @@ namespace Host
             tk2dBaseSprite sprite = transform.GetComponent<tk2dBaseSprite>();
             if (sprite != null && sprite.SpriteName != null) text.Append(" [").Append(sprite.SpriteName).Append(']');
             text.AppendLine();
-            foreach (Transform child in transform)
-                if (child.gameObject.activeSelf) Describe(child, depth + 1, text);
         }
 
         // "NAME DX DY": a finger swept across the object by that screen vector (a flick, or a pan that drags it).

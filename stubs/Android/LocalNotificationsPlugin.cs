@@ -28,9 +28,10 @@ namespace AndroidPlugins
                 case "schedule":
                     var key = (string)args[0];
                     Scheduled.RemoveAll(n => n.Key == key);
-                    Scheduled.Add(new LocalNotification { Key = key, Text = (string)args[1], Badge = (int)args[2],
-                        DateUtc = DateTimeOffset.FromUnixTimeMilliseconds((long)args[3]).UtcDateTime });
-                    Debug.Log("notification " + key + " at " + Scheduled[Scheduled.Count - 1].DateUtc.ToLocalTime().ToString("yyyy-MM-dd HH:mm") + ": " + args[1]);
+                    var notification = new LocalNotification { Key = key, Text = (string)args[1], Badge = (int)args[2],
+                        DateUtc = DateTimeOffset.FromUnixTimeMilliseconds((long)args[3]).UtcDateTime };
+                    Scheduled.Add(notification);
+                    Debug.Log("notification " + key + " at " + notification.DateUtc.ToLocalTime().ToString("yyyy-MM-dd HH:mm") + ": " + notification.Text);
                     break;
             }
             return null;
