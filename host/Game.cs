@@ -120,7 +120,7 @@ namespace Host
                 case "wait": EngineHost.RunSeconds(float.Parse(argument, CultureInfo.InvariantCulture)); return "";
                 case "pause": EngineHost.Pause(true); EngineHost.RunFrames(1); return "";
                 case "resume": EngineHost.Pause(false); EngineHost.RunFrames(1); return "";
-                case "quit": EngineHost.Quit(); return "";
+                case "quit": Application.Quit(); return "";
                 default: return "unknown command: " + words[0] + "\n";
             }
         }

@@ -19,8 +19,8 @@ namespace Host
             while (!EngineHost.QuitRequested && (line = Console.In.ReadLine()) != null)
             {
                 Console.Out.Write(Game.Run(line));
-                if (line.Trim() == "quit") break;
             }
+            if (!EngineHost.QuitRequested) Application.Quit();
             return 0;
         }
     }

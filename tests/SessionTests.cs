@@ -114,7 +114,7 @@ namespace Tests
         public void RelaunchContinuesReign()
         {
             var dir = NewDataPath();
-            Run(PlayOneTurnAndPause, dir);
+            Run(PlayOneTurnAndQuit, dir);
             Run(ContinueReign, dir);
         }
 
@@ -125,7 +125,7 @@ namespace Tests
                 .Concat(Enumerable.Range(0, session.Factions.Length).Select(i => session.Factions[i].Reputation)));
         }
 
-        static void PlayOneTurnAndPause(string dataPath)
+        static void PlayOneTurnAndQuit(string dataPath)
         {
             StartReignWithoutTutorials(dataPath);
             Tap("Nobles");
@@ -138,7 +138,7 @@ namespace Tests
             Tap("Clergy");
             Wait(4);
             Assert.Equal(GameSession.States.Question, GameSession.Current.State);
-            EngineHost.Pause(true);
+            Host.Game.Run("quit");
             File.WriteAllText(Path.Combine(dataPath, "expected.txt"), Snapshot() + Text("Gameplay/Question/Text"));
             NoErrors();
         }
