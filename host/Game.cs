@@ -41,9 +41,9 @@ namespace Host
             if (hash < 0 || !int.TryParse(nameOrPath.Substring(hash + 1), out nth)) nth = 0;
             else nameOrPath = nameOrPath.Substring(0, hash);
             string[] names = nameOrPath.Split('/');
-            List<GameObject> found = EngineHost.AllObjects.Where(gameObject => gameObject.activeInHierarchy && Matches(gameObject.transform, names)).ToList();
-            if (nth == 0) return found;
-            return OnScreen().Select(shown => shown.transform.gameObject).Where(found.Contains).Skip(nth - 1).Take(1).ToList();
+            if (nth > 0)
+                return OnScreen().Where(shown => Matches(shown.transform, names)).Skip(nth - 1).Take(1).Select(shown => shown.transform.gameObject).ToList();
+            return EngineHost.AllObjects.Where(gameObject => gameObject.activeInHierarchy && Matches(gameObject.transform, names)).ToList();
         }
 
         // The active objects, each with its depth, in the order that screen prints them.
