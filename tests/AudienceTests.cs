@@ -241,11 +241,16 @@ namespace Tests
                 Assert.Equal("+1", Text("YesButton/ConsulHint/2/RepBack/Text")); // People
                 Assert.Equal("+1", Text("NoButton/ConsulHint/4/RepBack/Text")); // Sages; not the Clergy's -2
                 Assert.True(Shown("NoButton/Star")); // the hidden star is shown too
+                GameSession.Current.Save(); // a save while it shows pays it out, and the saved petition holds it no more
+                Assert.Equal(101, Player.RealPlayer.StarCoins);
+                var saved = new GameSession();
+                Assert.True(Storage.Load(saved, GameSession.FILE_NAME));
+                Assert.Equal((byte)0, saved.StateValues["Coin"].Value);
 
                 Answer("NoButton"); // -2 Clergy, +1 Sages
                 Assert.Equal(7, Factions.Clergy.Reputation);
                 Assert.Equal(8, Factions.Sages.Reputation);
-                Assert.Equal(101, Player.RealPlayer.StarCoins);
+                Assert.Equal(101, Player.RealPlayer.StarCoins); // paid once
                 // the petition itself keeps its loss for the next time it is asked
                 Assert.Equal(new[] { -2, 0, 0, 0, 1, 0 }, DataBase.Instance.Questions.First(q => q.Id == 1001).Negative.Reputation);
                 NoErrors();
@@ -478,6 +483,48 @@ namespace Tests
             Factions.Clergy.Questions.Clear(); // all asked: the faction asks them all again
             Assert.Equal(new[] { 1001, 1048, 1149 }, Ids(Factions.Clergy.Questions));
             NoErrors();
+        }
+
+        // Every draw falls on the last choice.
+        class LastDraw : System.Random
+        {
+            public override int Next(int minValue, int maxValue) => maxValue - 1;
+        }
+
+        // A faction's draw reaches the last of its questions, and of its plot questions, while others remain.
+        [Fact]
+        public void DrawReachesLastQuestion()
+        {
+            Run(dataPath =>
+            {
+                StartReign(dataPath);
+                SetRandom(new LastDraw());
+                Question last = Factions.Clergy.Questions.Last();
+                Tap("Clergy");
+                Wait(4);
+                Assert.Equal(LangLibrary.GetText(last.Text), Text("Question/Text"));
+                Factions.Army.PlotQuestions.Add(Factions.Clergy.PlotQuestions[0]);
+                Assert.Equal(1901, QuestionControl.GetFactionPlotQuestion(Factions.Army).Id);
+                NoErrors();
+            });
+        }
+
+        // The central button hidden, then shown with the type it had, flips back in.
+        [Fact]
+        public void CentralButtonShownAgainAfterHide()
+        {
+            Run(dataPath =>
+            {
+                StartReign(dataPath);
+                CentralButton button = Gameplay.Instance.CentralButton;
+                button.Hide();
+                Wait(1);
+                button.Show(CentralButton.Types.Stuff);
+                Wait(2);
+                Assert.Equal(1, button.transform.localScale.x);
+                Assert.Equal("BrokerButton", Sprite("CentralButton"));
+                NoErrors();
+            });
         }
 
         // Reputation stays within 0..20; a jailed faction's doesn't move.

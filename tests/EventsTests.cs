@@ -30,7 +30,7 @@ namespace Tests
         static void BeginReign(string dataPath)
         {
             Start(dataPath);
-            SetRandom(new System.Random(7));
+            SetRandom(new System.Random(9));
             Profile.SkipTutorial();
             for (int person = 1; person <= 25; person++)
                 Profile.SetNpcUnlocked(person);
@@ -241,6 +241,7 @@ namespace Tests
                 Hear("Nobles");
                 Session.Turns = 25;
                 Session.Disasters.War.SafeZone = -100; // the war's chance has risen past certainty
+                Session.Factions.Army.Jailed = 1; // its jail ends as the war comes
                 Next();
                 Tap("War/OkButton");
                 Wait(5);
@@ -252,6 +253,11 @@ namespace Tests
                 Assert.False(Shown("Report/Table/5"));
                 Next();
                 Assert.Equal("Audio/BGM/MyMajesty_ThemeWar", SoundManager.Instance.CurrentMusic);
+                Session.Save(); // read back a turn later, the war was not declared this turn
+                var saved = new GameSession();
+                Assert.True(Storage.Load(saved, GameSession.FILE_NAME));
+                Assert.True(saved.Disasters.War.IsActive);
+                Assert.NotEqual(Session.Turns, saved.Disasters.War.FirstTurn);
                 Hear("Clergy");
                 Assert.Equal(-100000 - 200000, Session.Fee);
                 Session.Factions.Army.Reputation = 10;
@@ -399,7 +405,7 @@ namespace Tests
             Run(dataPath =>
             {
                 BeginReign(dataPath);
-                SetRandom(new System.Random(1)); // the People ask for seed grain (news follows for sure)
+                SetRandom(new System.Random(2)); // the People ask for seed grain (news follows for sure)
                 Hear("People", "YesButton");
                 AnswerResult news = Session.AnswerResults.Single();
                 Session.Turns = news.InvokeTurn - 1; // the news is due at the next turn

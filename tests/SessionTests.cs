@@ -18,7 +18,7 @@ namespace Tests
         static void StartReignWithoutTutorials(string dataPath)
         {
             Start(dataPath);
-            SetRandom(new System.Random(1));
+            SetRandom(new System.Random(2));
             Player.RealPlayer.SkipTutorial();
             Tap("Campaign");
             Wait(3);
@@ -43,7 +43,7 @@ namespace Tests
         static void FollowTutor(string dataPath)
         {
             Start(dataPath);
-            SetRandom(new System.Random(1));
+            SetRandom(new System.Random(2));
             Tap("Campaign");
             foreach (string key in new[] { "Welcome", "About", "Money", "Turns", "Fractions", "Audience" })
             {

@@ -10,7 +10,7 @@ namespace Tests
     // The side screens: hiring guards, the castle, the gallery of famous guests, the brokers, the quests.
     public class SideScreensTests
     {
-        const int SEED = 1;
+        const int SEED = 2;
 
         // A new reign with every tutorial already done, as a returning player's profile holds it.
         static void StartReign(string dataPath)

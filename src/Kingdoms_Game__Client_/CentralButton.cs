@@ -410,6 +410,7 @@ public class CentralButton : KSpriteButton
 		StopAllActions();
 
 		_type = (Types)(-1);
+		_newType = (Types)(-1);
 		SetType(value, action);
 	}
 

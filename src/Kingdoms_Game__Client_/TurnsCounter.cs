@@ -35,7 +35,8 @@ public class TurnsCounter : Counter
             return;
         }
 
-		_shield.RunAction(new ActionColorTo(Palette.WhiteTransparent, 0.5f));
+		_shield.RunAction(new ActionSequence(new ActionColorTo(Palette.WhiteTransparent, 0.5f), new ActionDestroy(_shield.gameObject)));
+		_shield = null;
 		Icon.RunAction(new ActionEaseBackOut(new ActionScaleTo(1f, 0.5f, Axes.All), 1.70158f));
 
         SoundManager.Instance.PlaySfx("Audio/SFX/ui_shield_destroyed");

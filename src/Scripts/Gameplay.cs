@@ -825,6 +825,7 @@ public class Gameplay : UnityObject, IBackCatcher
 
     public void StartNextTurn(bool goThrough = false, bool skippedByNews = false)
     {
+        int fee = GameSession.Current.Fee;
         if (!goThrough)
         {
             if (!skippedByNews)
@@ -863,9 +864,9 @@ public class Gameplay : UnityObject, IBackCatcher
 
         if (!goThrough)
         {
-            if (GameSession.Current.Fee > 0)
+            if (fee < 0)
                 SoundManager.Instance.PlaySfx("Audio/SFX/ui_money_decrease");
-            else if (GameSession.Current.Fee < 0)
+            else if (fee > 0)
                 SoundManager.Instance.PlaySfx("Audio/SFX/ui_money_increase");
 
             AchievementProgress.IncreaseBy(Achievements.Monarch, 1);

@@ -284,13 +284,13 @@ public class BrokersBoard : KGUI, IBackCatcher, IGameState
 	private int GetIncome()
 	{
 		var seconds = (int) (Player.RealPlayer.SafeUtcNow - Player.RealPlayer.BrokerLastUse).TotalSeconds;
-		var money = Player.RealPlayer.BrokerIncome + seconds * _levelData.Income;
+		var money = Player.RealPlayer.BrokerIncome + (long) seconds * _levelData.Income;
 		if (money > _levelData.Capacity)
 			money = _levelData.Capacity;
 		if (money < 0)
 			money = 0;
 
-		return money;
+		return (int) money;
 	}
 
 	private void AddPack()

@@ -108,7 +108,7 @@ namespace Alpha
       set
       {
         dirty |= _consul != value;
-        if (dirty)
+        if (_consul != value)
         {
           Events.Instance.Raise(new ConsulChangedEvent(value));
           _consul = value;
@@ -132,7 +132,7 @@ namespace Alpha
       set
       {
         dirty |= _starCoins != value;
-        if (dirty)
+        if (_starCoins != value)
         {
           Events.Instance.Raise(new CoinsChangedEvent(value));
           _starCoins = value;
@@ -536,6 +536,7 @@ namespace Alpha
         AchievementProgress.IncreaseBy(Achievements.AllGold, 1);
       }
       DataRoot.SetBoolean(string.Format("Stats.{0}.WasGold", faction.KeyName), true);
+      dirty = true;
     }
 
     public void SetWasRed(Faction faction)
@@ -545,6 +546,7 @@ namespace Alpha
         AchievementProgress.IncreaseBy(Achievements.Tyran, 1);
       }
       DataRoot.SetBoolean(string.Format("Stats.{0}.WasRed", faction.KeyName), true);
+      dirty = true;
     }
 
     public bool EnabledMyMajestyPromo

@@ -522,7 +522,7 @@ public class QuestionControl : KGUI, IGameState {
 		if (faction.Questions.Count == 1) {
 			question = faction.Questions[0];
 		} else {
-			question = faction.Questions[Help.Random.Next(0, faction.Questions.Count - 1)];
+			question = faction.Questions[Help.Random.Next(0, faction.Questions.Count)];
 		}
 		faction.Questions.Remove(question);
 		
@@ -552,7 +552,7 @@ public class QuestionControl : KGUI, IGameState {
 		if (faction.PlotQuestions.Count == 1) {
 			question = faction.PlotQuestions[0];
 		} else {
-			question = faction.PlotQuestions[Help.Random.Next(0, faction.PlotQuestions.Count - 1)];
+			question = faction.PlotQuestions[Help.Random.Next(0, faction.PlotQuestions.Count)];
 		}
 		faction.PlotQuestions.Remove(question);
 		
@@ -744,13 +744,13 @@ public class QuestionControl : KGUI, IGameState {
 		GameSession.Current.AddValue("Faction", _faction.Id);
 		GameSession.Current.AddValue("Question", _question.Id);
 		GameSession.Current.AddValue("Consul", _isActiveConsul);
-		GameSession.Current.AddValue("Coin", _starPosition);
 		if (_star != null) {
 			RealPlayer.StarCoins++;
 			Destroy(_star.gameObject);
 			_star = null;
 			_starPosition = 0;
 		}
+		GameSession.Current.AddValue("Coin", _starPosition);
 	}
 
 	/// <summary>

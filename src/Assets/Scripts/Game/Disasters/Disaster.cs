@@ -72,7 +72,7 @@ public class Disaster : ISerializable
     public void Deserialize(BinaryReader reader)
     {
         TurnsLeft = reader.ReadInt32();
-        IsActive = reader.ReadBoolean();
+        _isActive = reader.ReadBoolean();
         SafeZone = reader.ReadSingle();
         Parameter = reader.ReadInt16();
     }

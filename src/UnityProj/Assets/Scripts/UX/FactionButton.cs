@@ -197,7 +197,7 @@ public class FactionButton : KSpriteButton
 		if (_overlayIcon == null || !_overlayReady) return;
 
 		_overlayIcon.StopAllActions();
-		_overlayIcon.transform.rotation = new Quaternion(0.0f, 0.0f, 0.0f, 0.0f);
+		_overlayIcon.transform.rotation = Quaternion.identity;
 		Animations.Shake(_overlayIcon);
 	}
 
@@ -269,7 +269,7 @@ public class FactionButton : KSpriteButton
 						if (warMode)
 						{
 							last.Load("Atlases/Gameplay/Gameplay", "WarWeapon");
-							last.Color = i > Faction.Reputation ? Color.white : Palette.AlmostBlack;
+							last.Color = i >= Faction.Reputation ? Color.white : Palette.AlmostBlack;
 							last.transform.localScale = new Vector3(0.8f, 0.8f, 0.8f);
 							offset = 5;
 						} 

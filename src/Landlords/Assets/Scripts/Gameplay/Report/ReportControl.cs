@@ -410,7 +410,7 @@ public class ReportControl : KGUI, IGameState
                     Destroy(military.gameObject);
 
                     var wasJailed = false;
-                    if (GameSession.Current.Factions.Army.Jailed > -1)
+                    if (GameSession.Current.Factions.Army.Jailed > 0)
                     {
                         GameSession.Current.Factions.Army.Jailed = 0;
                         wasJailed = true;

@@ -22,7 +22,7 @@ public class ReportHeader : KGUI
             {
                 if (_colorAction != null)
                 {
-                    _titleBack.StopAction(_colorAction);
+                    _fee.StopAction(_colorAction);
                 }
                 _colorAction = Animations.ApplyColor(_fee, value > 0 ? Palette.DarkGold : value < 0 ? Palette.Red : Palette.AlmostBlack, 0f, null, () => _colorAction = null);
             }
