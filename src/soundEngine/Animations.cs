@@ -324,7 +324,12 @@ public static class Animations
 
     public static void MagneticBlowUp(IActionTarget target, Vector3 collapsePoint, System.Action callBack=null)
     {
-        target.RunAction(new ActionSequence(new ActionEaseExponentialOut(new ActionPositionTo(Vector3.Lerp(target.Position, collapsePoint, 0.3f), 2)), new ActionEaseExponentialOut(new ActionPositionRandom(collapsePoint, 300, 100, 1))));
+        target.RunAction(new ActionSequence(new ActionEaseExponentialOut(new ActionPositionTo(Vector3.Lerp(target.Position, collapsePoint, 0.3f), 2)), new ActionEaseExponentialOut(new ActionPositionRandom(collapsePoint, 300, 100, 1)),
+            new ActionCallFunc(fu =>
+                {
+                    if (callBack != null)
+                        callBack();
+                })));
         target.RunAction(new ActionSequence(new ActionEaseExponentialOut(new ActionRotateBy(new Vector3(0, 0, Help.Random.Next(-45, 45)), 2)), new ActionEaseExponentialOut(new ActionRotateBy(new Vector3(0, 0, Help.Random.Next(-90, 90)), 1))));
     }
 
