@@ -50,6 +50,8 @@ public class StackPanel : KGUI
             if (_childs.Count <= 1) return;
             if (_childs.Count == 2)
             {
+                _childs[0].transform.localPosition = new Vector3(0.0f, 0.0f, 0.0f);
+                _childs[1].transform.localPosition = new Vector3(0.0f, 0.0f, 0.0f);
                 _childs[0].transform.Translate(0.0f, (_childs[1].Size.y + Offset) * 0.5f, 0.0f);
                 _childs[1].transform.Translate(0.0f, (_childs[0].Size.y + Offset) * -0.5f, ZOffset);
             }
@@ -68,6 +70,8 @@ public class StackPanel : KGUI
             if (_childs.Count <= 1) return;
             if (_childs.Count == 2)
             {
+                _childs[0].transform.localPosition = new Vector3(0.0f, 0.0f, 0.0f);
+                _childs[1].transform.localPosition = new Vector3(0.0f, 0.0f, 0.0f);
                 _childs[0].transform.Translate((_childs[1].Size.x + Offset) * -0.5f, 0.0f, 0.0f);
                 _childs[1].transform.Translate((_childs[0].Size.x + Offset) * 0.5f, 0.0f, ZOffset);
             }
