@@ -148,7 +148,7 @@ public class CarrouselMenu : KGUI {
 		SetPositions();
 		Sort();
 		UpdateChilds();
-		UpdateCollider();
+		if (_rCollider != null) UpdateCollider();
 	}
 
 	public override int Layer {
