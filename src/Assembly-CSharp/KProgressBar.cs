@@ -93,6 +93,7 @@ public class KProgressBar : KGUI
 			Value = Mathf.Lerp(start, end, prgrss);
 			yield return null;
 		}
+		Value = end;
 	}
 
 	public override Color Color
