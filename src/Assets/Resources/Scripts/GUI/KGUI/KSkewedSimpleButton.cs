@@ -38,7 +38,7 @@ public class KSkewedSimpleButton : KButton
 		Vector2 offset = Vector2.zero;
 		if (Skew.x != 0)
 		{
-			offset.x = Size.y / Skew.x * 0.5f;
+			offset.x = Size.y * Skew.x * 0.5f;
 		}
 		if (Skew.y != 0)
 		{
