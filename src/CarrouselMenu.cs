@@ -192,14 +192,14 @@ public class CarrouselMenu : KGUI {
 
 		TapGesture rTap = _rCollider.gameObject.AddComponent<TapGesture>();
 		rTap.StateChanged += (object sender, GestureStateChangeEventArgs args) => {
-			if (UserInteractive && TapEnabled && rTap.State == Gesture.GestureState.Ended && _snaping == null) {
+			if (UserInteractive && TapEnabled && rTap.State == Gesture.GestureState.Ended && _snaping == null && _childs.Count > 0) {
 				_snaping = StartCoroutine(Snap(_selectedIndex == _childs.Count-1 ? 0 : _selectedIndex + 1,TapSwitchSpeed));
 			}
 		};
 
 		TapGesture lTap = _lCollider.gameObject.AddComponent<TapGesture>();
 		lTap.StateChanged += (object sender, GestureStateChangeEventArgs args) => {
-			if (UserInteractive && TapEnabled && lTap.State == Gesture.GestureState.Ended && _snaping == null) {
+			if (UserInteractive && TapEnabled && lTap.State == Gesture.GestureState.Ended && _snaping == null && _childs.Count > 0) {
 				_snaping = StartCoroutine(Snap(_selectedIndex == 0 ? _childs.Count-1 : _selectedIndex - 1, TapSwitchSpeed));
 			}
 		};
@@ -459,6 +459,8 @@ public class CarrouselMenu : KGUI {
 	}
 
 	public void SnapTo(int i, float time, Action callback = null) {
+		if (_momentum != null) StopCoroutine(_momentum);
+		if (_snaping != null) StopCoroutine(_snaping);
 		_snaping = StartCoroutine(Snap(i,Mathf.Abs(_positions[i])/time,callback));
 	}
 

@@ -82,7 +82,7 @@ public class CarrouselListBox : CarrouselMenu
     if (_selectedIndex < 0 || _selectedIndex >= _childs.Count)
       _selectedIndex = 0;
       
-    float centerY = Mathf.Floor(ColliderSize.y * 0.5f / DistanceStep) * DistanceStep;
+    float centerY = Mathf.Floor((Orientation == ScrollOrientation.Vertical ? ColliderSize.y : ColliderSize.x) * 0.5f / DistanceStep) * DistanceStep;
     for (int i = 0; i < _positions.Count; i++)
       _positions[i] = -(i - _selectedIndex) * DistanceStep + centerY;
   }

@@ -167,7 +167,7 @@ public class Splash : KGUI, IGameState
                     }
                     else StartCoroutine(CloseAsync());
                 })));
-        if (_sfxPath == null) SoundManager.Instance.PlaySfx("Audio/SFX/ui_stripes_out");
+        if (string.IsNullOrEmpty(_sfxPath)) SoundManager.Instance.PlaySfx("Audio/SFX/ui_stripes_out");
     }
 
     IEnumerator CloseAsync()

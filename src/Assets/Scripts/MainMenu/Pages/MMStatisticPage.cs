@@ -36,7 +36,8 @@ public class MMStatisticPage : MMPage
                 achiCount++;
         }
 
-        LoadItem("Time", LangLibrary.GetText("Stats.TimeSpend"), new System.DateTime(Player.RealPlayer.InGameTicks).ToString("HH:MM:SS"));
+        var played = new TimeSpan(Player.RealPlayer.InGameTicks);
+        LoadItem("Time", LangLibrary.GetText("Stats.TimeSpend"), string.Format("{0}:{1:00}:{2:00}", (int)played.TotalHours, played.Minutes, played.Seconds));
         LoadItem("Sessions", LangLibrary.GetText("Stats.GamesPlayed"), Player.RealPlayer.GamesPlayed.ToString());
         LoadItem("Turns", LangLibrary.GetText("Stats.Turns"), Player.RealPlayer.TotalTurns.ToString());
         LoadItem("Turns", LangLibrary.GetText("Stats.LongestRule"), Player.RealPlayer.LongestRule.ToString());

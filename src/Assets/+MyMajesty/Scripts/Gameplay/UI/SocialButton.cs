@@ -35,6 +35,7 @@ public class SocialButton : KSpriteButton
                     Label.gameObject.SetActive(true);
 
                 Destroy(_waitingIndicator.gameObject);
+                _waitingIndicator = null;
                 State = States.Normal;
             }
         }
