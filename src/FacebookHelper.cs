@@ -443,16 +443,16 @@ public static class FacebookHelper
             }
         }
 
-        // if user not found - add the User info and pop the last one
+        // if user not found - add the User info and pop the last one if the board is over full
         if (!userFound && User != null)
         {
             newLeaders.Add(User);
             // sort by score
             newLeaders.Sort();
             // trim
-            if (newLeaders.Count > count)
+            if (newLeaders.Count > LEADERBOARD_LENGTH)
             {
-                newLeaders.RemoveAt(count);
+                newLeaders.RemoveAt(LEADERBOARD_LENGTH);
             }
         }
         else

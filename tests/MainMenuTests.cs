@@ -48,7 +48,8 @@ namespace Tests
         }
 
         // J-A2: the stand-in cancels a log-in with no account; once an account exists, the tap signs in (a tick on the
-        // button) and the logout dialog's "Yes" (its red button) signs out.
+        // button) and loads the friends' board, the player beside a friend with a score, and the logout dialog's "Yes"
+        // (its red button) signs out.
         [Fact]
         public void FacebookButtonLogsInAndOut()
         {
@@ -60,6 +61,8 @@ namespace Tests
                 Assert.False(FB.IsLoggedIn);
                 Assert.False(Shown("Fb/V"));
 
+                FB.SignInForTests("1002", "token2", "Friend");
+                FB.API("me/scores", HttpMethod.POST, null, new System.Collections.Generic.Dictionary<string, string> { { "score", "30" } });
                 FB.SignInForTests("1001", "token");
                 FB.LogOut();
                 Wait(1);
@@ -68,6 +71,7 @@ namespace Tests
                 Assert.True(FB.IsLoggedIn);
                 Assert.True(Shown("Fb/V"));
                 Assert.Equal("1001", FacebookHelper.User.Id);
+                Assert.Equal(new[] { "1002", "1001" }, FacebookHelper.Leaders.Select(leader => leader.Id));
 
                 Tap("Fb");
                 Wait(1);

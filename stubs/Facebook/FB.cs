@@ -1,4 +1,5 @@
 // Stand-in for the Facebook SDK for Unity (Facebook.Unity): a sign-in service that refuses log-ins unless a test signs a user in.
+// The app's scores board keeps each account's last score.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -50,7 +51,7 @@ namespace Facebook.Unity
     public static class FB
     {
         static string _testUserId, _testUserName, _testToken;
-        static int? _testScore;
+        static readonly Dictionary<string, string> _scores = new Dictionary<string, string>(); // account id -> its entry of the board
 
         static FB()
         {
@@ -58,7 +59,7 @@ namespace Facebook.Unity
             {
                 IsInitialized = false;
                 _testUserId = _testUserName = _testToken = null;
-                _testScore = null;
+                _scores.Clear();
                 AccessToken.CurrentAccessToken = null;
             };
         }
@@ -159,13 +160,12 @@ namespace Facebook.Unity
             }
             if (path == AppId + "/scores" && method == HttpMethod.GET)
             {
-                var data = _testScore == null ? "" : "{\"user\":" + user + ",\"score\":" + _testScore.Value + "}";
-                return new Result { RawResult = "{\"data\":[" + data + "]}" };
+                return new Result { RawResult = "{\"data\":[" + string.Join(",", _scores.Values) + "]}" };
             }
             string score;
             if (path == "me/scores" && method == HttpMethod.POST && formData != null && formData.TryGetValue("score", out score))
             {
-                _testScore = int.Parse(score);
+                _scores[_testUserId] = "{\"user\":" + user + ",\"score\":" + int.Parse(score) + "}";
                 return new Result { RawResult = "{\"success\":true}" };
             }
             return Error(100, "Unsupported " + method + " request: " + query);
