@@ -77,6 +77,7 @@ namespace ralnoBex.GameCenter {
 		public bool AutosynchronizationEnabled { get { return _autosynchronizationEnabled; } set { _autosynchronizationEnabled = value; } }
 
 		Coroutine _synchronizationRoutine;
+		bool _synchronizationEnded; // the routine can end before StartCoroutine returns
 		public bool SynchronizationInProgress { get { return _synchronizationRoutine != null; } }
 
 		float _synchronizationTimer;
@@ -113,6 +114,7 @@ namespace ralnoBex.GameCenter {
 			while (!Supported || !Ready) {
 				if (!Supported) {
 					_synchronizationRoutine = null;
+					_synchronizationEnded = true;
 					InvokeSynchronizationCallbacks(new GameCenterEventArgs(GameCenterResultCodes.NotSupported, null));
 					yield break;
 				}
@@ -232,6 +234,7 @@ namespace ralnoBex.GameCenter {
 			GameCenterResultCodes rc = (_achievementsLoaded && _leaderboardsLoaded && achievementsSubmited && leaderboardsSubmited) ? GameCenterResultCodes.Ok : GameCenterResultCodes.Failed;
 
 			_synchronizationRoutine = null;
+			_synchronizationEnded = true;
 			InvokeSynchronizationCallbacks(new GameCenterEventArgs(rc, null));
 		}
 
@@ -275,7 +278,11 @@ namespace ralnoBex.GameCenter {
 			if (SynchronizationInProgress) {
 				return;
 			}
-			_synchronizationRoutine = StartCoroutine(SynchronizationRoutine());
+			_synchronizationEnded = false;
+			var routine = StartCoroutine(SynchronizationRoutine());
+			if (!_synchronizationEnded) {
+				_synchronizationRoutine = routine;
+			}
 		}
 
 		//--------------------------------
