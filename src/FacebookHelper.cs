@@ -383,6 +383,7 @@ public static class FacebookHelper
         // if leaders is empty, just exit
         if (leaders == null || leaders.Count == 0)
         {
+            yield return null; // not before RequestScores has kept this coroutine
             _requestScoresCoroutine = null;
             yield break;
         }

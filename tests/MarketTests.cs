@@ -1,5 +1,6 @@
 using System.Linq;
 using AndroidPlugins;
+using Facebook.Unity;
 using ralnoBex.Ads;
 using ralnoBex.GameCenter;
 using ralnoBex.InAppPurchases;
@@ -343,6 +344,30 @@ namespace Tests
                 Assert.Equal("FriendLeader", friends.GetChild(0).GetComponent<tk2dBaseSprite>().SpriteName);
                 Assert.Single(Host.Game.FindAll("Friends/0/Crown"));
                 Assert.Equal("1", friends.GetChild(3).Find("Turns").GetComponent<TextLabel>().Text);
+                NoErrors();
+            });
+        }
+
+        // J-P5 after a reign played logged out: a log-in from home, and the next reign's results show the friends row.
+        [Fact]
+        public void FriendsRowAfterLogInFromHome()
+        {
+            RunBroke(dataPath =>
+            {
+                LoseToResults(dataPath);
+                Tap("HomeButton");
+                Wait(3);
+                FB.SignInForTests("1001", "token");
+                FB.LogOut();
+                Tap("Fb");
+                Wait(3);
+                Tap("Campaign");
+                Wait(3);
+                Tap("MenuButton");
+                Wait(1);
+                Tap("NoButton");
+                Wait(4);
+                Assert.Equal(4, Host.Game.FindAll("Friends").Single().transform.childCount);
                 NoErrors();
             });
         }
