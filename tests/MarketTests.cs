@@ -382,7 +382,7 @@ namespace Tests
                 Wait(2);
                 var shared = AndroidPlugin.Instance<SharePlugin>().Shared.Single();
                 Assert.StartsWith("I ruled for 1 turn in My Majesty!", shared.Text);
-                Assert.True(shared.WithImage);
+                Assert.NotEmpty(shared.Image);
                 NoErrors();
             });
         }

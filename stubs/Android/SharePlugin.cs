@@ -1,4 +1,5 @@
-// Stand-in for the native share Android plugin of ralnoBex (com.ralnobex.social.uxShareUtil): what is shared is logged and recorded in a list.
+// Stand-in for the native share Android plugin of ralnoBex (com.ralnobex.social.uxShareUtil): what is shared (a text and a PNG
+// image, empty for none) is logged and recorded in a list.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -7,7 +8,7 @@ namespace AndroidPlugins
     public class SharedItem
     {
         public string Text;
-        public bool WithImage;
+        public byte[] Image;
     }
 
     [JavaClass("com.ralnobex.social.uxShareUtil")]
@@ -21,8 +22,8 @@ namespace AndroidPlugins
         {
             if (method == "share")
             {
-                Shared.Add(new SharedItem { Text = (string)args[0], WithImage = (bool)args[1] });
-                Debug.Log("share: " + ((string)args[0]).Replace("\n", "\\n") + ((bool)args[1] ? " (with image)" : ""));
+                Shared.Add(new SharedItem { Text = (string)args[0], Image = (byte[])args[1] });
+                Debug.Log("share: " + ((string)args[0]).Replace("\n", "\\n") + (((byte[])args[1]).Length > 0 ? " (with image)" : ""));
             }
             return null;
         }

@@ -1,7 +1,11 @@
 // Stand-in for Unity's UnityEngine assets: text, textures, sprites, audio clips, fonts, materials, shaders, meshes.
 // The parameterless constructors make the blank placeholders that Resources gives for missing art.
 using System;
+using System.Buffers.Binary;
 using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
 using System.Text;
 
 namespace UnityEngine
@@ -42,6 +46,43 @@ namespace UnityEngine
 
         public void SetPixel(int x, int y, Color color) { }
         public void Apply(bool updateMipmaps = true, bool makeNoLongerReadable = false) { }
+
+        // Nothing is drawn: a transparent PNG of the texture's size.
+        public byte[] EncodeToPNG()
+        {
+            var pixels = new MemoryStream();
+            using (var zlib = new ZLibStream(pixels, CompressionLevel.Fastest))
+                zlib.Write(new byte[height * (1 + width * 4)]); // each row: filter type 0, then its RGBA pixels
+            var header = new byte[13];
+            BinaryPrimitives.WriteInt32BigEndian(header, width);
+            BinaryPrimitives.WriteInt32BigEndian(header.AsSpan(4), height);
+            header[8] = 8; // bits per sample
+            header[9] = 6; // RGBA
+            var png = new MemoryStream();
+            png.Write(new byte[] { 137, 80, 78, 71, 13, 10, 26, 10 });
+            WriteChunk(png, "IHDR", header);
+            WriteChunk(png, "IDAT", pixels.ToArray());
+            WriteChunk(png, "IEND", new byte[0]);
+            return png.ToArray();
+        }
+
+        static void WriteChunk(MemoryStream png, string type, byte[] data)
+        {
+            byte[] chunk = Encoding.ASCII.GetBytes(type).Concat(data).ToArray();
+            uint crc = 0xFFFFFFFF;
+            foreach (byte b in chunk)
+            {
+                crc ^= b;
+                for (int bit = 0; bit < 8; bit++)
+                    crc = (crc & 1) != 0 ? 0xEDB88320 ^ (crc >> 1) : crc >> 1;
+            }
+            var number = new byte[4];
+            BinaryPrimitives.WriteInt32BigEndian(number, data.Length);
+            png.Write(number);
+            png.Write(chunk);
+            BinaryPrimitives.WriteUInt32BigEndian(number, ~crc);
+            png.Write(number);
+        }
     }
 
     public enum SpriteMeshType { FullRect, Tight }

@@ -17,7 +17,7 @@ namespace ralnoBex.Social {
 
 		public void Share(string text, Texture2D image) {
 			using (AndroidJavaClass jo = new AndroidJavaClass("com.ralnobex.social.uxShareUtil")) {
-				jo.CallStatic<AndroidJavaObject>("getInstance").Call("share", text, image != null);
+				jo.CallStatic<AndroidJavaObject>("getInstance").Call("share", text, image != null ? image.EncodeToPNG() : new byte[0]);
 			}
 		}
 
