@@ -33,6 +33,10 @@ public static class FacebookHelper
     {
         if (FB.IsInitialized)
         {
+            if (onInitComplete != null)
+            {
+                onInitComplete();
+            }
             return;
         }
         

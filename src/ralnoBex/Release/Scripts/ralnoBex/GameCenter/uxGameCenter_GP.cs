@@ -50,7 +50,7 @@ namespace ralnoBex.GameCenter {
 		static GameCenterResultCodes GetResultCode(int nativeResultCode) {
 			switch (nativeResultCode) {
 				case JSON_RESULT_CODE_OK: return GameCenterResultCodes.Ok;
-				case JSON_RESULT_CODE_BUSY: return GameCenterResultCodes.InvalidStateException;
+				case JSON_RESULT_CODE_BUSY: return GameCenterResultCodes.Busy;
 				case JSON_RESULT_CODE_NOT_CONNECTED: return GameCenterResultCodes.NotAuthenticatedException;
 				case JSON_RESULT_CODE_FAILED: return GameCenterResultCodes.Failed;
 			}
