@@ -93,12 +93,15 @@ namespace Host
             text.AppendLine();
         }
 
-        // "NAME DX DY": a finger swept across the object by that screen vector (a flick, or a pan that drags it).
+        // "NAME DX DY": a finger swept across the object by that screen vector (a flick, or a pan that drags it); without them, the usage.
         static string Swipe(string verb, string argument, Func<GameObject, Vector2, bool> finger)
         {
             string[] words = argument.Split(' ');
+            float dx, dy;
+            if (words.Length < 3 || !float.TryParse(words[words.Length - 2], CultureInfo.InvariantCulture, out dx) || !float.TryParse(words[words.Length - 1], CultureInfo.InvariantCulture, out dy))
+                return "usage: " + verb + " NAME DX DY\n";
             string name = string.Join(" ", words.Take(words.Length - 2));
-            var vector = new Vector2(float.Parse(words[words.Length - 2], CultureInfo.InvariantCulture), float.Parse(words[words.Length - 1], CultureInfo.InvariantCulture));
+            var vector = new Vector2(dx, dy);
             return Touch(name, target => finger(target, vector)) ? "" : "nothing takes a " + verb + " on " + name + "\n";
         }
 
@@ -117,7 +120,9 @@ namespace Host
                 case "flick": return Swipe("flick", argument, Finger.Flick);
                 case "pan": return Swipe("pan", argument, Finger.Pan);
                 case "back": EngineHost.PressBackKey(); EngineHost.RunFrames(1); return "";
-                case "wait": EngineHost.RunSeconds(float.Parse(argument, CultureInfo.InvariantCulture)); return "";
+                case "wait":
+                    if (!float.TryParse(argument, CultureInfo.InvariantCulture, out float seconds)) return "usage: wait SECONDS\n";
+                    EngineHost.RunSeconds(seconds); return "";
                 case "pause": EngineHost.Pause(true); EngineHost.RunFrames(1); return "";
                 case "resume": EngineHost.Pause(false); EngineHost.RunFrames(1); return "";
                 case "quit": Application.Quit(); return "";

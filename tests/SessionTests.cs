@@ -195,6 +195,21 @@ namespace Tests
             NoErrors();
         }
 
+        // host/'s typed commands: a wait or a swipe without its numbers gets the usage, and the game plays on.
+        [Fact]
+        public void HostRefusesCommandsWithoutNumbers()
+        {
+            Run(dataPath =>
+            {
+                Start(dataPath);
+                Assert.Equal("usage: wait SECONDS\n", Host.Game.Run("wait soon"));
+                Assert.Equal("usage: flick NAME DX DY\n", Host.Game.Run("flick Campaign"));
+                Assert.Equal("usage: pan NAME DX DY\n", Host.Game.Run("pan Campaign left 3"));
+                Assert.Equal("", Host.Game.Run("tap Campaign"));
+                NoErrors();
+            });
+        }
+
         [Fact]
         public void BackKeyActsEverywhere()
         {
