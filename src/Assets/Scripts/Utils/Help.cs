@@ -22,7 +22,7 @@ public static class Help
             Camera.nativeResolutionHeight / 2
             );
 
-        _targetScreenMax = _targetScreenMax = new Vector3(
+        _targetScreenMax = new Vector3(
                 Camera.ScreenExtents.xMax,
                 Camera.ScreenExtents.yMax
                 );
