@@ -289,11 +289,11 @@ public static class Help
 
     private static void OpenPassionResult(Faction faction, bool isPositive)
     {
-        var ansFailPopular = GetPassionAnswer(isPositive);
+        var answer = GetPassionAnswer(isPositive);
 
         var report = new GameObject("Report").AddComponent<ReportControl>();
         report.transform.parent = Gameplay.Instance.transform;
-        report.LoadPassion(faction, ansFailPopular, isPositive);
+        report.LoadPassion(faction, answer, isPositive);
 
         Gameplay.Instance.CentralButton.Hide();
     }
