@@ -31,7 +31,7 @@ public class BrokersBoardDialog : PurchaseDialog
         sliced.Size = new Vector2(588f, 570f);
 	    
 	    _title = new GameObject("Title").AddComponent<KText>();
-        _title.gameObject.layer = 8;
+        _title.gameObject.layer = LAYER;
 		_title.transform.parent = Back.transform;
 		_title.transform.localPosition = new Vector3(-10f, 214 + 23, -2);
         _title.FontPath = "Fonts/OfficinaSerifC-Bold";
@@ -42,7 +42,7 @@ public class BrokersBoardDialog : PurchaseDialog
 		
 		Highlight = new GameObject("Highlight").AddComponent<KSprite>();
 		Highlight.transform.parent = Back.transform;
-		Highlight.gameObject.layer = 8;		
+		Highlight.gameObject.layer = LAYER;		
 		Highlight.transform.localPosition = new Vector3(0f, 45, -0.1f);		
 		Highlight.Color = Palette.DarkDialogRed;
 		Highlight.Load("Atlases/Dialogs/Dialogs", "Highlight");
@@ -50,12 +50,12 @@ public class BrokersBoardDialog : PurchaseDialog
 		var icon = new GameObject("TitleIcon").AddComponent<KSprite>();
 		icon.transform.parent = Back.transform;
 		icon.transform.localPosition = new Vector3(_title.transform.localPosition.x - _title.Size.x * 0.5f - 25f, _title.transform.localPosition.y, -0.1f);
-		icon.Layer = 8;
+		icon.Layer = LAYER;
 		icon.Load("Atlases/Gameplay/Gameplay", "BrokerUpgrade");
 		
 		_stats = new GameObject("Stats").AddComponent<KText>();
 		_stats.transform.parent = Highlight.transform;
-		_stats.Layer = 8;
+		_stats.Layer = LAYER;
         _stats.transform.localPosition = new Vector3(-240, -4, -2);
         _stats.FontPath = "Fonts/OfficinaSerifC-Bold";
         _stats.FontSize = 32;
@@ -70,7 +70,7 @@ public class BrokersBoardDialog : PurchaseDialog
         
         _nextStats = new GameObject("NewStats").AddComponent<KText>();
 		_nextStats.transform.parent = Highlight.transform;
-		_nextStats.Layer = 8;
+		_nextStats.Layer = LAYER;
         _nextStats.transform.localPosition = new Vector3(130, -4, -2);
         _nextStats.FontPath = "Fonts/OfficinaSerifC-Bold";
         _nextStats.FontSize = 32;
