@@ -83,18 +83,18 @@ public class BrokersBoardDialog : PurchaseDialog
         _nextStats.Label.SpacingY = 20;
         
         
-        var icon1 = new GameObject("IncomeIcon").AddComponent<KSprite>();
-        icon1.transform.parent = _nextStats.transform.parent;
+        var incomeIcon = new GameObject("IncomeIcon").AddComponent<KSprite>();
+        incomeIcon.transform.parent = _nextStats.transform.parent;
         var pos = _nextStats.transform.localPosition + new Vector3(-15f, 25, 0);
         pos.z = -0.1f;
-		icon1.transform.localPosition = pos;
-		icon1.Layer = _nextStats.Layer;		
-		icon1.Load("Atlases/Gameplay/Gameplay", "BrokerUpgradeParameter");
+		incomeIcon.transform.localPosition = pos;
+		incomeIcon.Layer = _nextStats.Layer;		
+		incomeIcon.Load("Atlases/Gameplay/Gameplay", "BrokerUpgradeParameter");
 		
-		var icon2 = new GameObject("CapacityIcon").AddComponent<KSprite>();
-		icon2.transform.parent = icon1.transform.parent;
-		icon2.transform.localPosition = icon1.transform.localPosition + new Vector3(0, -50, 0);
-		icon2.Layer = icon1.Layer;		
-		icon2.Load("Atlases/Gameplay/Gameplay", "BrokerUpgradeParameter");
+		var capacityIcon = new GameObject("CapacityIcon").AddComponent<KSprite>();
+		capacityIcon.transform.parent = incomeIcon.transform.parent;
+		capacityIcon.transform.localPosition = incomeIcon.transform.localPosition + new Vector3(0, -50, 0);
+		capacityIcon.Layer = incomeIcon.Layer;		
+		capacityIcon.Load("Atlases/Gameplay/Gameplay", "BrokerUpgradeParameter");
 	}
 }
