@@ -97,9 +97,7 @@ public class WaitingControl : KGUI, IBackCatcher
 	
 	public void Show(Action callback = null)
 	{		
-		Action c = callback;
-		
-		Animations.HorizontalFlipIn(this, 0f, c);
+		Animations.HorizontalFlipIn(this, 0f, callback);
 	}
 	
 	
@@ -115,9 +113,7 @@ public class WaitingControl : KGUI, IBackCatcher
 		
 		if (!_button.gameObject.activeSelf)
 		{
-		    Action a = c;
-		    
-		    Animations.HorizontalFlipOut(this, 0f, a);		    		    
+		    Animations.HorizontalFlipOut(this, 0f, c);		    		    
 		}
         else
         {                        
