@@ -179,8 +179,7 @@ public class GameSession : ISerializable
 
     public void Save()
 	{
-		String name = FILE_NAME;
-		Storage.Save(this, name);
+		Storage.Save(this, FILE_NAME);
 	}
 
     public bool Load()
@@ -262,7 +261,7 @@ public class GameSession : ISerializable
         // State values
         if (StateValues == null)
         {
-            writer.Write((int) 0);
+            writer.Write(0);
         }
         else
         {
