@@ -49,7 +49,7 @@ public class AudioControl : KGUI
 		
 		if (SoundManager.Instance.MuteSfx)
 		{
-			_sfxButton.State = (KButton.States) SettingsButton.SettingsButtonStates.Checked;
+			_sfxButton.State = SettingsButton.SettingsButtonStates.Checked;
 		}
 		
 		
@@ -75,7 +75,7 @@ public class AudioControl : KGUI
 
 		if (SoundManager.Instance.MuteMusic)
 		{
-			_musicButton.State = (KButton.States) SettingsButton.SettingsButtonStates.Checked;
+			_musicButton.State = SettingsButton.SettingsButtonStates.Checked;
 		}
 		
 		// Size's
