@@ -367,9 +367,7 @@ public class ResultControl : KGUI, IGameState, IBackCatcher
         Animations.HorizontalFlipIn(_markBack, delay += 0.1f, null);
         for (int i = 0; i < _buttons.ChildsCount; i++) 
         {
-            Vector3 scale = _buttons[i].Scale;
-            float scaleX = scale.x;
-            Animations.HorizontalFlipIn(_buttons[i], delay+=0.1f, null, scaleX);
+            Animations.HorizontalFlipIn(_buttons[i], delay+=0.1f, null, _buttons[i].Scale.x);
         }
         Animations.HorizontalFlipIn(_shareButton, delay+=0.1f, 
         	() =>
