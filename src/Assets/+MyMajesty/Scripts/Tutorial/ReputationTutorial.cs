@@ -1,6 +1,6 @@
 using System;
 using ralnoBex.Delegates;
-using UnityEngine = UnityEngine;
+using UnityEngine;
 
 public class ReputationTutorial : TalkCloud
 {
@@ -9,9 +9,9 @@ public class ReputationTutorial : TalkCloud
         return;
     }
     
-    public static TalkCloud Create(UnityEngine::GameObject parent, UnityEngine::Vector3 localPosition)
+    public static TalkCloud Create(GameObject parent, Vector3 localPosition)
     {
-        StackPanel _stack = new UnityEngine::GameObject("Panel").AddComponent<StackPanel>();
+        StackPanel _stack = new GameObject("Panel").AddComponent<StackPanel>();
         _stack.SortingOrder = 3;
         _stack.Offset = 30;
         _stack.Margin = 15;
@@ -19,12 +19,12 @@ public class ReputationTutorial : TalkCloud
         
         for (int i = 1; i < 5; i++)
         {
-            KText _text = new UnityEngine::GameObject("Text").AddComponent<KText>();
+            KText _text = new GameObject("Text").AddComponent<KText>();
             _text.FontPath = "Fonts/OfficinaSerifC-Bold";
             _text.Text = LangLibrary.GetText("Tutorial.RepHint" + i);
             if (i == 3)
                 _text.Text = String.Format(Help.MoneyFormat, _text.Text, 20000);
-            _text.Color = UnityEngine::Color.white;
+            _text.Color = Color.white;
             _text.HorizontalAlignment = TextLabel.HorizontalAlignment.Left;
             _text.VerticalAlignment = TextLabel.VerticalAlignment.Center;
             _text.FontSize = 30;
@@ -32,11 +32,11 @@ public class ReputationTutorial : TalkCloud
             _text.Load();
             if (i == 2)
             {
-                StackPanel _stack1 = new UnityEngine::GameObject("WarningHint").AddComponent<StackPanel>();
+                StackPanel _stack1 = new GameObject("WarningHint").AddComponent<StackPanel>();
                 _stack1.Offset = 15;
                 _stack1.SortingOrder = 3;
                 _stack1.AddChild(_text);
-                KText _xs = new UnityEngine::GameObject("xs").AddComponent<KText>();
+                KText _xs = new GameObject("xs").AddComponent<KText>();
                 _xs.HorizontalAlignment = TextLabel.HorizontalAlignment.Left;
                 _xs.VerticalAlignment = TextLabel.VerticalAlignment.Center;
                 _xs.FontSize = 40;
@@ -53,11 +53,11 @@ public class ReputationTutorial : TalkCloud
             }
             else if (i == 3)
             {
-                StackPanel _stack1 = new UnityEngine::GameObject("WarningHint").AddComponent<StackPanel>();
+                StackPanel _stack1 = new GameObject("WarningHint").AddComponent<StackPanel>();
                 _stack1.Offset = 15;
                 _stack1.SortingOrder = 3;
                 _stack1.AddChild(_text);
-                KText _xs = new UnityEngine::GameObject("xs").AddComponent<KText>();
+                KText _xs = new GameObject("xs").AddComponent<KText>();
                 _xs.HorizontalAlignment = TextLabel.HorizontalAlignment.Left;
                 _xs.VerticalAlignment = TextLabel.VerticalAlignment.Center;
                 _xs.FontSize = 40;
