@@ -32,10 +32,10 @@ public class ReputationTutorial : TalkCloud
             _text.Load();
             if (i == 2)
             {
-                StackPanel _stack1 = new GameObject("WarningHint").AddComponent<StackPanel>();
-                _stack1.Offset = 15;
-                _stack1.SortingOrder = 3;
-                _stack1.AddChild(_text);
+                StackPanel _warningHint = new GameObject("WarningHint").AddComponent<StackPanel>();
+                _warningHint.Offset = 15;
+                _warningHint.SortingOrder = 3;
+                _warningHint.AddChild(_text);
                 KText _xs = new GameObject("xs").AddComponent<KText>();
                 _xs.HorizontalAlignment = TextLabel.HorizontalAlignment.Left;
                 _xs.VerticalAlignment = TextLabel.VerticalAlignment.Center;
@@ -47,16 +47,16 @@ public class ReputationTutorial : TalkCloud
                 for (int j = 0; j < 3; j++)
                     _xs.Text += "X";
                 _xs.Load();
-                _stack1.AddChild(_xs);
-                _stack1.Sort();
-                _stack.AddChild(_stack1);
+                _warningHint.AddChild(_xs);
+                _warningHint.Sort();
+                _stack.AddChild(_warningHint);
             }
             else if (i == 3)
             {
-                StackPanel _stack1 = new GameObject("WarningHint").AddComponent<StackPanel>();
-                _stack1.Offset = 15;
-                _stack1.SortingOrder = 3;
-                _stack1.AddChild(_text);
+                StackPanel _warningHint = new GameObject("WarningHint").AddComponent<StackPanel>();
+                _warningHint.Offset = 15;
+                _warningHint.SortingOrder = 3;
+                _warningHint.AddChild(_text);
                 KText _xs = new GameObject("xs").AddComponent<KText>();
                 _xs.HorizontalAlignment = TextLabel.HorizontalAlignment.Left;
                 _xs.VerticalAlignment = TextLabel.VerticalAlignment.Center;
@@ -65,9 +65,9 @@ public class ReputationTutorial : TalkCloud
                 _xs.Color = Palette.Gold;
                 _xs.Text = String.Format(Help.MoneyFormat, "X = {0:N0}", 20000);
                 _xs.Load();
-                _stack1.AddChild(_xs);
-                _stack1.Sort();
-                _stack.AddChild(_stack1);
+                _warningHint.AddChild(_xs);
+                _warningHint.Sort();
+                _stack.AddChild(_warningHint);
             }
             else _stack.AddChild(_text);
         }
