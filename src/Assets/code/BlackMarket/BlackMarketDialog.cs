@@ -33,7 +33,7 @@ public class BlackMarketDialog : BaseAnimationDialog
         openSfx = SoundManager.Instance.GetClip("Audio/SFX/click_shop");
 
         _back = new GameObject("Back").AddComponent<KSlicedSprite>();
-        _back.Layer = 8;
+        _back.Layer = LAYER;
         _back.transform.parent = transform;
         _back.transform.localPosition = new Vector3(0, 0, 0);
         _back.Load(GameOffer.OfferAtlas, "BackStore");
@@ -42,7 +42,7 @@ public class BlackMarketDialog : BaseAnimationDialog
         _itemSize = new Vector2(Size.x, 155);
 
         _panel = new GameObject("Panel").AddComponent<StackPanel>();
-        _panel.Layer = 8;
+        _panel.Layer = LAYER;
         _panel.transform.parent = transform;
         _panel.transform.localPosition = new Vector3(0, -25, -0.1f);
         _panel.Offset = 16;
@@ -57,7 +57,7 @@ public class BlackMarketDialog : BaseAnimationDialog
 
         _closeButton = new GameObject("CloseButton").AddComponent<KSpriteButton>();
         _closeButton.transform.parent = _back.transform;
-        _closeButton.gameObject.layer = 8;
+        _closeButton.gameObject.layer = LAYER;
         _closeButton.CollectionPath = GameOffer.OfferAtlas;
         _closeButton.NormalSpritePath = "CloseButton";
         _closeButton.NormalColor = Palette.DarkRed;
@@ -298,7 +298,7 @@ public class BlackMarketDialog : BaseAnimationDialog
         var dlg = new GameObject("splash").AddComponent<WaitingControl>();
         dlg.transform.parent = transform;
         dlg.transform.localPosition = Vector3.zero;
-        dlg.Layer = 8;
+        dlg.Layer = LAYER;
         dlg.Size = new Vector2(_size.x, 500);
         dlg.Load();
 
