@@ -102,33 +102,33 @@ public class BlackMarketDialog : BaseAnimationDialog
         switch (bundleNumber)
         {
             case 1:
-                offer = InAppTokensOffer.Create("Coins Bundle 1", uxAssembly.Instance.IAP_StarCoins1, null, _itemSize, "tokensBundle1", 100, 0, flags);
+                offer = InAppTokensOffer.Create("Coins Bundle 1", uxAssembly.Instance.IAP_StarCoins1, null, _itemSize, "tokensBundle1", GameConst.IAP_TIER1, GameConst.IAP_TIER1_BONUS, flags);
                 break;
 
             case 2:
-                offer = InAppTokensOffer.Create("Coins Bundle 2", uxAssembly.Instance.IAP_StarCoins2, null, _itemSize, "tokensBundle2", 250, 50, flags);
+                offer = InAppTokensOffer.Create("Coins Bundle 2", uxAssembly.Instance.IAP_StarCoins2, null, _itemSize, "tokensBundle2", GameConst.IAP_TIER2, GameConst.IAP_TIER2_BONUS, flags);
                 break;
 
             case 3:
                 {
                     if ((flags & InAppOfferFlags.Save50) == 0)
                     {
-                        offer = InAppTokensOffer.Create("Coins Bundle 3", uxAssembly.Instance.IAP_StarCoins3, null, _itemSize, "tokensBundle3", 700, 200, flags);
+                        offer = InAppTokensOffer.Create("Coins Bundle 3", uxAssembly.Instance.IAP_StarCoins3, null, _itemSize, "tokensBundle3", GameConst.IAP_TIER3, GameConst.IAP_TIER3_BONUS, flags);
                     }
                     else
                     {
-                        offer = InAppTokensOffer.Create("Coins Bundle 3", uxAssembly.Instance.IAP_StarCoins3_Sale, uxAssembly.Instance.IAP_StarCoins3, _itemSize, "tokensBundle3", 700, 200, flags);
+                        offer = InAppTokensOffer.Create("Coins Bundle 3", uxAssembly.Instance.IAP_StarCoins3_Sale, uxAssembly.Instance.IAP_StarCoins3, _itemSize, "tokensBundle3", GameConst.IAP_TIER3, GameConst.IAP_TIER3_BONUS, flags);
                     }
                 }
                     
                 break;
 
             case 4:
-                offer = InAppTokensOffer.Create("Coins Bundle 4", uxAssembly.Instance.IAP_StarCoins4, null, _itemSize, "tokensBundle4", 3500, 1000, flags);
+                offer = InAppTokensOffer.Create("Coins Bundle 4", uxAssembly.Instance.IAP_StarCoins4, null, _itemSize, "tokensBundle4", GameConst.IAP_TIER4, GameConst.IAP_TIER4_BONUS, flags);
                 break;
 
             case 5:
-                offer = InAppTokensOffer.Create("Coins Bundle 5", uxAssembly.Instance.IAP_StarCoins5, null, _itemSize, "tokensBundle5", 8000, 3000, flags);
+                offer = InAppTokensOffer.Create("Coins Bundle 5", uxAssembly.Instance.IAP_StarCoins5, null, _itemSize, "tokensBundle5", GameConst.IAP_TIER5, GameConst.IAP_TIER5_BONUS, flags);
                 break;
 
             default:
