@@ -50,7 +50,7 @@ public class TalkCloud : UnityObject
         float contentOffsetXLeft = b.size.x * BORDER;
         float contentOffsetXRight = b.size.x * BORDER;
         float contentOffsetXMiddle = contentOffsetXLeft + contentOffsetXRight;
-        float contentOffsetYTop = b.size.x * (_thin ? 0.22f : BORDER);
+        float contentOffsetYTop = b.size.x * (_thin ? THIN_BORDER : BORDER);
         float contentOffsetYBottom = b.size.x * BORDER;
         float contentOffsetYMiddle = contentOffsetYTop + contentOffsetYBottom;
 
