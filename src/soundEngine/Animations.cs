@@ -104,8 +104,7 @@ public static class Animations
         HorizontalFlipOut(target, delay, () =>
         {
             if (action != null) action();
-            System.Action callBack=callback;
-            HorizontalFlipIn(target, 0, callBack);
+            HorizontalFlipIn(target, 0, callback);
         });
     }
 

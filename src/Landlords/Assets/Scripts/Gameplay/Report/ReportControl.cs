@@ -507,8 +507,7 @@ public class ReportControl : KGUI, IGameState
         _table.AnimateOut(DELAY);
         _header.AnimateOut(DELAY * _table.Count);
 
-        Action cb = callback;
-        Animations.ApplyColor(_title, new Color(0f, 0f, 0f, 0f), DELAY * (_table.Count + 1), null, cb);
+        Animations.ApplyColor(_title, new Color(0f, 0f, 0f, 0f), DELAY * (_table.Count + 1), null, callback);
     }
 
     #endregion
