@@ -660,10 +660,10 @@ public class QuestionControl : KGUI, IGameState {
 	/// <param name="callBack">The call back will be invoked after hiding</param>
 	/// <param name="destroy">Destroy after hide?</param>
 	private void Hide(Action callBack = null, bool destroy = false) {
-		RunAction(new ActionColorTo(new Color(Color.r, Color.g, Color.b, 0), NPC_ICON_SCALE));
+		RunAction(new ActionColorTo(new Color(Color.r, Color.g, Color.b, 0), 0.3f));
 		if (_icon != null) {
-			_icon.RunAction(new ActionColorTo(Palette.WhiteTransparent, NPC_ICON_SCALE));
-			_title.RunAction(new ActionColorTo(new Color(0, 0, 0, 0), NPC_ICON_SCALE));
+			_icon.RunAction(new ActionColorTo(Palette.WhiteTransparent, 0.3f));
+			_title.RunAction(new ActionColorTo(new Color(0, 0, 0, 0), 0.3f));
 		}
 		Animations.HorizontalFlipOut(_yesButton);
 		Animations.HorizontalFlipOut(_noButton, 0, () => {
