@@ -209,7 +209,7 @@ public class QuestionControl : KGUI, IGameState {
 		
 		if (_isPlot) {
 			_question.Positive.Cost = 0;
-			_question.Negative.Cost = 300000;
+			_question.Negative.Cost = GameConst.BRIBE_COST;
 			_question.Positive.Reputation = new[] { -1, -1, -1, -1, -1, -1 };
 			_question.Negative.Reputation = new int[6];
 			_question.Negative.Reputation[faction.Id] = 3;
@@ -634,9 +634,9 @@ public class QuestionControl : KGUI, IGameState {
 					if (answer.Text == DEFAULT_YES_KEY) {
 						RealPlayer.YesAnswers++;
 						if (_faction != null) {
-							if (_faction.Id == 2) { // The People
+							if (_faction.Id == (int)Names.People) {
 								AchievementProgress.IncreaseBy(Achievements.ForThePeople, 1);
-							} else if (_faction.Id == 4) { // The Sages
+							} else if (_faction.Id == (int)Names.Sages) {
 								AchievementProgress.IncreaseBy(Achievements.ForTheSages, 1);
 							}
 						}
