@@ -249,11 +249,11 @@ public class ReportControl : KGUI, IGameState
             {
                 if (GameSession.Current.Factions[i].Reputation > 10)
                 {
-                    GameSession.Current.Fee += 20000 * (GameSession.Current.Factions[i].Reputation - 10);
+                    GameSession.Current.Fee += GameConst.GOLD_CROSS_BONUS * (GameSession.Current.Factions[i].Reputation - 10);
                 }
                 else if (GameSession.Current.Factions[i].Jailed > 0)
                 {
-                    GameSession.Current.Fee -= 30000;
+                    GameSession.Current.Fee -= GameConst.JAIL_SPENDINGS;
                 }
             }
         }
@@ -339,15 +339,15 @@ public class ReportControl : KGUI, IGameState
                 }
                 else if (GameSession.Current.Factions.Ordered(i).Reputation > 10)
                 {
-                    var value = 20000 * (GameSession.Current.Factions.Ordered(i).Reputation - 10);
+                    var value = GameConst.GOLD_CROSS_BONUS * (GameSession.Current.Factions.Ordered(i).Reputation - 10);
                     _header.Value += value;
                     Help.ShowMoneyBonus(value, _table[i].transform, _table[i].Icon.transform.position + BONUS_OFFSET, TextLabel.VerticalAlignment.Top);
                     yield return new WaitForSeconds(0.3f);
                 }
                 else if (GameSession.Current.Factions.Ordered(i).Jailed > 0)
                 {
-                    _header.Value -= 30000;
-                    Help.ShowMoneyBonus(-30000, _table[i].transform, _table[i].Icon.transform.position + BONUS_OFFSET, TextLabel.VerticalAlignment.Top);
+                    _header.Value -= GameConst.JAIL_SPENDINGS;
+                    Help.ShowMoneyBonus(-GameConst.JAIL_SPENDINGS, _table[i].transform, _table[i].Icon.transform.position + BONUS_OFFSET, TextLabel.VerticalAlignment.Top);
                     yield return new WaitForSeconds(0.3f);
                 }
             }
