@@ -420,7 +420,7 @@ public class ReportControl : KGUI, IGameState
                         GameSession.Current.Factions.Army.ActiveDisorder = null;
                         wasJailed = true;
                     }
-                    GameSession.Current.Factions.Army.Reputation = wasJailed ? 3 : 5;
+                    GameSession.Current.Factions.Army.Reputation = wasJailed ? GameConst.WAR_BAD_REPUTATION : GameConst.WAR_NORMAL_REPUTATION;
 
                     military = new GameObject("WarMilitary").AddComponent<WarReport>();
                     military.transform.parent = _table.transform;
