@@ -949,7 +949,7 @@ public class Gameplay : UnityObject, IBackCatcher
         {
             var faction = GameSession.Current.Factions[i];
 
-            if (faction.PopularPassion < 14)
+            if (faction.PopularPassion < GameConst.TURNS_TO_POPULAR_PASSION)
                 continue;
             if (faction.ActiveDisorder != null)
                 continue;
@@ -977,7 +977,7 @@ public class Gameplay : UnityObject, IBackCatcher
             }
             GameSession.Current.Factions.ForEach(f =>
             {
-                f.PopularPassion -= 9;
+                f.PopularPassion -= GameConst.POPULAR_PASSION_ROLLBACK;
                 if (f.PopularPassion < 0)
                 {
                     f.PopularPassion = 0;
