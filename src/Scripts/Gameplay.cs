@@ -76,7 +76,7 @@ public class Gameplay : UnityObject, IBackCatcher
     {
         get
         {
-            return !RealPlayer.IsMainTutorial && _lastVungleTurn <= GameSession.Current.Turns - 2 && AdHelper.HasRewardedVideo;
+            return !RealPlayer.IsMainTutorial && _lastVungleTurn <= GameSession.Current.Turns - GameConst.VUNGLE_TURNS_DELAY && AdHelper.HasRewardedVideo;
         }
     }
 
@@ -366,7 +366,7 @@ public class Gameplay : UnityObject, IBackCatcher
         _optionalButton.FontSize = 32;
         _optionalButton.NormalSpritePath = "LaunchVungle";
         _optionalButton.NormalColor = Color.white;
-        _optionalButton.Text = "+" + Help.FormatMoney(100000);
+        _optionalButton.Text = "+" + Help.FormatMoney(GameConst.VUNGLE_BONUS);
         _optionalButton.transform.position = _money.transform.position + new Vector3(100, -50, 0);
         _optionalButton.Load();
 
@@ -378,8 +378,8 @@ public class Gameplay : UnityObject, IBackCatcher
                 if (res)
                 {
                     _lastVungleTurn = GameSession.Current.Turns;
-                    GameSession.Current.Money += 100000;
-                    Help.ShowMoneyBonus(100000, _money.transform, _optionalButton.transform.position - new Vector3(0, 55, 0));
+                    GameSession.Current.Money += GameConst.VUNGLE_BONUS;
+                    Help.ShowMoneyBonus(GameConst.VUNGLE_BONUS, _money.transform, _optionalButton.transform.position - new Vector3(0, 55, 0));
                     DestroyAdditionalButton();
                 }
             });
