@@ -99,7 +99,7 @@ public class Gameplay : UnityObject, IBackCatcher
 
         TopPanel = new GameObject("TopPanel").AddComponent<KSlicedSprite>();
         TopPanel.transform.parent = transform;
-        TopPanel.transform.position = new Vector3(Help.TargetScreenZero.x + 10f, Help.TargetScreenMax.y - 66 - 57, -3f);
+        TopPanel.transform.position = new Vector3(Help.TargetScreenZero.x + 10f, Help.TargetScreenMax.y - GameConst.GUI_TOP - 57, -3f);
         TopPanel.Load("Atlases/Gameplay/Gameplay", "TopPanel");
         TopPanel.Anchor = tk2dBaseSprite.Anchor.LowerLeft;
         TopPanel.Size = new Vector2(Help.TargetScreenSize.x - 20f, 117);
@@ -108,12 +108,12 @@ public class Gameplay : UnityObject, IBackCatcher
 
         _money = new GameObject("Money").AddComponent<Counter>();
         _money.transform.parent = TopPanel.transform;
-        _money.transform.position = new Vector3(Help.TargetScreenZero.x + Help.TargetScreenSize.x * 0.13f, Help.TargetScreenMax.y - 66, -4f);
+        _money.transform.position = new Vector3(Help.TargetScreenZero.x + Help.TargetScreenSize.x * 0.13f, Help.TargetScreenMax.y - GameConst.GUI_TOP, -4f);
         _money.Load<MoneyUpdater>(Palette.AlmostBlack, "MoneyIcon");
 
         _coins = new GameObject("Coins").AddComponent<Counter>();
         _coins.transform.parent = TopPanel.transform;
-        _coins.transform.position = new Vector3(Help.ScreenCenter.x + 40f, Help.TargetScreenMax.y - 66, -4f);
+        _coins.transform.position = new Vector3(Help.ScreenCenter.x + 40f, Help.TargetScreenMax.y - GameConst.GUI_TOP, -4f);
         _coins.Load<CoinsUpdater>(Palette.Blue, "CoinsIcon");
 
         var collider = _coins.Icon.gameObject.AddComponent<BoxCollider2D>();
@@ -131,7 +131,7 @@ public class Gameplay : UnityObject, IBackCatcher
 
         _turns = new GameObject("Turns").AddComponent<TurnsCounter>();
         _turns.transform.parent = TopPanel.transform;
-        _turns.transform.position = new Vector3(Help.TargetScreenZero.x + Help.TargetScreenSize.x * 0.865f, Help.TargetScreenMax.y - 66, -4f);
+        _turns.transform.position = new Vector3(Help.TargetScreenZero.x + Help.TargetScreenSize.x * 0.865f, Help.TargetScreenMax.y - GameConst.GUI_TOP, -4f);
         _turns.Load();
 
         _menuButton = new GameObject("MenuButton").AddComponent<KSpriteButton>();
@@ -766,7 +766,7 @@ public class Gameplay : UnityObject, IBackCatcher
         if (_topPanelHided)
             return;
 
-        TopPanel.RunAction(new ActionEaseBackIn(new ActionPositionTo(-Help.TargetScreenCenter.x, Help.ScreenCenter.y - 66 + 75, -3f, .4f)));
+        TopPanel.RunAction(new ActionEaseBackIn(new ActionPositionTo(-Help.TargetScreenCenter.x, Help.ScreenCenter.y - GameConst.GUI_TOP + 75, -3f, .4f)));
         _topPanelHided = true;
     }
 
@@ -775,7 +775,7 @@ public class Gameplay : UnityObject, IBackCatcher
         if (!_topPanelHided)
             return;
 
-        TopPanel.RunAction(new ActionEaseBounceOut(new ActionPositionTo(-Help.TargetScreenCenter.x, Help.ScreenCenter.y - 66 - 63, -3f, 0.7f)));
+        TopPanel.RunAction(new ActionEaseBounceOut(new ActionPositionTo(-Help.TargetScreenCenter.x, Help.ScreenCenter.y - GameConst.GUI_TOP - 63, -3f, 0.7f)));
         _topPanelHided = false;
     }
 
