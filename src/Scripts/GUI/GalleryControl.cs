@@ -42,8 +42,8 @@ public class GalleryControl : KGUI, IBackCatcher, IGameState {
 			var npc = new GameObject("Person" + IDS[i]).AddComponent<NpcControl>();
 			npc.transform.parent = _pages.transform;
 			var x = i%3;
-			var y = i%6;
-			npc.transform.localPosition = new Vector3((x == 0 ? 0 : (x == 1 ? -200 : 200)) + (i/6*_pageWidth), y < 3 ? 150 : -150, 0);
+			var y = i%NPCS_ON_PAGE;
+			npc.transform.localPosition = new Vector3((x == 0 ? 0 : (x == 1 ? -200 : 200)) + (i/NPCS_ON_PAGE*_pageWidth), y < 3 ? 150 : -150, 0);
 			var unlocked = npc.Load(IDS[i]);
 			if (unlocked) { n += 1;}
 			_npcs[i] = npc;
