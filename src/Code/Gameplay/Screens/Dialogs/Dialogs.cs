@@ -6,19 +6,19 @@ public static class Dialogs
 {
 	public static YesNoDialog FbLogout(DialogHandler result)
 	{
-		YesNoDialog result2 = YesNoDialog.Create(LangLibrary.GetText("Logout.Title"), LangLibrary.GetText("Logout.Text"), "FbLogout", isRed: false, result, null);
-		result2.YesButton.Text = LangLibrary.GetText("Dialog.No");
-		result2.NoButton.Text = LangLibrary.GetText("Dialog.Yes");
-		result2.DefaultCloseAnswer = DialogResult.Positive;
+		YesNoDialog yesNoDialog = YesNoDialog.Create(LangLibrary.GetText("Logout.Title"), LangLibrary.GetText("Logout.Text"), "FbLogout", isRed: false, result, null);
+		yesNoDialog.YesButton.Text = LangLibrary.GetText("Dialog.No");
+		yesNoDialog.NoButton.Text = LangLibrary.GetText("Dialog.Yes");
+		yesNoDialog.DefaultCloseAnswer = DialogResult.Positive;
 		
-		return result2;
+		return yesNoDialog;
 	}
 
 	public static YesNoDialog PopularPassion(Faction faction, DialogHandler result, int who = -1)
 	{
-		YesNoDialog result2 = YesNoDialog.Create(LangLibrary.GetText("Passion.Title"), LangLibrary.GetPassionText(faction, who), "Passion", isRed: false, result, "Audio/SFX/crowd_demonstration");
-		result2.DefaultCloseAnswer = DialogResult.Positive;
-		LoadConfetti(result2);
+		YesNoDialog yesNoDialog = YesNoDialog.Create(LangLibrary.GetText("Passion.Title"), LangLibrary.GetPassionText(faction, who), "Passion", isRed: false, result, "Audio/SFX/crowd_demonstration");
+		yesNoDialog.DefaultCloseAnswer = DialogResult.Positive;
+		LoadConfetti(yesNoDialog);
 		if (RealPlayer.PassionTutorial)
 		{
 			RealPlayer.PassionTutorial = false;
@@ -26,20 +26,17 @@ public static class Dialogs
 			TutorialControl.Instance.Layer = 8;
 		}
 		
-		return result2;
+		return yesNoDialog;
 	}
 
 	public static YesNoDialog UseConsul(DialogHandler result)
 	{
-		YesNoDialog result2 = YesNoDialog.Create(LangLibrary.GetText("Consul.UseTitle"), LangLibrary.GetText("Consul.UseText"), "UseConsul", isRed: false, result, "Audio/SFX/use_hint");
-		
-
-		return result2;
+		return YesNoDialog.Create(LangLibrary.GetText("Consul.UseTitle"), LangLibrary.GetText("Consul.UseText"), "UseConsul", isRed: false, result, "Audio/SFX/use_hint");
 	}
 
 	public static OkDialog StartWar(DialogHandler result)
 	{
-		OkDialog result2 = OkDialog.Create(LangLibrary.GetText("War.Title"), LangLibrary.GetText("War.Text"), "War", isRed: true, result, "Audio/SFX/event_war_start");
+		OkDialog okDialog = OkDialog.Create(LangLibrary.GetText("War.Title"), LangLibrary.GetText("War.Text"), "War", isRed: true, result, "Audio/SFX/event_war_start");
 		if (RealPlayer.WarTutorial)
 		{
 			RealPlayer.WarTutorial = false;
@@ -47,7 +44,7 @@ public static class Dialogs
 			TutorialControl.Instance.Layer = 8;
 		}
 		
-		return result2;
+		return okDialog;
 	}
 
 	public static OkDialog WarDefeat(DialogHandler result)
