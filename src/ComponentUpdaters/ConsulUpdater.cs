@@ -8,16 +8,16 @@ public class ConsulUpdater : MonoBehaviour
     public void Load(KText counter)
     {
         _text = counter;
-        Events.Instance.AddListener<ConsulChangedEvent>(OnTurnsChangedEvent);
+        Events.Instance.AddListener<ConsulChangedEvent>(OnConsulChangedEvent);
         _text.Text = Player.RealPlayer.Consul <= 0 ? "+" : Player.RealPlayer.Consul.ToString();
     }
 
     public void OnDestroy()
     {
-        Events.Instance.RemoveListener<ConsulChangedEvent>(OnTurnsChangedEvent);
+        Events.Instance.RemoveListener<ConsulChangedEvent>(OnConsulChangedEvent);
     }
 
-    private void OnTurnsChangedEvent(ConsulChangedEvent e)
+    private void OnConsulChangedEvent(ConsulChangedEvent e)
     {
         _text.Text = e.Left.ToString();
         if (e.Left <= 0)
