@@ -18,7 +18,7 @@ public class DialogsPool
 
 	public DialogsPool()
 	{
-		Camera = GameObject.Instantiate(Resources.Load<GameObject>("Prefabs/modalCamera")) as GameObject;
+		Camera = GameObject.Instantiate(Resources.Load<GameObject>("Prefabs/modalCamera"));
 		Camera.transform.position = Help.ScreenCenter;
 		Camera.SetActive(false);
 		GameObject.DontDestroyOnLoad(Camera.gameObject);
