@@ -160,11 +160,11 @@ public static class FacebookHelper
             }
             else if (refreshAccessTokenIfNeed && parsed.ErrorKind == FBErrorKind.AccessTokenExpiration)
             {
-                FB.Mobile.RefreshCurrentAccessToken(res2 =>
+                FB.Mobile.RefreshCurrentAccessToken(refreshResult =>
                 {
-                    Debug.LogFormat("Facebook REFRESH TOKEN: result = '{0}'", res2.RawResult);
-                    var parsed2 = new FBResultParser(res2);
-                    if (parsed2.Success)
+                    Debug.LogFormat("Facebook REFRESH TOKEN: result = '{0}'", refreshResult.RawResult);
+                    var refreshParsed = new FBResultParser(refreshResult);
+                    if (refreshParsed.Success)
                     {
                         CallApi(query, method, callback, formData, false);
                     }
