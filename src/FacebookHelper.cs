@@ -194,10 +194,10 @@ public static class FacebookHelper
             return;
         }
 
-        var f = new Dictionary<string, string>();
+        var formData = new Dictionary<string, string>();
         if (type != null)
         {
-            f.Add("type", type);
+            formData.Add("type", type);
         }
         if (width == null)
         {
@@ -207,8 +207,8 @@ public static class FacebookHelper
         {
             height = (int)DEFAULT_AVATAR_SIZE.y;
         }
-        f.Add("height", height.Value.ToString());
-        f.Add("width", width.Value.ToString());
+        formData.Add("height", height.Value.ToString());
+        formData.Add("width", width.Value.ToString());
             
         CallApi(userId + "/picture", HttpMethod.GET, res =>
         {
@@ -221,7 +221,7 @@ public static class FacebookHelper
             {
                 callback(null);
             }
-        }, f);
+        }, formData);
     }
 
     public static void RequestUserIdAndName(Action<FBUserData> callback, string userId = "me")
@@ -268,8 +268,8 @@ public static class FacebookHelper
 
         CallApi(appId + "/scores", HttpMethod.GET, res =>
         {
-            var p = new FBResultParser(res);
-            if (p.Success && !string.IsNullOrEmpty(res.RawResult))
+            var parsed = new FBResultParser(res);
+            if (parsed.Success && !string.IsNullOrEmpty(res.RawResult))
             {
                 var json = JsonNode.ParseJsonString(res.RawResult);
                 var data = json["data"];
@@ -309,17 +309,17 @@ public static class FacebookHelper
             score = User.Score;
         }
 
-        var f = new Dictionary<string, string>();
-        f.Add("score", score.ToString());
+        var formData = new Dictionary<string, string>();
+        formData.Add("score", score.ToString());
 
         CallApi("me/scores", HttpMethod.POST, res =>
         {
             if (callback != null)
             {
-                var p = new FBResultParser(res);
-                callback(p.Success);
+                var parsed = new FBResultParser(res);
+                callback(parsed.Success);
             }
-        }, f);
+        }, formData);
     }
 
     // retrieve id, name and picture for current user
