@@ -8,7 +8,7 @@ using static Tests.Launch;
 
 namespace Tests
 {
-    // The audience, the petition, the consul, the report and the turn (jobs J-D1..J-H2), and the rules they rest on.
+    // The audience, the petition, the consul, the report and the turn, and the rules they rest on.
     public class AudienceTests
     {
 
@@ -77,7 +77,6 @@ namespace Tests
             Wait(2);
         }
 
-        // J-D1
         [Fact]
         public void TappingFactionReceivesIt()
         {
@@ -97,7 +96,7 @@ namespace Tests
             });
         }
 
-        // J-D2: holding the hint turns every card's title into its reputation crosses (gold ones above 10).
+        // Holding the hint turns every card's title into its reputation crosses (gold ones above 10).
         [Fact]
         public void HoldingHintShowsReputations()
         {
@@ -123,7 +122,6 @@ namespace Tests
             });
         }
 
-        // J-E1
         [Fact]
         public void PetitionFollowsSplash()
         {
@@ -141,7 +139,7 @@ namespace Tests
             });
         }
 
-        // J-E2: a cost and a profit; reputations move by the answer's deltas. With this seed the star sits behind
+        // A cost and a profit; reputations move by the answer's deltas. With this seed the star sits behind
         // the No of the second petition.
         [Fact]
         public void AnswerMovesMoneyAndReputations()
@@ -167,7 +165,7 @@ namespace Tests
             });
         }
 
-        // J-E3: Torquemada's first visit unlocks him for the gallery and gives 3 star coins.
+        // Torquemada's first visit unlocks him for the gallery and gives 3 star coins.
         [Fact]
         public void FirstMeetingUnlocksGuest()
         {
@@ -189,7 +187,7 @@ namespace Tests
             });
         }
 
-        // J-E4: 1012's Yes changes nobody's favour and always leads to 1013, asked at once.
+        // 1012's Yes changes nobody's favour and always leads to 1013, asked at once.
         [Fact]
         public void FollowUpAskedAtOnce()
         {
@@ -226,7 +224,7 @@ namespace Tests
             });
         }
 
-        // J-F1: the adviser shows the gains of each answer and spares the faction the loss.
+        // The adviser shows the gains of each answer and spares the faction the loss.
         [Fact]
         public void ConsulShowsGainsAndSparesLoss()
         {
@@ -257,7 +255,7 @@ namespace Tests
             });
         }
 
-        // J-F1 in the first reign, after the question and report tutorials: the answers wait for the adviser.
+        // In the first reign, after the question and report tutorials, the answers wait for the adviser.
         [Fact]
         public void ConsulTutorialUnlocksAnswers()
         {
@@ -284,7 +282,7 @@ namespace Tests
             });
         }
 
-        // J-F2: with no adviser left, 100 star coins buy 10, and the first is offered at once.
+        // With no adviser left, 100 star coins buy 10, and the first is offered at once.
         [Fact]
         public void StarCoinsBuyConsuls()
         {
@@ -306,7 +304,7 @@ namespace Tests
             });
         }
 
-        // J-G1: the report shows the fee and each change; Next opens the next audience, where the faction heard waits.
+        // The report shows the fee and each change; Next opens the next audience, where the faction heard waits.
         [Fact]
         public void ReportThenNextTurn()
         {
@@ -330,7 +328,6 @@ namespace Tests
             });
         }
 
-        // J-G2
         [Fact]
         public void HoldingReportRowShowsName()
         {
@@ -351,7 +348,6 @@ namespace Tests
             });
         }
 
-        // J-G3
         [Fact]
         public void HintButtonExplainsReputation()
         {
@@ -373,7 +369,7 @@ namespace Tests
             });
         }
 
-        // J-H0 and the fee: 100 000 a turn, the answer's cost, +20 000 for each gold cross above 10, -30 000 for each
+        // The fee: 100 000 a turn, the answer's cost, +20 000 for each gold cross above 10, -30 000 for each
         // jailed faction; the next turn adds it to the treasury and counts the jail down.
         [Fact]
         public void NextTurnPaysFee()
@@ -398,7 +394,7 @@ namespace Tests
             });
         }
 
-        // J-H1 in the midst of a turn: the market opens over the report, and closing it leaves the report as it was.
+        // In the midst of a turn, the market opens over the report, and closing it leaves the report as it was.
         [Fact]
         public void StarCoinCounterOpensMarket()
         {
@@ -420,7 +416,7 @@ namespace Tests
             });
         }
 
-        // J-H2 / J-V1 from a petition: the exit dialog's green button (labelled "No") plays on; its red one ("Yes") ends the reign.
+        // From a petition, the exit dialog's green button (labelled "No") plays on; its red one ("Yes") ends the reign.
         [Fact]
         public void BackKeyOrMenuEndsReign()
         {

@@ -6,7 +6,7 @@ using static Tests.Launch;
 
 namespace Tests
 {
-    // The turn engine's events (J-I1..J-I9): the state that triggers one is set while a report is up, then "Next" runs the turn start.
+    // The turn engine's events: the state that triggers one is set while a report is up, then "Next" runs the turn start.
     public class EventsTests
     {
         static GameSession Session => GameSession.Current;

@@ -9,7 +9,7 @@ using static Tests.Launch;
 
 namespace Tests
 {
-    // The main menu and its Options, Achievements and Statistics pages (jobs J-A1..J-A5, J-B1..J-B5, J-C1..J-C3).
+    // The main menu and its Options, Achievements and Statistics pages.
     public class MainMenuTests
     {
 
@@ -30,7 +30,6 @@ namespace Tests
             Wait(1);
         }
 
-        // J-A1
         [Fact]
         public void PlayStartsReign()
         {
@@ -47,7 +46,7 @@ namespace Tests
             });
         }
 
-        // J-A2: the stand-in cancels a log-in with no account; once an account exists, the tap signs in (a tick on the
+        // The stand-in cancels a log-in with no account; once an account exists, the tap signs in (a tick on the
         // button) and loads the friends' board, the player beside a friend with a score, and the logout dialog's "Yes"
         // (its red button) signs out.
         [Fact]
@@ -84,7 +83,6 @@ namespace Tests
             });
         }
 
-        // J-A3
         [Fact]
         public void RateOpensStorePage()
         {
@@ -97,7 +95,7 @@ namespace Tests
             });
         }
 
-        // J-A4: each page slides in with its header and its Back button leads home.
+        // Each page slides in with its header and its Back button leads home.
         [Fact]
         public void MenuIconsOpenPagesAndBackReturns()
         {
@@ -116,7 +114,7 @@ namespace Tests
             });
         }
 
-        // J-A5: on a page the back key goes home (a second press during the slide is ignored); at home it quits at once.
+        // On a page the back key goes home (a second press during the slide is ignored); at home it quits at once.
         [Fact]
         public void BackKeyQuitsFromHomePage()
         {
@@ -136,7 +134,7 @@ namespace Tests
             });
         }
 
-        // J-B1: the flag switches every text on the page, the home page follows, and the choice survives a relaunch.
+        // The flag switches every text on the page, the home page follows, and the choice survives a relaunch.
         [Fact]
         public void LanguageFlagSwitchesTexts()
         {
@@ -172,7 +170,7 @@ namespace Tests
             NoErrors();
         }
 
-        // J-B2: both buttons mute at once, show the off sprite, and the choice holds after a relaunch.
+        // Both buttons mute at once, show the off sprite, and the choice holds after a relaunch.
         [Fact]
         public void SoundButtonsMuteAndHoldAfterRelaunch()
         {
@@ -210,7 +208,7 @@ namespace Tests
             NoErrors();
         }
 
-        // J-B3: the store owns nothing for this account: the dialog says restored, and No-Ads stays unbought.
+        // The store owns nothing for this account: the dialog says restored, and No-Ads stays unbought.
         [Fact]
         public void RestorePurchasesFindsNothing()
         {
@@ -230,7 +228,7 @@ namespace Tests
             });
         }
 
-        // Rule under J-B3: a No-Ads bought earlier on this account comes back.
+        // A No-Ads bought earlier on this account comes back.
         [Fact]
         public void RestoreBringsBackOwnedNoAds()
         {
@@ -247,7 +245,7 @@ namespace Tests
             });
         }
 
-        // J-B4: the Options button reads "Sign in" while logged out (a cancelled log-in keeps it), "Sign out" once signed in.
+        // The Options button reads "Sign in" while logged out (a cancelled log-in keeps it), "Sign out" once signed in.
         [Fact]
         public void OptionsFacebookButtonFollowsLogin()
         {
@@ -274,7 +272,7 @@ namespace Tests
             });
         }
 
-        // J-B5: a player past the tutorials gets them all back, the consul he spent in the consul tutorial, and a new reign.
+        // A player past the tutorials gets them all back, the consul he spent in the consul tutorial, and a new reign.
         [Fact]
         public void ResetHintsStartsReignWithTutorials()
         {
@@ -297,7 +295,7 @@ namespace Tests
             });
         }
 
-        // J-C1: all 32 achievements are listed; a gained one shows its icon, the others the lock; descriptions carry the target.
+        // All 32 achievements are listed; a gained one shows its icon, the others the lock; descriptions carry the target.
         [Fact]
         public void AchievementsPageListsGainedAndLocked()
         {
@@ -315,7 +313,7 @@ namespace Tests
             });
         }
 
-        // J-C2: Google Play Games is not connected: its overlays don't come, and the game stays on the page, unharmed.
+        // Google Play Games is not connected: its overlays don't come, and the game stays on the page, unharmed.
         [Fact]
         public void NativeAchievementsAndLeaderboardsWithoutGooglePlay()
         {
@@ -339,7 +337,7 @@ namespace Tests
             });
         }
 
-        // J-C3: the rows read the Player's lifetime counters; time runs from the saved time plus this session.
+        // The rows read the Player's lifetime counters; time runs from the saved time plus this session.
         [Fact]
         public void StatisticsPageShowsLifetimeCounters()
         {

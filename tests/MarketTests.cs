@@ -11,7 +11,7 @@ using static Tests.Launch;
 
 namespace Tests
 {
-    // The black market, purchases and ads (J-O1..O6), the end of a reign (J-P1..P6), achievements and the leaderboard (J-Q1, J-Q2).
+    // The black market, purchases and ads, the end of a reign, achievements and the leaderboard.
     public class MarketTests
     {
         // A reign past the main tutorial, at its first audience.
@@ -348,7 +348,7 @@ namespace Tests
             });
         }
 
-        // J-P5 after a reign played logged out: a log-in from home, and the next reign's results show the friends row.
+        // After a reign played logged out: a log-in from home, and the next reign's results show the friends row.
         [Fact]
         public void FriendsRowAfterLogInFromHome()
         {

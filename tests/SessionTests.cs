@@ -9,7 +9,7 @@ using static Tests.Launch;
 
 namespace Tests
 {
-    // The session jobs: tutor, autosave, continue after relaunch, remote config, back key, reminders, in-game menu.
+    // The session: tutor, autosave, continue after relaunch, remote config, back key, reminders, in-game menu.
     public class SessionTests
     {
         static readonly string[] Factions = { "Nobles", "Clergy", "Sages", "People", "Rascals", "Army" };
@@ -262,7 +262,7 @@ namespace Tests
             });
         }
 
-        // Rules the jobs rest on.
+        // The rules they rest on.
 
         // A save cut short falls back to the previous save (session_old.dat); with none sound, the main menu and a fresh session.
         [Theory]
