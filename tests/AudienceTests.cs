@@ -424,7 +424,7 @@ namespace Tests
             {
                 StartReign(dataPath);
                 Ask(Factions.Clergy, 1001);
-                Host.Game.Run("back");
+                Back();
                 Wait(1);
                 Assert.Equal("No", Text("ExitGameDialog/YesButton/Label"));
                 TapDialog("YesButton");

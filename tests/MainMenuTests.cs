@@ -122,12 +122,12 @@ namespace Tests
             {
                 Start(dataPath);
                 OpenPage("OptionsButton");
-                Host.Game.Run("back");
-                Host.Game.Run("back");
+                Back();
+                Back();
                 Wait(1);
                 Assert.False(EngineHost.QuitRequested);
                 Assert.True(Shown("Campaign"));
-                Host.Game.Run("back");
+                Back();
                 Assert.True(EngineHost.QuitRequested);
                 Assert.False(DialogOpen());
                 NoErrors();

@@ -151,7 +151,7 @@ namespace Tests
 
         static void CloseDialogs()
         {
-            while (Host.Game.FindAll("OkButton").Count > 0)
+            while (Shown("OkButton"))
             {
                 Tap("OkButton");
                 Wait(2);
