@@ -98,12 +98,12 @@ namespace Facebook.Unity
 
         public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
         {
-            Deliver(callback, (ILoginResult)LogIn());
+            Deliver(callback, LogIn());
         }
 
         public static void LogInWithPublishPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
         {
-            Deliver(callback, (ILoginResult)LogIn());
+            Deliver(callback, LogIn());
         }
 
         static Result LogIn()
@@ -130,7 +130,7 @@ namespace Facebook.Unity
 
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null)
         {
-            Deliver(callback, (IGraphResult)Graph(query, method, formData));
+            Deliver(callback, Graph(query, method, formData));
         }
 
         static Result Error(int code, string message)
@@ -178,7 +178,7 @@ namespace Facebook.Unity
                 var result = IsLoggedIn
                     ? new Result { AccessToken = SignIn(), RawResult = "{\"access_token\":\"" + _testToken + "\"}" }
                     : Error(2500, "No access token to refresh.");
-                Deliver(callback, (IAccessTokenRefreshResult)result);
+                Deliver(callback, result);
             }
         }
     }
