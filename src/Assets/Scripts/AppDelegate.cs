@@ -72,7 +72,7 @@ public class AppDelegate : AppDelegateBase
 		
 		uxGameCenter.Instance.AchievementChanged += (uxAchievement achievement) =>
 		{
-			Achievement gcAchievement = ((Achievement)achievement);
+			Achievement gcAchievement = (Achievement)achievement;
 			gcAchievement.Value = (int)(gcAchievement.Progress * gcAchievement.Count);
 
 			if(!uxGameCenter.Instance.SynchronizationInProgress && achievement.Completed)

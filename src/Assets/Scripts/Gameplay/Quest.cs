@@ -397,7 +397,7 @@ public class QuestControl : KGUI, IBackCatcher
 			_rewardTitle = new GameObject("Title").AddComponent<KText>();
 			_rewardTitle.FontPath = "Fonts/OfficinaSerifC-Bold";
 			_rewardTitle.FontSize = 30;
-			_rewardTitle.Text = LangLibrary.GetText("Quests.Reward");;
+			_rewardTitle.Text = LangLibrary.GetText("Quests.Reward");
 			_rewardTitle.Color = Color.black;
 			_rewardTitle.Load();
 		}

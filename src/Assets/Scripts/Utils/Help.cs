@@ -201,7 +201,7 @@ public static class Help
         var resultObject = new GameObject("ResultControl");
         resultObject.transform.parent = Gameplay.Instance.transform;
 
-        resultObject.gameObject.AddComponent<ResultControl>().Load(ending);
+        resultObject.AddComponent<ResultControl>().Load(ending);
     }
 
     public static void ShowWarVictoryDialog()

@@ -6,7 +6,6 @@ public class ReputationTutorial : TalkCloud
 {
     public ReputationTutorial()
     {
-        return;
     }
     
     public static TalkCloud Create(GameObject parent, Vector3 localPosition)

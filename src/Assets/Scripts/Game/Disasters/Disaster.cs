@@ -41,7 +41,7 @@ public class Disaster : ISerializable
         set
         {
             _isActive = value;
-            if (_isActive == true)
+            if (_isActive)
             {
                 FirstTurn = GameSession.Current.Turns;
             }
