@@ -787,7 +787,7 @@ public class Gameplay : UnityObject, IBackCatcher
         _menuButton.State = KButton.States.Disabled;
 
         CentralButton.Hide();
-        QuestControl.Instance.FadeOutButton();
+        QuestControl.Instance.HideButton();
         DestroyAdditionalButton();
     }
 
@@ -799,7 +799,7 @@ public class Gameplay : UnityObject, IBackCatcher
         _menuButton.State = KButton.States.Normal;
 
         CentralButton.Show(false);
-        QuestControl.Instance.FadeInButton();
+        QuestControl.Instance.ShowButton();
     }
 
     public void FixGUI()

@@ -433,16 +433,6 @@ public class QuestControl : KGUI, IBackCatcher
         Sort();
     }
 	
-    public void FadeOutButton()
-    {
-        HideButton();
-    }
-
-    public void FadeInButton()
-    {
-        ShowButton();
-    }
- 
 	public void HideButtonImmediately()
 	{
 		HideButton(false);

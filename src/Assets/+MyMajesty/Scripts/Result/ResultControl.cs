@@ -298,7 +298,7 @@ public class ResultControl : KGUI, IGameState, IBackCatcher
                     {
                         SoundManager.Instance.PlaySfx("Audio/SFX/ui_click_play");
 
-                        QuestControl.Instance.FadeInButton();
+                        QuestControl.Instance.ShowButton();
 
                         Help.ResetGame(true);
 
