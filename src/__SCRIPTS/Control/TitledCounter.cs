@@ -48,7 +48,7 @@ public class TitledCounter : KCounterText
         FontSize = 47;
         FontPath = "Fonts/RALXB";
         base.Color = TextColor;
-        Formatter = (x) => x.FormatMoney();
+        Formatter = (x) => Help.FormatMoney(x);
         Value = Value;
 
         _title = new GameObject("Title").AddComponent<KText>();
