@@ -33,7 +33,7 @@ namespace Alpha
             set { _caption = value; }
         }
 
-        public string Desctiption
+        public string Description
         {
             get { return _description; }
             set { _description = value; }

@@ -117,7 +117,7 @@ public class AchievementView : KGUI {
 		_description.FontSize = 27;
 		_description.FontPath = "Fonts/OfficinaSerifC-Bold";
 		_description.Color = Color.white;
-		_description.Text = String.Format(LangLibrary.GetText(achievement.Desctiption), Help.FormatMoney(achievement.Count));
+		_description.Text = String.Format(LangLibrary.GetText(achievement.Description), Help.FormatMoney(achievement.Count));
 		_description.Load();
 		
 		_size.x = _icon.Size.x + OFFSET + Mathf.Max(_caption.Size.x, _description.Size.x);
