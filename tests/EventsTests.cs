@@ -445,7 +445,7 @@ namespace Tests
                 f.Army.ActiveDisorder = new Disorder(Disorder.Types.Revolution) { TurnsLeft = 2 };
                 Gameplay.Instance.UpdateDisorders();
                 Assert.All(new[] { f.Clergy, f.People, f.Elite }, ended => Assert.Null(ended.ActiveDisorder));
-                Assert.Equal(new[] { 1, 1 }, new[] { Profile.PlotsRemoved, Profile.AttempAvoided });
+                Assert.Equal(new[] { 1, 1 }, new[] { Profile.PlotsRemoved, Profile.AttemptsAvoided });
                 Assert.Equal(new[] { 2, 1, 2 }, new[] { f.Rascals.ActiveDisorder.TurnsLeft, f.Sages.Jailed, f.Army.ActiveDisorder.TurnsLeft });
                 Gameplay.Instance.UpdateDisorders(true);
                 Assert.Equal(new[] { 2, 1 }, new[] { f.Rascals.ActiveDisorder.TurnsLeft, f.Sages.Jailed });

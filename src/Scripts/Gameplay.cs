@@ -684,7 +684,7 @@ public class Gameplay : UnityObject, IBackCatcher
                         if (faction.ActiveDisorder.TurnsLeft < 0)
                         {
                             faction.ActiveDisorder = null;
-                            RealPlayer.AttempAvoided++;
+                            RealPlayer.AttemptsAvoided++;
                             AchievementProgress.IncreaseBy(Achievements.Immortal, 1);
 
                             if (RealPlayer.EndAttemptTutorial)

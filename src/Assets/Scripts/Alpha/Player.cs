@@ -371,7 +371,7 @@ namespace Alpha
       }
     }
 
-    public int AttempAvoided
+    public int AttemptsAvoided
     {
       get { return DataRoot.GetInt32("Stats.AttempAvoided"); }
       set
@@ -452,7 +452,7 @@ namespace Alpha
       }
     }
 
-    public int Catastrophies
+    public int Catastrophes
     {
       get
       {

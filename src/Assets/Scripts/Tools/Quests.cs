@@ -370,8 +370,8 @@ public static class Quests {
         Reward      = 30,
         Key         = "Quest.Untochable",
         TargetValue = 5,
-        Preset      = () => Quest.StdPreset(RealPlayer.AttempAvoided),
-        Target      = () => Quest.StdTarget(RealPlayer.AttempAvoided)
+        Preset      = () => Quest.StdPreset(RealPlayer.AttemptsAvoided),
+        Target      = () => Quest.StdTarget(RealPlayer.AttemptsAvoided)
     };
 
     public static Quest UntouchableQueen = new Quest {
@@ -379,8 +379,8 @@ public static class Quests {
         Reward      = 50,
         Key         = "Quest.Untochable",
         TargetValue = 10,
-        Preset      = () => Quest.StdPreset(RealPlayer.AttempAvoided),
-        Target      = () => Quest.StdTarget(RealPlayer.AttempAvoided)
+        Preset      = () => Quest.StdPreset(RealPlayer.AttemptsAvoided),
+        Target      = () => Quest.StdTarget(RealPlayer.AttemptsAvoided)
     };
     public static Quest Secure = new Quest {
         Id          = 33,
@@ -406,16 +406,16 @@ public static class Quests {
         Key         = "Quest.OneTimeSurvivor",
         TargetValue = 3,
         OneSession =  true,
-        Preset      = () => Quest.StdPreset(RealPlayer.Catastrophies),
-        Target      = () => Quest.StdTarget(RealPlayer.Catastrophies)
+        Preset      = () => Quest.StdPreset(RealPlayer.Catastrophes),
+        Target      = () => Quest.StdTarget(RealPlayer.Catastrophes)
     };
     public static Quest Survivor = new Quest {
         Id          = 36,
         Reward      = 50,
         Key         = "Quest.Survivor",
         TargetValue = 5,
-        Preset      = () => Quest.StdPreset(RealPlayer.Catastrophies),
-        Target      = () => Quest.StdTarget(RealPlayer.Catastrophies)
+        Preset      = () => Quest.StdPreset(RealPlayer.Catastrophes),
+        Target      = () => Quest.StdTarget(RealPlayer.Catastrophes)
     };
     public static Quest Plagues = new Quest {
         Id          = 37,
