@@ -199,7 +199,7 @@ namespace Tests
                 Wait(6);
                 Assert.Equal(GameSession.States.Question, GameSession.Current.State);
                 Assert.Equal(LangLibrary.GetText("Question.1013"), Text("Question/Text"));
-                Assert.Equal(0, GameSession.Current.PlannedQuesionId);
+                Assert.Equal(0, GameSession.Current.PlannedQuestionId);
                 Assert.Equal(1, GameSession.Current.Turns);
                 NoErrors();
             });
@@ -215,7 +215,7 @@ namespace Tests
                 Ask(Factions.Sages, 1043);
                 Answer("YesButton");
                 Assert.Equal(GameSession.States.Report, GameSession.Current.State);
-                Assert.Equal(1044, GameSession.Current.PlannedQuesionId);
+                Assert.Equal(1044, GameSession.Current.PlannedQuestionId);
                 Next();
                 Wait(2);
                 Assert.Equal(2, GameSession.Current.Turns);

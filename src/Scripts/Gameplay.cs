@@ -468,11 +468,11 @@ public class Gameplay : UnityObject, IBackCatcher
 
     public bool CheckPlannedQuestion(bool isActiveConsul = false)
     {
-        if (GameSession.Current.PlannedQuesionId <= 0)
+        if (GameSession.Current.PlannedQuestionId <= 0)
             return false;
 
-        var question = DataBase.Instance.Questions.Where(q => q.Id == GameSession.Current.PlannedQuesionId).FirstOrDefault();
-        GameSession.Current.PlannedQuesionId = 0;
+        var question = DataBase.Instance.Questions.Where(q => q.Id == GameSession.Current.PlannedQuestionId).FirstOrDefault();
+        GameSession.Current.PlannedQuestionId = 0;
 
         if (question.Id == 0)
             return false;

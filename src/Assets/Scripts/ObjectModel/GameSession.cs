@@ -41,7 +41,7 @@ public class GameSession : ISerializable
 	public Faction LastAudienceFaction;
 	public bool NeedToCheckEvents;
 	public bool Defeated;
-	public int PlannedQuesionId;
+	public int PlannedQuestionId;
     public States State = States.MainMenu;
 
 	public string Mark = "Result.Nothing";
@@ -247,7 +247,7 @@ public class GameSession : ISerializable
 		Disasters.Serialize(writer);
 		writer.Write(Defeated);
 		writer.Write(NeedToCheckEvents);
-		writer.Write(PlannedQuesionId);
+		writer.Write(PlannedQuestionId);
 		writer.Write(AnswerResults.Count);
 		for (int i = 0; i < AnswerResults.Count; i++)
 		{
@@ -300,7 +300,7 @@ public class GameSession : ISerializable
 			LastAudienceFaction = Factions[id];
 		Defeated = reader.ReadBoolean();
 		NeedToCheckEvents = reader.ReadBoolean();
-		PlannedQuesionId = reader.ReadInt32();
+		PlannedQuestionId = reader.ReadInt32();
 		for (int i = 0, length = reader.ReadInt32(); i < length; i++)
 		{
 			var res = new AnswerResult();

@@ -615,7 +615,7 @@ public class QuestionControl : KGUI, IGameState {
 
 		var emptyRep = false;
 		if (answer.NextQuestionId > 0 && (float)Help.Random.NextDouble() <= answer.NextQuestionChance) {
-			GameSession.Current.PlannedQuesionId = answer.NextQuestionId;
+			GameSession.Current.PlannedQuestionId = answer.NextQuestionId;
 			
 			emptyRep = true;
 			for (var i = 0; i < answer.Reputation.Length; i++) {
