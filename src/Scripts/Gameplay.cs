@@ -373,7 +373,7 @@ public class Gameplay : UnityObject, IBackCatcher
         _optionalButton.Label.transform.localPosition = new Vector3(-33, -3, -0.1f);
         _optionalButton.OnPressed += (object sender, System.EventArgs e) =>
         {
-            AdHelper.ShowRewaredVideo(res =>
+            AdHelper.ShowRewardedVideo(res =>
             {
                 if (res)
                 {

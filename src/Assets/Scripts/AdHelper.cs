@@ -72,7 +72,7 @@ public static class AdHelper {
 		}
 	}
 	
-	public static void ShowRewaredVideo(Action<bool> callback) {
+	public static void ShowRewardedVideo(Action<bool> callback) {
 		if (!HasRewardedVideo) {
 			if (callback != null)
 				callback(false);

@@ -124,7 +124,7 @@ public class RewardedVideoOffer : GameOffer
 	private void ShowAd()
 	{        
 	    OnBeforeAccepting();
-        AdHelper.ShowRewaredVideo(delegate(bool result) 
+        AdHelper.ShowRewardedVideo(delegate(bool result) 
                                   { 
                                       OnOfferResult(result?GameOfferResultCode.Accepted:GameOfferResultCode.Declined);
                                   });        
