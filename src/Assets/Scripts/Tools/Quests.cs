@@ -147,7 +147,7 @@ public static class Quests {
         Target      = () => Quest.StdTarget(RealPlayer.GoldCrossGained),
     };
 
-    public static Quest Millionare = new Quest {
+    public static Quest Millionaire = new Quest {
         Id          = 12,
         Reward      = 20,
         Key         = "Quest.Millionare",
@@ -156,7 +156,7 @@ public static class Quests {
         Target      = () => Quest.StdTarget(RealPlayer.TotalMoneyIncome),
     };
 
-    public static Quest Billionare = new Quest {
+    public static Quest Billionaire = new Quest {
         Id          = 13,
         Reward      = 30,
         Key         = "Quest.Millionare",
@@ -436,7 +436,7 @@ public static class Quests {
 
     public static Quest[] All = {
         FastGold, Winner, PeopleAudience50, EliteAudience30, ClergyAudience30, ArmyAudience30,
-        SagesAudience30, RascalsAudience30, NearMiss, FastFail, NinthGold, UpTwoGold, Millionare, Billionare, LongLife, Immortal, Jobster,
+        SagesAudience30, RascalsAudience30, NearMiss, FastFail, NinthGold, UpTwoGold, Millionaire, Billionaire, LongLife, Immortal, Jobster,
         Oppressor, SayYes, SayNo, ForThePeople, ForTheElite, ForTheSages, ForTheArmy, ForTheClergy, ForTheRascals,
         GoldRush, GoldenGod, RedZone, FastJailed, HalfLove, Untouchable, UntouchableQueen, Secure, Passion, OneTimeSurvivor, Survivor, Plagues, Wildfire
     };
