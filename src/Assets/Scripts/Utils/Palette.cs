@@ -13,7 +13,7 @@ public static class Palette
     public static readonly Color Darkness = new Color(0.341f, 0.216f, 0.239f); // r = 87, g = 55, b = 61
     public static readonly Color BrightYellow = new Color(1f, 0.871f, 0f);
     public static readonly Color Orange = new Color(1f, 0.641f, 0f);
-    public static readonly Color Millitary = new Color(0.655f, 0.702f, 0.243f); // r = 167, g = 179, b = 62
+    public static readonly Color Military = new Color(0.655f, 0.702f, 0.243f); // r = 167, g = 179, b = 62
     public static readonly Color FireFog = new Color(0.91f, 0.506f, 0f, 0.5f);
     public static readonly Color PlagueFog = new Color(0.616f, 0.69f, 0f, 0.5f);
     public static readonly Color AlmostBlack = new Color(0.149f, 0.149f, 0.149f);

@@ -426,7 +426,7 @@ public class ReportControl : KGUI, IGameState
                     military.transform.parent = _table.transform;
                     military.transform.localPosition = pos;
                     military.transform.Translate(0, 0, -DELAY);
-                    military.Load(GameSession.Current.Factions.Army, Palette.Millitary, 0);
+                    military.Load(GameSession.Current.Factions.Army, Palette.Military, 0);
                     _table[armyRow] = military;
 
                     float delay = DELAY * 5;
