@@ -262,7 +262,7 @@ public class QuestControl : KGUI, IBackCatcher
 		QuestManager.Instance.QuestCompleted = false;
 		_interactable = false;
 		
-		Show(true, (serner, args) => {
+		Show(true, (sender, args) => {
 			
 			KSprite _stamp = new GameObject("Stamp").AddComponent<KSprite>();
 			_stamp.transform.parent = _back.transform;

@@ -23,7 +23,7 @@ public class MMStatisticPage : MMPage
         CreateBackButton();
         BackButton.OnPressed += delegate { _mm.SwithToPage(MainMenuPages.General); };
         float headLevelBottomLine = _guiHeaderLevel - 50;
-        float buttomLineLevel = 170;
+        float bottomLineLevel = 170;
         var cv = new GameObject("Scroll").AddComponent<CarrouselListBox>();
         var ss = new Vector2(Help.ScreenSize.x * 0.8f, 0);
 
@@ -60,7 +60,7 @@ public class MMStatisticPage : MMPage
         var tcd = LoadItem("Cataclysms", LangLibrary.GetText("Stats.Cataclysms"), Player.RealPlayer.Wildfires.ToString());
 
         cv.transform.parent = this.transform;
-        cv.transform.localPosition = new Vector3(Help.ScreenCenter.x, buttomLineLevel + (headLevelBottomLine - buttomLineLevel) * 0.5f, -2);
+        cv.transform.localPosition = new Vector3(Help.ScreenCenter.x, bottomLineLevel + (headLevelBottomLine - bottomLineLevel) * 0.5f, -2);
         cv.Orientation = CarrouselMenu.ScrollOrientation.Vertical;
         cv.Style = CarrouselMenu.ScrollStyle.Round;
         cv.DistanceStep = tcd.Size.y + 40;
