@@ -119,7 +119,7 @@ public class AppDelegate : AppDelegateBase
 
 		GameSession.Current = new GameSession();
 		if (!GameSession.Current.Load()) 
-			GameSession.Current.Fee = -100000;
+			GameSession.Current.Fee = GameConst.DEFAULT_FEE;
 
 		// Load quest control state
 		QuestControl.Load();

@@ -311,7 +311,7 @@ public static class Help
             if (startNew)
             {
                 GameSession.Current = new GameSession();
-                GameSession.Current.Fee = -100000;
+                GameSession.Current.Fee = GameConst.DEFAULT_FEE;
             }
         }
 
