@@ -22,7 +22,7 @@ public class ReputationTutorial : TalkCloud
             _text.FontPath = "Fonts/OfficinaSerifC-Bold";
             _text.Text = LangLibrary.GetText("Tutorial.RepHint" + i);
             if (i == 3)
-                _text.Text = String.Format(Help.MoneyFormat, _text.Text, 20000);
+                _text.Text = String.Format(Help.MoneyFormat, _text.Text, GameConst.GOLD_CROSS_BONUS);
             _text.Color = Color.white;
             _text.HorizontalAlignment = TextLabel.HorizontalAlignment.Left;
             _text.VerticalAlignment = TextLabel.VerticalAlignment.Center;
@@ -62,7 +62,7 @@ public class ReputationTutorial : TalkCloud
                 _xs.FontSize = 40;
                 _xs.FontPath = "Fonts/OfficinaSerifC-Bold";
                 _xs.Color = Palette.Gold;
-                _xs.Text = String.Format(Help.MoneyFormat, "X = {0:N0}", 20000);
+                _xs.Text = String.Format(Help.MoneyFormat, "X = {0:N0}", GameConst.GOLD_CROSS_BONUS);
                 _xs.Load();
                 _warningHint.AddChild(_xs);
                 _warningHint.Sort();
