@@ -92,7 +92,7 @@ public class RewardedVideoOffer : GameOffer
     
     protected override void UpdateView()
     {
-        _txt.Text = "+" + Help.FormatMoney(100000);
+        _txt.Text = "+" + Help.FormatMoney(GameConst.VUNGLE_BONUS);
         _txt.transform.localPosition = new Vector3(-10, 0, -0.1f);
         _icon.transform.localPosition = new Vector3(-180, 14, -0.1f);
         
@@ -134,7 +134,7 @@ public class RewardedVideoOffer : GameOffer
     protected override void OnOfferResult(GameOfferResultCode result)
     {
         if (result == GameOfferResultCode.Accepted)
-            GameSession.Current.Money += 100000;
+            GameSession.Current.Money += GameConst.VUNGLE_BONUS;
         
         base.OnOfferResult(result);
     }
