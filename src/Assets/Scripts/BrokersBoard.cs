@@ -94,7 +94,7 @@ public class BrokersBoard : KGUI, IBackCatcher, IGameState
 	{
 		_levelData = GetLevel(_level);
 		_income = GetIncome();
-		_tapTarget = Help.Random.Next(1500, 2000);
+		_tapTarget = Help.Random.Next(GameConst.MIN_CLICK_VALUE, GameConst.MAX_CLICK_VALUE);
 
 		GameSession.Current.State = GameSession.States.BrokersBoard;
 		Gameplay.Instance.RootControl = this;
@@ -180,7 +180,7 @@ public class BrokersBoard : KGUI, IBackCatcher, IGameState
 
 			if (_taps < _tapTarget) return;
 			_taps = 0;
-			_tapTarget = Help.Random.Next(1500, 2000);
+			_tapTarget = Help.Random.Next(GameConst.MIN_CLICK_VALUE, GameConst.MAX_CLICK_VALUE);
 
 			new GameObject("Gift").AddComponent<BrokerPresent>();
 		};
