@@ -124,7 +124,7 @@ namespace Alpha
       {
         if (_starCoins == -1)
         {
-          _starCoins = DataRoot.GetInt32("Player.Coins", 100);
+          _starCoins = DataRoot.GetInt32("Player.Coins", GameConst.STARTING_COINS);
         }
 
         return _starCoins;
