@@ -169,7 +169,7 @@ public class InAppTokensOffer : InAppOffer
         _mark.Load(OfferAtlas, isRed ? "RedBubble" : "BlueBubble");
         _mark.transform.parent = transform;
         _mark.transform.localPosition = new Vector3(120, 55, -0.3f);
-        _mark.Layer = 8;
+        _mark.Layer = Dialog.LAYER;
         
         if (text != null)
         {
@@ -181,7 +181,7 @@ public class InAppTokensOffer : InAppOffer
             label.Load();
             label.transform.parent = _mark.transform;
             label.transform.localPosition = new Vector3(0, 10f, -4f);
-            label.Layer = 8;
+            label.Layer = Dialog.LAYER;
         }
         
 	}         
@@ -382,7 +382,7 @@ public class InAppTokensOffer : InAppOffer
                                     fakeCoinsCount,
                                     Help.Translate(_icon.transform.position, 0, 0, -5),
             Gameplay.Instance == null? new Vector3(Help.ScreenCenter.x,
-                                    Help.TargetScreenMax.y + 50, -10) : Gameplay.Instance.CoinsPosition, 0, null, 8);                        
+                                    Help.TargetScreenMax.y + 50, -10) : Gameplay.Instance.CoinsPosition, 0, null, Dialog.LAYER);                        
     }
     
     //-------------------------------------------------------------------------
