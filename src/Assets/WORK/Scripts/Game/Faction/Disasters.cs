@@ -9,14 +9,14 @@ public class Disasters : ISerializable
     Disaster _cataclysm;
 
     public Disasters() {
-        ctor(); }
+        Initialize(); }
 
     public Disasters(BinaryReader reader) {
-        ctor();
+        Initialize();
         Deserialize(reader);
     }
 
-    public void ctor()
+    public void Initialize()
     {
         _all = new Disaster[]
         {

@@ -25,14 +25,14 @@ public class Factions : ISerializable
     };
 
     public Factions() {
-        ctor(); }
+        Initialize(); }
 
     public Factions(BinaryReader reader) { 
-        ctor();
+        Initialize();
         Deserialize(reader);
     }
 
-    void ctor()
+    void Initialize()
     {
         _all = new Faction[] { Clergy, Army, People, Elite, Sages, Rascals };
 
