@@ -455,7 +455,7 @@ public class Gameplay : UnityObject, IBackCatcher
 
             var control = new GameObject("Report").AddComponent<ReportControl>();
             control.transform.parent = transform.parent;
-            control.LoadNews(GameSession.Current.AnswerResults[i].ConvertToAswer());
+            control.LoadNews(GameSession.Current.AnswerResults[i].ConvertToAnswer());
 
             CentralButton.Hide();
             GameSession.Current.AnswerResults.RemoveAt(i);

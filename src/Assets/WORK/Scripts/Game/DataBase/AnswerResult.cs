@@ -14,7 +14,7 @@ public struct AnswerResult : ISerializable
 	public bool IsEmpty => Chance <=0;
 
 	//не игровая логика должна быть, но работает нормально.
-	public Answer ConvertToAswer()
+	public Answer ConvertToAnswer()
     {
         return new Answer
         {
