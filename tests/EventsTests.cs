@@ -468,7 +468,7 @@ namespace Tests
                 f.Sages.Jailed = 0;
                 f.Elite.JailedCounter = 2;
                 f.Elite.Jailed = 2;
-                f.Rascals.ActiveDisorder = new Disorder(Disorder.Types.Plot) { DisorderHappend = true };
+                f.Rascals.ActiveDisorder = new Disorder(Disorder.Types.Plot) { DisorderHappened = true };
                 Session.Disasters.War.IsActive = true;
                 f.Army.Reputation = 2;
                 SetRandom(new Draws(1, 0));

@@ -731,7 +731,7 @@ public class Gameplay : UnityObject, IBackCatcher
                     GameSession.Current.RedFactionsCount++;
                 }
             }
-            else if (faction.ActiveDisorder.DisorderHappend)
+            else if (faction.ActiveDisorder.DisorderHappened)
             {
                 if (faction.ActiveDisorder.Aftermath != null)
                     faction.ActiveDisorder = new Disorder(faction.ActiveDisorder.Aftermath.Value);
@@ -1014,7 +1014,7 @@ public class Gameplay : UnityObject, IBackCatcher
                 continue;
 
             if (faction.ActiveDisorder.Type == Disorder.Types.Attempt && faction.Reputation <= 3 ||
-                faction.ActiveDisorder.Type == Disorder.Types.Plot && faction.ActiveDisorder.TurnsLeft <= 0 && !faction.ActiveDisorder.DisorderHappend)
+                faction.ActiveDisorder.Type == Disorder.Types.Plot && faction.ActiveDisorder.TurnsLeft <= 0 && !faction.ActiveDisorder.DisorderHappened)
             {
                 ShowSplash(faction);
                 return true;

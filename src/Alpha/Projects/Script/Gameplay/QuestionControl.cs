@@ -348,12 +348,12 @@ public class QuestionControl : KGUI, IGameState {
 			_question = questionId < 0 ? GetFactionPlotQuestion(_faction) : GetQuestionById(questionId);
 
 			YesAction += () => {
-				_faction.ActiveDisorder.DisorderHappend = true;
+				_faction.ActiveDisorder.DisorderHappened = true;
 				_faction.SetJailed();
 			};
 			
 			NoAction += () => {
-				_faction.ActiveDisorder.DisorderHappend = true;
+				_faction.ActiveDisorder.DisorderHappened = true;
 				RealPlayer.TotalBribes++;
 			};
 		} else {

@@ -18,7 +18,7 @@ public class Disorder : ISerializable
 
 
     public int TurnsLeft;
-    public bool DisorderHappend;
+    public bool DisorderHappened;
     public string SfxPath = string.Empty;
 
 	public bool ManualTrigger;
@@ -65,7 +65,7 @@ public class Disorder : ISerializable
                 break;
 		}
 
-        DisorderHappend = false;
+        DisorderHappened = false;
     }
 
 
@@ -73,7 +73,7 @@ public class Disorder : ISerializable
     {
         writer.Write((byte)Type);
         writer.Write(TurnsLeft);
-        writer.Write(DisorderHappend);
+        writer.Write(DisorderHappened);
     }
 
     public void Deserialize(BinaryReader reader)
@@ -81,7 +81,7 @@ public class Disorder : ISerializable
         Type = (Types)reader.ReadByte();
         CreateDisorder();
         TurnsLeft = reader.ReadInt32();
-		DisorderHappend = reader.ReadBoolean();
+		DisorderHappened = reader.ReadBoolean();
     }
 
     public Disorder Clone()
@@ -89,7 +89,7 @@ public class Disorder : ISerializable
 		return new Disorder(Type)
 		{
 			TurnsLeft = TurnsLeft,
-			DisorderHappend = DisorderHappend,
+			DisorderHappened = DisorderHappened,
 		};
 	}
 
