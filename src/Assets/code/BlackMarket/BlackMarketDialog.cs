@@ -271,7 +271,7 @@ public class BlackMarketDialog : BaseAnimationDialog
                 _panel.Sort();
 
                 (_panel[4] as InAppTokensOffer).UnloadMark();
-                (newOffer as InAppTokensOffer).LoadMark(LangLibrary.GetText("Market.Best"), false);
+                newOffer.LoadMark(LangLibrary.GetText("Market.Best"), false);
             }
 
             OnOfferResult(null, result);
