@@ -37,7 +37,7 @@ public class MainMenuController : KGUI, IBackCatcher
         verPos.z = -4;
         _txtVersion.transform.localPosition = verPos;
         // create main menu page
-        SwithToPage(MainMenuPages.General);
+        SwitchToPage(MainMenuPages.General);
 
         if (!SoundManager.Instance.IsMusicPlaying)
         {
@@ -57,7 +57,7 @@ public class MainMenuController : KGUI, IBackCatcher
         base.OnDestroy();
     }
 
-    public void SwithToPage(MainMenuPages page)
+    public void SwitchToPage(MainMenuPages page)
     {
         // init new page
         MMPage newPage = null;

@@ -22,7 +22,7 @@ public class MMAchievementsPage : MMPage
 		BackButton.transform.Translate(100, 0, 0);
         BackButton.OnPressed += delegate(object sender, System.EventArgs e)
         {
-			_mm.SwithToPage(MainMenuPages.General);
+			_mm.SwitchToPage(MainMenuPages.General);
         };
 
 		KSpriteButton achievementsButton = new GameObject("achv").AddComponent<KSpriteButton>();

@@ -40,7 +40,7 @@ public class MMGeneralPage : MMPage
 		_btnAchievements.Load();
         _btnAchievements.OnPressed += delegate(object sender, System.EventArgs e)
         {
-			_mm.SwithToPage(MainMenuPages.Achievements);
+			_mm.SwitchToPage(MainMenuPages.Achievements);
         };
 
 		pos.x += iconOffset;
@@ -54,7 +54,7 @@ public class MMGeneralPage : MMPage
 		_btnStatistic.Load();
 		_btnStatistic.OnPressed += delegate(object sender, System.EventArgs e)
 		{
-			_mm.SwithToPage(MainMenuPages.Statistic);
+			_mm.SwitchToPage(MainMenuPages.Statistic);
 		};
 
 		pos.x += iconOffset;
@@ -84,7 +84,7 @@ public class MMGeneralPage : MMPage
 		_btnOptions.Load();
         _btnOptions.OnPressed += delegate(object sender, System.EventArgs e)
         {
-			_mm.SwithToPage(MainMenuPages.Options);
+			_mm.SwitchToPage(MainMenuPages.Options);
         };
 		
 		pos.x = Help.ScreenCenter.x;

@@ -34,7 +34,7 @@ public class MMOptionsPage : MMPage
 		CreateBackButton();
 		BackButton.OnPressed += delegate(object sender, System.EventArgs e)
         {
-            _mm.SwithToPage(MainMenuPages.General);
+            _mm.SwitchToPage(MainMenuPages.General);
         };
 
         float level = _guiHeaderLevel - 130;

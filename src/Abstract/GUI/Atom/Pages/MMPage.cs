@@ -69,7 +69,7 @@ public abstract class MMPage : KGUI
 
 	protected internal virtual void OnBackButtonPressed(MainMenuController mm)
 	{
-        mm.SwithToPage(MainMenuPages.General);
+        mm.SwitchToPage(MainMenuPages.General);
 	}
 
 	protected virtual void Update()

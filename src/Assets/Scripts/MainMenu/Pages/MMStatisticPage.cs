@@ -21,7 +21,7 @@ public class MMStatisticPage : MMPage
         pageIcon.Load("Atlases/MainMenu/MainMenu", "Stats");
         // create back button
         CreateBackButton();
-        BackButton.OnPressed += delegate { _mm.SwithToPage(MainMenuPages.General); };
+        BackButton.OnPressed += delegate { _mm.SwitchToPage(MainMenuPages.General); };
         float headLevelBottomLine = _guiHeaderLevel - 50;
         float bottomLineLevel = 170;
         var cv = new GameObject("Scroll").AddComponent<CarrouselListBox>();
