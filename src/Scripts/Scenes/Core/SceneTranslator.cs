@@ -4,12 +4,12 @@ public class SceneTranslator {
     public AsyncOperation SceneLoading;
     public GameObject     OldScene;
     public GameObject     NewScene;
-    public bool           OperationCompete;
+    public bool           OperationComplete;
 
 
     public virtual void AnimateTranslation() {
         Object.Destroy(OldScene);
         SceneLoading     = null;
-        OperationCompete = true;
+        OperationComplete = true;
     }
 }

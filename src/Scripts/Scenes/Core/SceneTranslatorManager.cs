@@ -32,7 +32,7 @@ public class SceneTranslatorManager : MonoBehaviour
         if (translator.OldScene != null)
         {
             translator.AnimateTranslation();
-            while (!translator.OperationCompete)
+            while (!translator.OperationComplete)
                 yield return null;
         }
         TransitionInProgress = false;
