@@ -278,7 +278,7 @@ public class FactionReport : KSprite {
 
 					if (cross == null) continue;
 
-					Animations.DropDown(cross, 0.20f * (i - start), IncreseCounter);
+					Animations.DropDown(cross, 0.20f * (i - start), IncreaseCounter);
 
 					//Show friendly animation for overflow
 					if (end > GameConst.REPUTATION_MAX_TWICE && i < end - 1)
@@ -287,7 +287,7 @@ public class FactionReport : KSprite {
 				} 
 				else 
 				{
-					Animations.DropDown(CreateCross(i, positiveColor), 0.20f * (i - start), IncreseCounter);
+					Animations.DropDown(CreateCross(i, positiveColor), 0.20f * (i - start), IncreaseCounter);
 				}
 			}
 			
@@ -303,7 +303,7 @@ public class FactionReport : KSprite {
 		{	
 			for (int i = start - 1; i >= end; i--)  
 			{
-				Animations.ShadeVoid(Items[i], 0.05f * (start - i), DecreseCounter);
+				Animations.ShadeVoid(Items[i], 0.05f * (start - i), DecreaseCounter);
 			}
 			
 			if (start > 3 && end <= 3)
@@ -324,7 +324,7 @@ public class FactionReport : KSprite {
 		return end;
 	}
 
-	protected void IncreseCounter() 
+	protected void IncreaseCounter() 
 	{
 		if (this.changes.Value == -1) this.changes.Color = normalColor;
 		else if (this.changes.Value > -1) this.changes.Color = positiveColor;
@@ -335,7 +335,7 @@ public class FactionReport : KSprite {
 		SoundManager.Instance.PlaySfx("Audio/SFX/ui_x_appear");
 	}
 
-	protected void DecreseCounter() 
+	protected void DecreaseCounter() 
 	{
 		if (this.changes.Value <= 1) 
 		{
