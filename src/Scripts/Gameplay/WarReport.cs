@@ -44,8 +44,8 @@ public class WarReport : FactionReport
             {
                 if (!live)
                 {
-                    float offfset = ((xSize.x + offset) * 9) / (Faction.Reputation - 10 - 1) - xSize.x;
-                    c.transform.localPosition = new Vector3(num * (xSize.x + offfset), -xSize.y - offset * 0.5f, 0);
+                    float diffWidth = ((xSize.x + offset) * 9) / (Faction.Reputation - 10 - 1) - xSize.x;
+                    c.transform.localPosition = new Vector3(num * (xSize.x + diffWidth), -xSize.y - offset * 0.5f, 0);
                 }
                 else
                     c.transform.localPosition = new Vector3(9 * (xSize.x + offset), -xSize.y - offset * 0.5f, 0);
