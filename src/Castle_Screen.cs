@@ -54,7 +54,7 @@ public class CastleScreen : KGUI, IBackCatcher {
 		_village.transform.localPosition = new Vector3(0,-327,-0.1f); 
 		
 
-		Vector3 cntPos = Gameplay.Instance.TurnsPositon;
+		Vector3 cntPos = Gameplay.Instance.TurnsPosition;
 		cntPos.z = Gameplay.Instance.TopPanel.transform.position.z + 0.5f;
 		_counterBack = new GameObject("CounterBack").AddComponent<KSprite>();
 		_counterBack.transform.parent = Gameplay.Instance.TopPanel.transform;

@@ -56,7 +56,7 @@ public class Gameplay : UnityObject, IBackCatcher
         }
     }
 
-    public Vector3 MoneyPositon
+    public Vector3 MoneyPosition
     {
         get
         {
@@ -64,7 +64,7 @@ public class Gameplay : UnityObject, IBackCatcher
         }
     }
 
-    public Vector3 TurnsPositon
+    public Vector3 TurnsPosition
     {
         get
         {

@@ -174,7 +174,7 @@ public class BrokersBoard : KGUI, IBackCatcher, IGameState
 			});
 			MoneyPuff.Show(MoneyPuff.Types.Coins, Help.Random.Next(3, 6),
 				SceneController.Instance.camera.ScreenToWorldPoint(tap.ScreenPosition), 
-				Gameplay.Instance.MoneyPositon, 0f, callBack);
+				Gameplay.Instance.MoneyPosition, 0f, callBack);
 
 			_taps++;
 
@@ -376,7 +376,7 @@ public class BrokersBoard : KGUI, IBackCatcher, IGameState
 		});
 		MoneyPuff.Show(MoneyPuff.Types.Coins, 3, 
 			Help.Translate(_moneyPile[_moneyPile.Count - 1].transform.position, 0f, 0f, -7f),
-			Gameplay.Instance.MoneyPositon, 0f, callBack);
+			Gameplay.Instance.MoneyPosition, 0f, callBack);
 
 		SoundManager.Instance.PlaySfx("Audio/SFX/ui_buy");
 
@@ -387,7 +387,7 @@ public class BrokersBoard : KGUI, IBackCatcher, IGameState
 			{
 				MoneyPuff.Show(MoneyPuff.Types.Coins, 3,
 					Help.Translate(_moneyPile[1].transform.position, 0f, 0f, -7f),
-					Gameplay.Instance.MoneyPositon, _moneyPile.Count * step);
+					Gameplay.Instance.MoneyPosition, _moneyPile.Count * step);
 			}
 
 			inc = !inc;
