@@ -69,9 +69,9 @@ public class TitledCounter : KCounterText
     {
         get
         {
-            Vector2 titleSize = Label.Size;
-            Vector2 textSize = _title.Label.Size;
-            return new Vector2(System.Math.Max(titleSize.x, textSize.x), titleSize.y + textSize.y + V_OFFSET);
+            Vector2 textSize = Label.Size;
+            Vector2 titleSize = _title.Label.Size;
+            return new Vector2(System.Math.Max(textSize.x, titleSize.x), textSize.y + titleSize.y + V_OFFSET);
         }
     }
 
