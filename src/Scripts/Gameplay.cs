@@ -851,7 +851,7 @@ public class Gameplay : UnityObject, IBackCatcher
 
             GameSession.Current.Money += GameSession.Current.Fee;
             GameSession.Current.ResetFee();
-            GameSession.Current.Fee = -100000;
+            GameSession.Current.Fee = GameConst.DEFAULT_FEE;
 
             UpdateDisorders(skippedByNews);
             UpdateMusic();
