@@ -1043,12 +1043,12 @@ public class Gameplay : UnityObject, IBackCatcher
         //Деньги
         if (GameSession.Current.Money <= 0)
         {
-            int multiplier = GameSession.Current.Money / -1000000 + 1;
+            int multiplier = GameSession.Current.Money / -GameConst.MONEY_FOR_STARS + 1;
             SceneController.Instance.DialogsPool.ShowDialog(Dialogs.BuyMoney(multiplier, res =>
             {
                 if (res == DialogResult.Positive)
                 {
-                    GameSession.Current.Money += 1000000 * multiplier;
+                    GameSession.Current.Money += GameConst.MONEY_FOR_STARS * multiplier;
                     CheckCastleAndStartAudience(skippedByNews);
                 }
                 else
