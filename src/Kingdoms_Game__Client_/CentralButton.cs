@@ -255,7 +255,7 @@ public class CentralButton : KSpriteButton
 							{
 								if (res != DialogResult.Okay) return;
 
-								Alpha.Player.RealPlayer.Consul += 10;
+								Alpha.Player.RealPlayer.Consul += GameConst.CONSULS_IN_PACK;
                                 InvokePress();
 							})
 						);
