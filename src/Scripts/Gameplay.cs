@@ -660,7 +660,7 @@ public class Gameplay : UnityObject, IBackCatcher
             {
                 case Disorder.Types.Plot:
                     {
-                        if (faction.Reputation >= 4)
+                        if (faction.Reputation >= GameConst.REPUTATION_SAFE_ZONE)
                         {
                             AchievementProgress.IncreaseBy(Achievements.Plots, 1);
                             AchievementProgress.IncreaseBy(Achievements.Conqueror, 1);
@@ -672,7 +672,7 @@ public class Gameplay : UnityObject, IBackCatcher
                     }
                 case Disorder.Types.Revolution:
                     {
-                        if (faction.Reputation >= 4)
+                        if (faction.Reputation >= GameConst.REPUTATION_SAFE_ZONE)
                         {
                             faction.ActiveDisorder = null;
                             continue;
@@ -721,9 +721,9 @@ public class Gameplay : UnityObject, IBackCatcher
                     faction.JailedCounter = 0;
                 }
                 // Проверяем недовольство
-                else if (faction.Reputation <= 3 && Help.Random.Next(2) == 0)
+                else if (faction.Reputation <= GameConst.REPUTATION_WARNING_LEVEL && Help.Random.Next(2) == 0)
                     faction.ActiveDisorder = new Disorder(Disorder.Types.Plot);
-                else if (faction.Reputation <= 3)
+                else if (faction.Reputation <= GameConst.REPUTATION_WARNING_LEVEL)
                 {
                     faction.PopularPassion = 0;
                     faction.ActiveDisorder = new Disorder(Disorder.Types.Revolution);
@@ -842,7 +842,7 @@ public class Gameplay : UnityObject, IBackCatcher
                     {
                         RealPlayer.SetWasGold(GameSession.Current.Factions[i]);
                     }
-                    if (GameSession.Current.Factions[i].Reputation <= 3)
+                    if (GameSession.Current.Factions[i].Reputation <= GameConst.REPUTATION_WARNING_LEVEL)
                     {
                         RealPlayer.SetWasRed(GameSession.Current.Factions[i]);
                     }
@@ -1013,7 +1013,7 @@ public class Gameplay : UnityObject, IBackCatcher
             if (faction.ActiveDisorder == null)
                 continue;
 
-            if (faction.ActiveDisorder.Type == Disorder.Types.Attempt && faction.Reputation <= 3 ||
+            if (faction.ActiveDisorder.Type == Disorder.Types.Attempt && faction.Reputation <= GameConst.REPUTATION_WARNING_LEVEL ||
                 faction.ActiveDisorder.Type == Disorder.Types.Plot && faction.ActiveDisorder.TurnsLeft <= 0 && !faction.ActiveDisorder.DisorderHappened)
             {
                 ShowSplash(faction);
@@ -1141,7 +1141,7 @@ public class Gameplay : UnityObject, IBackCatcher
         }
         for (int i = 0; i < GameSession.Current.Factions.Length; i++)
         {
-            if (GameSession.Current.Factions[i].Reputation <= 3)
+            if (GameSession.Current.Factions[i].Reputation <= GameConst.REPUTATION_WARNING_LEVEL)
             {
                 if (Bgm != BGM.Warning)
                 {

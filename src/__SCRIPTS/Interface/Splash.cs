@@ -27,7 +27,7 @@ public class Splash : KGUI, IGameState
         _isActiveConsul = isActiveConsul;
         if (_faction.ActiveDisorder != null &&  
             ((_faction.ActiveDisorder.Type != Disorder.Types.Attempt && _faction.ActiveDisorder.TurnsLeft <= 0) ||
-            (_faction.ActiveDisorder.Type == Disorder.Types.Attempt && faction.Reputation <= 3)))
+            (_faction.ActiveDisorder.Type == Disorder.Types.Attempt && faction.Reputation <= GameConst.REPUTATION_WARNING_LEVEL)))
         {
             _activeDisorder = _faction.ActiveDisorder;
             _sfxPath = _activeDisorder.SfxPath;

@@ -71,7 +71,7 @@ public class FactionButton : KSpriteButton
 		} 
 		else if (Faction.Reputation > 10) 
 			NormalSpritePath = "FactionBackGold";
-		else if (Faction.Reputation <= 3) 
+		else if (Faction.Reputation <= GameConst.REPUTATION_WARNING_LEVEL) 
 			NormalSpritePath = "FactionBackRed";
 		else 
 			NormalSpritePath = "FactionBackNormal";

@@ -101,7 +101,7 @@ public class FactionReport : KSprite {
 		{
 			for (int i = 0; i < faction.Reputation - changes; i++)
 			{
-				CreateCross(i, faction.Reputation - changes <= 3 ? Palette.SoftRed : 
+				CreateCross(i, faction.Reputation - changes <= GameConst.REPUTATION_WARNING_LEVEL ? Palette.SoftRed : 
 				            faction.Jailed > 0 ? Palette.NeutralRepLight : this.normalColor);
 			}
 
@@ -243,7 +243,7 @@ public class FactionReport : KSprite {
 		if (vis > 0) 
 		{
 			//From red zone
-			if (start <= 3 && end > 3) 
+			if (start <= GameConst.REPUTATION_WARNING_LEVEL && end > GameConst.REPUTATION_WARNING_LEVEL) 
 			{
 				for (int i = 0; i < start; i++)
 				{
@@ -306,7 +306,7 @@ public class FactionReport : KSprite {
 				Animations.ShadeVoid(Items[i], 0.05f * (start - i), DecreaseCounter);
 			}
 			
-			if (start > 3 && end <= 3)
+			if (start > GameConst.REPUTATION_WARNING_LEVEL && end <= GameConst.REPUTATION_WARNING_LEVEL)
 			{
 				for (int i = end - 1; i >= 0; i--)
 				{

@@ -188,9 +188,9 @@ public class ReportControl : KGUI, IGameState
                     }
                 }
 
-                if (faction.Reputation > 3)
+                if (faction.Reputation > GameConst.REPUTATION_WARNING_LEVEL)
                 {
-                    if (faction.Reputation + answer.Value.Reputation[i] <= 3)
+                    if (faction.Reputation + answer.Value.Reputation[i] <= GameConst.REPUTATION_WARNING_LEVEL)
                     {
                         faction.Warnings++;
                         AchievementProgress.IncreaseBy(Achievements.XXX, 1); 
@@ -317,7 +317,7 @@ public class ReportControl : KGUI, IGameState
             {
                 var value = _table[i].UpdateValue(delta, true);
                 gold |= value > 10;
-                red |= value <= 3;
+                red |= value <= GameConst.REPUTATION_WARNING_LEVEL;
                 if (value > maxRep)
                 {
                     maxRep = value;

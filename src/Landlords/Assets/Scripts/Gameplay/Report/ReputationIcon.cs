@@ -32,7 +32,7 @@ public class ReputationIcon : KSprite
 
         // Color
         _back.Color = faction.Reputation + reputation > 10 ? Palette.DarkGold
-            : faction.Reputation + reputation <= 3 ? Palette.DarkRed : Palette.NeutralRep;
+            : faction.Reputation + reputation <= GameConst.REPUTATION_WARNING_LEVEL ? Palette.DarkRed : Palette.NeutralRep;
         if (isShade)
         {
             _back.Color = new Color(_back.Color.r + (0.05f), _back.Color.g + (0.05f),
