@@ -166,7 +166,7 @@ public class CarrouselMenu : KGUI {
 		_lCollider.transform.parent = transform;
 		_lCollider.transform.Translate(0,0,-0.2f);
 
-		_pan = this.gameObject.AddComponent<PanGesture>();
+		_pan = gameObject.AddComponent<PanGesture>();
 		_pan.StateChanged += (object sender, GestureStateChangeEventArgs args) => {
 			// Pass if touch interactions are off
 			if (!UserInteractive) return;

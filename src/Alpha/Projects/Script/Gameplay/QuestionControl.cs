@@ -647,7 +647,7 @@ public class QuestionControl : KGUI, IGameState {
 			}
 			
 			ReportControl report = new GameObject("Report").AddComponent<ReportControl>();
-			report.transform.parent = this.transform.parent;
+			report.transform.parent = transform.parent;
 			report.Load(answer, _isActiveConsul);
 			Gameplay.Instance.CentralButton.Hide();
 			Destroy(1);
