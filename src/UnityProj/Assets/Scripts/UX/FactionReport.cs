@@ -432,7 +432,7 @@ public class FactionReport : KSprite {
 		RunAction(
 			new ActionSequence(new ActionDelay(2f),
 			                   new ActionCallFunc( (arg) => SoundManager.Instance.PlaySfx("Audio/SFX/ui_faction_explode")),
-				               new ActionEaseExponentialOut(new ActionRotateBy(new Vector3(0,0,(float)(Help.Random.Next(-10, 10))), 1.0f)),
+				               new ActionEaseExponentialOut(new ActionRotateBy(new Vector3(0,0,Help.Random.Next(-10, 10)), 1.0f)),
 			                   new ActionCallFunc(delegate(IActionTarget arg) 
 			                                      {
 				               						if (callBack != null) callBack();

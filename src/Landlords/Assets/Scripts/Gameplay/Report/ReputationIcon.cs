@@ -35,8 +35,8 @@ public class ReputationIcon : KSprite
             : faction.Reputation + reputation <= GameConst.REPUTATION_WARNING_LEVEL ? Palette.DarkRed : Palette.NeutralRep;
         if (isShade)
         {
-            _back.Color = new Color(_back.Color.r + (0.05f), _back.Color.g + (0.05f),
-                _back.Color.b + (0.05f), _back.Color.a);
+            _back.Color = new Color(_back.Color.r + 0.05f, _back.Color.g + 0.05f,
+                _back.Color.b + 0.05f, _back.Color.a);
         }
 
         _repBack = new GameObject("RepBack").AddComponent<KSprite>();
