@@ -43,7 +43,7 @@ public class Gameplay : UnityObject, IBackCatcher
     private KGUI _loading;
     private bool _isFire;
     private bool _isClouds;
-    private bool _topPanelHided;
+    private bool _topPanelHidden;
     private FallingBombsEffect _bombShadows;
     private bool _isBombing;
     private int _lastVungleTurn = -2;
@@ -763,20 +763,20 @@ public class Gameplay : UnityObject, IBackCatcher
 
     public void HideTopPanel()
     {
-        if (_topPanelHided)
+        if (_topPanelHidden)
             return;
 
         TopPanel.RunAction(new ActionEaseBackIn(new ActionPositionTo(-Help.TargetScreenCenter.x, Help.ScreenCenter.y - GameConst.GUI_TOP + 75, -3f, .4f)));
-        _topPanelHided = true;
+        _topPanelHidden = true;
     }
 
     public void ShowTopPanel()
     {
-        if (!_topPanelHided)
+        if (!_topPanelHidden)
             return;
 
         TopPanel.RunAction(new ActionEaseBounceOut(new ActionPositionTo(-Help.TargetScreenCenter.x, Help.ScreenCenter.y - GameConst.GUI_TOP - 63, -3f, 0.7f)));
-        _topPanelHided = false;
+        _topPanelHidden = false;
     }
 
     public void HideGui()
