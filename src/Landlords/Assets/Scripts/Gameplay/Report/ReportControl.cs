@@ -179,12 +179,12 @@ public class ReportControl : KGUI, IGameState
                 {
                     if (faction.Reputation + answer.Value.Reputation[i] > 10)
                     {
-                        var c = answer.Value.Reputation[i];
+                        var goldCrosses = answer.Value.Reputation[i];
                         if (faction.Reputation < 10)
                         {
-                            c -= 10 - faction.Reputation;
+                            goldCrosses -= 10 - faction.Reputation;
                         }
-                        RealPlayer.SetGoldCount(faction, RealPlayer.GetGoldCount(faction) + c);
+                        RealPlayer.SetGoldCount(faction, RealPlayer.GetGoldCount(faction) + goldCrosses);
                     }
                 }
 
