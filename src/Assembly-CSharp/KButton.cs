@@ -129,7 +129,7 @@ public class KButton : KGUI
 	{
 		get
 		{
-			return (!(Label == null)) ? Label.Text : _text;
+			return (Label != null) ? Label.Text : _text;
 		}
 		set
 		{
@@ -232,6 +232,6 @@ public class KButton : KGUI
 	protected virtual void OnUnpress()
 	{
 		State = KButton.States.Normal;
-		SoundManager.Instance.PlaySfx((!(ClickSfx != null)) ? ClickDefaultSfx : ClickSfx, false);
+		SoundManager.Instance.PlaySfx((ClickSfx == null) ? ClickDefaultSfx : ClickSfx, false);
 	}
 }

@@ -38,6 +38,6 @@ public class KComboButton : KIconButton
 
 	protected override void OnUnpress()
 	{
-		SoundManager.Instance.PlaySfx((!(ClickSfx != null)) ? KButton.ClickDefaultSfx : ClickSfx, false);
+		SoundManager.Instance.PlaySfx((ClickSfx == null) ? KButton.ClickDefaultSfx : ClickSfx, false);
 	}
 }

@@ -40,7 +40,7 @@ public class KGUI : ActionObject
 	{
 		_isLoaded = true;
 		MeshRenderer meshRenderer = base.gameObject.GetComponent<MeshRenderer>();
-		if (!(meshRenderer == null))
+		if (meshRenderer != null)
 		{
 			meshRenderer.shadowCastingMode = ShadowCastingMode.Off;
 			meshRenderer.receiveShadows = false;

@@ -66,7 +66,7 @@ public class WaitingDialog : BaseAnimationDialog
 	{
 		get
 		{
-			return (!(_indicator != null)) ? base.OnBackButtonPressed : null;
+			return (_indicator == null) ? base.OnBackButtonPressed : null;
 		}
 	}
 

@@ -97,7 +97,7 @@ public class FullVersionDialog : BaseAnimationDialog
 
 	protected void LockInterface()
 	{
-		if (!(_indicator != null))
+		if (_indicator == null)
 		{
 			Alpha.SceneController.Instance.TouchEnabled = false;
 			_okButton.State = KButton.States.Disabled;
@@ -113,7 +113,7 @@ public class FullVersionDialog : BaseAnimationDialog
 
 	protected void UnlockInterface()
 	{
-		if (!(_indicator == null))
+		if (_indicator != null)
 		{
 			Alpha.SceneController.Instance.TouchEnabled = true;
 			_okButton.State = KButton.States.Normal;
