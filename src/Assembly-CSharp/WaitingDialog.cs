@@ -44,7 +44,7 @@ public class WaitingDialog : BaseAnimationDialog
 		_indicator.Color = Palette.AlmostBlack;
 		_button = new GameObject("ResetHintsButton").AddComponent<KSpriteButton>();
 		_button.transform.parent = base.transform;
-		_button.transform.localPosition = new Vector3(0f, (0f - _back.Size.y) * 0.5f + 150f, -0.1f);
+		_button.transform.localPosition = new Vector3(0f, -_back.Size.y * 0.5f + 150f, -0.1f);
 		_button.CollectionPath = "Atlases/Dialogs/Dialogs";
 		_button.NormalSpritePath = "GreenButton";
 		_button.FontPath = "Fonts/OfficinaSerifC-Bold";
