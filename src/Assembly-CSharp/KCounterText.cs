@@ -43,7 +43,7 @@ public class KCounterText : KText
 		_progress -= Time.deltaTime * 2f;
 		if (_progress > 0f)
 		{
-			_currentValue = _startedValue + (int)((float)(_actualValue - _startedValue) * (1f - _progress));
+			_currentValue = _startedValue + (int)((_actualValue - _startedValue) * (1f - _progress));
 		}
 		else
 		{
