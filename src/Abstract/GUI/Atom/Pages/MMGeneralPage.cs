@@ -31,7 +31,7 @@ public class MMGeneralPage : MMPage
 		pos.y = _guiTopLevel;
 		pos.z = 0;
 
-		_btnAchievements = new GameObject("AchievementsButton").gameObject.AddComponent<KSpriteButton>();
+		_btnAchievements = new GameObject("AchievementsButton").AddComponent<KSpriteButton>();
 		_btnAchievements.transform.parent = transform;
 		_btnAchievements.transform.localPosition = pos;
 		_btnAchievements.CollectionPath = "Atlases/MainMenu/MainMenu";
@@ -45,7 +45,7 @@ public class MMGeneralPage : MMPage
 
 		pos.x += iconOffset;
 
-		_btnStatistic = new GameObject("StatisticButton").gameObject.AddComponent<KSpriteButton>();
+		_btnStatistic = new GameObject("StatisticButton").AddComponent<KSpriteButton>();
 		_btnStatistic.transform.parent = transform;
 		_btnStatistic.transform.localPosition = pos;
 		_btnStatistic.CollectionPath = "Atlases/MainMenu/MainMenu";
@@ -61,7 +61,7 @@ public class MMGeneralPage : MMPage
 		
 		if (!Player.RealPlayer.IsApplicationRated)
 		{
-			_btnRate = new GameObject("RateButton").gameObject.AddComponent<KSpriteButton>();
+			_btnRate = new GameObject("RateButton").AddComponent<KSpriteButton>();
 			_btnRate.transform.parent = transform;
 			_btnRate.transform.localPosition = pos;
 			_btnRate.CollectionPath = "Atlases/MainMenu/MainMenu";
@@ -75,7 +75,7 @@ public class MMGeneralPage : MMPage
 			pos.x += iconOffset;
 		}
 
-		_btnOptions = new GameObject("OptionsButton").gameObject.AddComponent<KSpriteButton>();
+		_btnOptions = new GameObject("OptionsButton").AddComponent<KSpriteButton>();
 		_btnOptions.transform.parent = transform;
 		_btnOptions.transform.localPosition = pos;
 		_btnOptions.CollectionPath = "Atlases/MainMenu/MainMenu";
@@ -103,9 +103,9 @@ public class MMGeneralPage : MMPage
 		_name.transform.localPosition = pos;
 
 		pos.y -= 200;
-		_btnCampaign = new GameObject("Campaign").gameObject.AddComponent<KSpriteButton>();
+		_btnCampaign = new GameObject("Campaign").AddComponent<KSpriteButton>();
 		_btnCampaign.transform.parent = transform;
-		_btnCampaign.transform.localPosition = Help.Translate(pos, 0, 0, -0.1f); ;
+		_btnCampaign.transform.localPosition = Help.Translate(pos, 0, 0, -0.1f);
 		_btnCampaign.FontPath = "Fonts/OfficinaSerifC-Bold";
 		_btnCampaign.FontSize = 70;
 		_btnCampaign.TextColor = Color.black;
@@ -119,7 +119,7 @@ public class MMGeneralPage : MMPage
 			StartGame();
         };
 
-		_btnFb = new GameObject("Fb").gameObject.AddComponent<KSpriteButton>();
+		_btnFb = new GameObject("Fb").AddComponent<KSpriteButton>();
 		_btnFb.CollectionPath = "Atlases/MainMenu/MainMenu";
 		_btnFb.NormalSpritePath = "Fb1";
 		_btnFb.NormalColor = Color.white;
