@@ -21,7 +21,7 @@ public class DialogsPool
 		Camera = GameObject.Instantiate(Resources.Load<GameObject>("Prefabs/modalCamera"));
 		Camera.transform.position = Help.ScreenCenter;
 		Camera.SetActive(false);
-		GameObject.DontDestroyOnLoad(Camera.gameObject);
+		GameObject.DontDestroyOnLoad(Camera);
         
 		BoxCollider2D area = Camera.AddComponent<BoxCollider2D>();
 		area.size = Help.TargetScreenSize;

@@ -82,7 +82,7 @@ public class GameOverDialog : PopupDialog
 			lostReasonDialog.AnimateIn();
 			lostReasonDialog.Callback += delegate
 			{
-				Object.Destroy(whyContainer.gameObject);
+				Object.Destroy(whyContainer);
 			};
 		}
 	}
