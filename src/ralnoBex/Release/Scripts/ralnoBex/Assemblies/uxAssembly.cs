@@ -173,7 +173,7 @@ public class uxAssembly : uxAssemblyBase
     public string GetApplicationHttpUrl(string appId = null)
     {
         if (string.IsNullOrEmpty(appId)) { appId = uxAssembly.Instance.BundleId; }
-        return string.Format("http://play.google.com/store/apps/details?id={0}", appId);;
+        return string.Format("http://play.google.com/store/apps/details?id={0}", appId);
     }
 
     public string GetApplicationStoreUrl(string appId = null)
