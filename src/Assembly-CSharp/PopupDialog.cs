@@ -71,7 +71,7 @@ public class PopupDialog : BaseAnimationDialog
 
 	protected void Load(string title, string text, string art, bool isRed, DialogHandler result, string openSfx = null, bool slicedBack = false)
 	{
-		base.gameObject.layer = 8;
+		base.gameObject.layer = LAYER;
 		Back = (slicedBack ? base.gameObject.AddComponent<KSlicedSprite>() : base.gameObject.AddComponent<KSprite>());
 		Back.transform.parent = base.transform;
 		Back.transform.localPosition = new Vector3(0f, 0f, 0f);
@@ -80,19 +80,19 @@ public class PopupDialog : BaseAnimationDialog
 		{
 			Art = new GameObject("Art").AddComponent<KSprite>();
 			Art.transform.parent = Back.transform;
-			Art.gameObject.layer = 8;
+			Art.gameObject.layer = LAYER;
 			Art.transform.localPosition = new Vector3(0f, 50f, -0.1f);
 			Art.Load(_artAtlas, art);
 		}
 		if (!string.IsNullOrEmpty(title))
 		{
 			TitleBack = new GameObject("TitleBack").AddComponent<KSprite>();
-			TitleBack.gameObject.layer = 8;
+			TitleBack.gameObject.layer = LAYER;
 			TitleBack.transform.parent = Back.transform;
 			TitleBack.transform.localPosition = new Vector3(0f, 25f, -0.2f);
 			TitleBack.Load("Atlases/Dialogs/Dialogs", "TitleBack");
 			Title = new GameObject("Title").AddComponent<KText>();
-			Title.gameObject.layer = 8;
+			Title.gameObject.layer = LAYER;
 			Title.transform.parent = TitleBack.transform;
 			Title.transform.localPosition = new Vector3(0f, 0f, -2f);
 			Title.FontPath = "Fonts/OfficinaSerifC-Bold";
@@ -104,7 +104,7 @@ public class PopupDialog : BaseAnimationDialog
 		if (!string.IsNullOrEmpty(text))
 		{
 			Text = new GameObject("Text").AddComponent<KText>();
-			Text.gameObject.layer = 8;
+			Text.gameObject.layer = LAYER;
 			Text.transform.parent = Back.transform;
 			Text.transform.localPosition = new Vector3(0f, -120f, -2f);
 			Text.FontPath = "Fonts/OfficinaSerifC-Bold";
@@ -123,7 +123,7 @@ public class PopupDialog : BaseAnimationDialog
 	{
 		CloseButton = new GameObject("CloseButton").AddComponent<KSpriteButton>();
 		CloseButton.transform.parent = Back.transform;
-		CloseButton.gameObject.layer = 8;
+		CloseButton.gameObject.layer = LAYER;
 		CloseButton.CollectionPath = "Atlases/Dialogs/Dialogs";
 		CloseButton.NormalSpritePath = "CloseButton";
 		CloseButton.NormalColor = color;

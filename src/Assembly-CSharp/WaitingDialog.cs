@@ -21,13 +21,13 @@ public class WaitingDialog : BaseAnimationDialog
 	private void Load(DialogHandler result)
 	{
 		_back = new GameObject("Back").AddComponent<KSlicedSprite>();
-		_back.Layer = 8;
+		_back.Layer = LAYER;
 		_back.transform.parent = base.transform;
 		_back.transform.localPosition = Vector3.zero;
 		_back.Load("Atlases/Dialogs/Dialogs", "Back");
 		_back.Size = new Vector2(588f, 450f);
 		_text = new GameObject("Test").AddComponent<KText>();
-		_text.gameObject.layer = 8;
+		_text.gameObject.layer = LAYER;
 		_text.FontPath = "Fonts/OfficinaSerifC-Bold";
 		_text.FontSize = 30;
 		_text.MaxWidth = Size.x * 0.9f;
@@ -40,7 +40,7 @@ public class WaitingDialog : BaseAnimationDialog
 		_indicator.transform.parent = base.transform;
 		_indicator.transform.localPosition = new Vector3(0f, -60f, -0.1f);
 		_indicator.transform.localScale = new Vector3(1f, 1f, 1f);
-		_indicator.LayerId = 8;
+		_indicator.LayerId = LAYER;
 		_indicator.Color = Palette.AlmostBlack;
 		_button = new GameObject("ResetHintsButton").AddComponent<KSpriteButton>();
 		_button.transform.parent = base.transform;
@@ -52,7 +52,7 @@ public class WaitingDialog : BaseAnimationDialog
 		_button.Text = "Ok";
 		_button.TextColor = Palette.AlmostBlack;
 		_button.Load();
-		_button.Layer = 8;
+		_button.Layer = LAYER;
 		_button.gameObject.SetActive(false);
 		_button.OnPressed += delegate
 		{

@@ -211,7 +211,7 @@ public static class DialogsPoolEffects
 	private static void ShowShade()
 	{
 		_fade = new GameObject("Fade").AddComponent<RadialGradient>();
-		_fade.Layer = 8;
+		_fade.Layer = Dialog.LAYER;
 		_fade.ContentSize = Help.TargetScreenSize;
 		_fade.transform.parent = SceneController.Instance.DialogsPool.Root;
 		_fade.transform.localPosition = new Vector3(-_fade.ContentSize.x * 0.5f, -_fade.ContentSize.y * 0.5f, 10);

@@ -17,7 +17,7 @@ public class OkDialog : PopupDialog
 	public override void Load()
     {
 		OkButton = new GameObject("OkButton").AddComponent<KSpriteButton>();
-		OkButton.Layer = 8;
+		OkButton.Layer = LAYER;
 		OkButton.transform.localPosition = new Vector3(0, -260f, -0.1f);
 		OkButton.transform.parent = Back.transform;
 		OkButton.CollectionPath = "Atlases/Dialogs/Dialogs";

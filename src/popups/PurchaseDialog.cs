@@ -21,7 +21,7 @@ public class PurchaseDialog : PopupDialog
 		if (Text != null) Text.transform.Translate(0f, 20f, 0f);
 		
 		BuyButton = new GameObject("PurchaseButton").AddComponent<PuchaseButton>();
-		BuyButton.Layer = 8;
+		BuyButton.Layer = LAYER;
 		BuyButton.transform.parent = Back.transform;
 		BuyButton.transform.localPosition = new Vector3(0, -260f, -0.1f);
         BuyButton.Load(currency, cost, BUTTON_SIZE);

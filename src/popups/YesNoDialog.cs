@@ -20,7 +20,7 @@ public class YesNoDialog : PopupDialog
 	public override void Load()
     {
         YesButton = new GameObject("YesButton").AddComponent<KSlicedButton>();
-        YesButton.Layer = 8;
+        YesButton.Layer = LAYER;
         YesButton.transform.parent = Back.transform;
         YesButton.transform.localPosition = new Vector3(130, -263, -0.1f);
         YesButton.CollectionPath = "Atlases/Dialogs/Dialogs";
@@ -34,7 +34,7 @@ public class YesNoDialog : PopupDialog
         YesButton.Size = SMALL_BUTTON_SIZE;
         
         NoButton = new GameObject("NoButton").AddComponent<KSlicedButton>();
-        NoButton.Layer = 8;
+        NoButton.Layer = LAYER;
         NoButton.transform.parent = Back.transform;
         NoButton.transform.localPosition = new Vector3(-130, -263, -0.1f);
         NoButton.CollectionPath = "Atlases/Dialogs/Dialogs";

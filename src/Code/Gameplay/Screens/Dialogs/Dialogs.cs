@@ -23,7 +23,7 @@ public static class Dialogs
 		{
 			RealPlayer.PassionTutorial = false;
 			TutorialControl.Instance.AddStep(LangLibrary.GetText("Tutorial.Passion"), LangLibrary.GetTutorial("mm_tutorial_22"));
-			TutorialControl.Instance.Layer = 8;
+			TutorialControl.Instance.Layer = Dialog.LAYER;
 		}
 		
 		return yesNoDialog;
@@ -41,7 +41,7 @@ public static class Dialogs
 		{
 			RealPlayer.WarTutorial = false;
 			TutorialControl.Instance.AddStep(LangLibrary.GetText("Tutorial.War"), LangLibrary.GetTutorial("mm_tutorial_23"));
-			TutorialControl.Instance.Layer = 8;
+			TutorialControl.Instance.Layer = Dialog.LAYER;
 		}
 		
 		return okDialog;
@@ -76,7 +76,7 @@ public static class Dialogs
 		{
 			RealPlayer.WildfireTutorial = false;
 			TutorialControl.Instance.AddStep(LangLibrary.GetText("Tutorial.Wildfire"), LangLibrary.GetTutorial("mm_tutorial_30"));
-			TutorialControl.Instance.Layer = 8;
+			TutorialControl.Instance.Layer = Dialog.LAYER;
 		}
 		
 		return okDialog;
@@ -93,7 +93,7 @@ public static class Dialogs
         {
             RealPlayer.PlagueTutorial = false;
             TutorialControl.Instance.AddStep(LangLibrary.GetText("Tutorial.Cataclysm"), LangLibrary.GetTutorial("mm_tutorial_25"));
-            TutorialControl.Instance.Layer = 8;
+            TutorialControl.Instance.Layer = Dialog.LAYER;
         }
 
         
@@ -169,7 +169,7 @@ public static class Dialogs
 		{
 			RealPlayer.NpcTutorial = false;
 			TutorialControl.Instance.AddStep(LangLibrary.GetText("Tutorial.Npc"), LangLibrary.GetTutorial("mm_tutorial_32"));
-			TutorialControl.Instance.Layer = 8;
+			TutorialControl.Instance.Layer = Dialog.LAYER;
 		}
 		
 

@@ -20,7 +20,7 @@ public class ExitGameDialog : YesNoDialog
 		base.Load();
 		DefaultCloseAnswer = DialogResult.Cancel;
 		Title = new GameObject("Title").AddComponent<KText>();
-		Title.gameObject.layer = 8;
+		Title.gameObject.layer = LAYER;
 		Title.transform.parent = Back.transform;
 		Title.FontPath = "Fonts/OfficinaSerifC-Bold";
 		Title.FontSize = 40;
@@ -30,13 +30,13 @@ public class ExitGameDialog : YesNoDialog
 		Title.Load();
 		Highlight = new GameObject("Highlight").AddComponent<KSprite>();
 		Highlight.transform.parent = Back.transform;
-		Highlight.gameObject.layer = 8;
+		Highlight.gameObject.layer = LAYER;
 		Highlight.transform.localPosition = new Vector3(0f, 120f, -0.1f);
 		Highlight.Color = Palette.DarkBack;
 		Highlight.Load("Atlases/Dialogs/Dialogs", "Highlight");
 		SoundSettings = AudioControl.Create("Atlases/Dialogs/Dialogs");
 		SoundSettings.transform.parent = Highlight.transform;
-		SoundSettings.Layer = 8;
+		SoundSettings.Layer = LAYER;
 		SoundSettings.transform.localPosition = new Vector3(0f, 0f, -0.1f);
 		YesButton.Text = LangLibrary.GetText("Dialog.No");
 		NoButton.Text = LangLibrary.GetText("Dialog.Yes");

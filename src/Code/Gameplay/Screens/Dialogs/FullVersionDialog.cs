@@ -24,12 +24,12 @@ public class FullVersionDialog : BaseAnimationDialog
 	private void Load(DialogHandler result)
 	{
 		_back = gameObject.AddComponent<KSprite>();
-		_back.Layer = 8;
+		_back.Layer = LAYER;
 		_back.transform.parent = transform;
 		_back.transform.localPosition = new Vector3(0f, 0f, 0f);
 		_back.Load("Atlases/Gameplay/Gameplay", "Dialog");
 		_text = new GameObject("Text").AddComponent<KText>();
-		_text.gameObject.layer = 8;
+		_text.gameObject.layer = LAYER;
 		_text.transform.parent = _back.transform;
 		_text.transform.localPosition = new Vector3(0f, -47f, -2f);
 		_text.FontPath = "Fonts/OfficinaSerifC-Bold";
@@ -39,7 +39,7 @@ public class FullVersionDialog : BaseAnimationDialog
 		_text.MaxWidth = _back.Size.x * 0.75f;
 		_text.Load();
 		_okButton = new GameObject("OkButton").AddComponent<KSlicedButton>();
-		_okButton.Layer = 8;
+		_okButton.Layer = LAYER;
 		_okButton.transform.localPosition = new Vector3(0f, -300f, -0.1f);
 		_okButton.transform.parent = _back.transform;
 		_okButton.CollectionPath = "Atlases/Dialogs/Dialogs";
@@ -54,12 +54,12 @@ public class FullVersionDialog : BaseAnimationDialog
 		KSprite kSprite = new GameObject("CrystallsIcon").AddComponent<KSprite>();
 		kSprite.transform.parent = _okButton.transform;
 		kSprite.transform.localPosition = new Vector3(50f, 111f, -0.1f);
-		kSprite.Layer = 8;
+		kSprite.Layer = LAYER;
 		kSprite.Load("Atlases/Gameplay/Gameplay", "Gems");
 		KText kText = new GameObject("CrystallsText").AddComponent<KText>();
 		kText.transform.parent = _okButton.transform;
 		kText.transform.localPosition = new Vector3(-95f, 88f, -4f);
-		kText.Layer = 8;
+		kText.Layer = LAYER;
 		kText.FontPath = "Fonts/RALXB";
 		kText.FontSize = 50;
 		kText.Text = 50.ToString("+0");
@@ -69,7 +69,7 @@ public class FullVersionDialog : BaseAnimationDialog
 		openSfx = SoundManager.Instance.GetClip("Audio/SFX/screen_report_appear");
 		_closeButton = new GameObject("CloseButton").AddComponent<KSpriteButton>();
 		_closeButton.transform.parent = _back.transform;
-		_closeButton.gameObject.layer = 8;
+		_closeButton.gameObject.layer = LAYER;
 		_closeButton.CollectionPath = "Atlases/Gameplay/Gameplay";
 		_closeButton.NormalSpritePath = "CloseButton";
 		_closeButton.NormalColor = Palette.DarkDialogRed;

@@ -21,12 +21,12 @@ public class FunTextDialog : BaseAnimationDialog
 	private void Load(string text, bool delayed, int cost, DialogHandler result)
 	{
 		_back = gameObject.AddComponent<KSprite>();
-		_back.Layer = 8;
+		_back.Layer = LAYER;
 		_back.transform.parent = transform;
 		_back.transform.localPosition = new Vector3(0f, 0f, 0f);
 		_back.Load("Atlases/Dialogs/Dialogs", "AnswerResult");
 		_title = new GameObject("Title").AddComponent<KText>();
-		_title.gameObject.layer = 8;
+		_title.gameObject.layer = LAYER;
 		_title.transform.parent = _back.transform;
 		_title.transform.localPosition = new Vector3(0f, 145f, -2f);
 		_title.FontPath = "Fonts/OfficinaSerifC-Bold";
@@ -35,7 +35,7 @@ public class FunTextDialog : BaseAnimationDialog
 		_title.Text = LangLibrary.GetText(delayed ? "AnswerResult.DelayedTitle" : "AnswerResult.Title");
 		_title.Load();
 		_text = new GameObject("Text").AddComponent<KText>();
-		_text.gameObject.layer = 8;
+		_text.gameObject.layer = LAYER;
 		_text.transform.parent = _back.transform;
 		_text.transform.localPosition = new Vector3(0f, -5f, -2f);
 		_text.FontPath = "Fonts/OfficinaSerifC-Bold";
@@ -45,7 +45,7 @@ public class FunTextDialog : BaseAnimationDialog
 		_text.MaxWidth = _back.Size.x * 0.75f;
 		_text.Load();
 		_okButton = new GameObject("OkButton").AddComponent<KSlicedButton>();
-		_okButton.Layer = 8;
+		_okButton.Layer = LAYER;
 		_okButton.transform.localPosition = new Vector3(0f, -175f, -0.1f);
 		_okButton.transform.parent = _back.transform;
 		_okButton.CollectionPath = "Atlases/Dialogs/Dialogs";
@@ -68,7 +68,7 @@ public class FunTextDialog : BaseAnimationDialog
 			KText kText = new GameObject("Money").AddComponent<KText>();
 			kText.transform.parent = _back.transform;
 			kText.transform.localPosition = new Vector3(0f, -100f, -4f);
-			kText.Layer = 8;
+			kText.Layer = LAYER;
 			kText.FontPath = "Fonts/RALXB";
 			kText.FontSize = 48;
 			kText.Text = string.Format("{0}{1}", (cost < 0) ? "+" : string.Empty, Help.FormatMoney(-cost));

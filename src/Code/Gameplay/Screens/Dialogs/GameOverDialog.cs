@@ -45,12 +45,12 @@ public class GameOverDialog : PopupDialog
 		Text.MaxWidth = 545f;
 		KSprite kSprite = new GameObject("Back").AddComponent<KSprite>();
 		kSprite.transform.parent = Art.transform;
-		kSprite.gameObject.layer = 8;
+		kSprite.gameObject.layer = LAYER;
 		kSprite.transform.localPosition = new Vector3(0f, 0f, 0.05f);
 		kSprite.Load("Atlases/Endings/Endings", "Back");
 		WhyButton = new GameObject("WhyButton").AddComponent<KSpriteButton>();
 		WhyButton.transform.parent = Back.transform;
-		WhyButton.Layer = 8;
+		WhyButton.Layer = LAYER;
 		WhyButton.transform.localPosition = new Vector3(0f, -275f, -0.1f);
 		WhyButton.CollectionPath = "Atlases/Dialogs/Dialogs";
 		WhyButton.NormalSpritePath = "HintButton";

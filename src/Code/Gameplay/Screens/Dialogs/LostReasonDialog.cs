@@ -14,7 +14,7 @@ public class LostReasonDialog : BaseAnimationDialog
 	{
 		OnCloseHandler += result;
 		_back = gameObject.AddComponent<KSlicedSprite>();
-		_back.Layer = 8;
+		_back.Layer = LAYER;
 		_back.transform.parent = transform;
 		_back.transform.localPosition = new Vector3(0f, 0f, 0f);
 		_back.Load("Atlases/Dialogs/Dialogs", "Back");
@@ -22,7 +22,7 @@ public class LostReasonDialog : BaseAnimationDialog
 		_panel.transform.parent = _back.transform;
 		_panel.transform.localPosition = new Vector3(0f, 0f, -0.1f);
 		_panel.Offset = 10;
-		_panel.Layer = 8;
+		_panel.Layer = LAYER;
 		_title = new GameObject("Title").AddComponent<KText>();
 		_title.FontPath = "Fonts/OfficinaSerifC-Bold";
 		_title.FontSize = 40;
@@ -37,7 +37,7 @@ public class LostReasonDialog : BaseAnimationDialog
 			_panel.AddChild(kSprite, -1);
 			KText kText = new GameObject("Text").AddComponent<KText>();
 			kText.transform.parent = kSprite.transform;
-			kText.Layer = 8;
+			kText.Layer = LAYER;
 			kText.transform.localPosition = new Vector3(0f, 0f, -0.1f);
 			kText.FontPath = "Fonts/OfficinaSerifC-Bold";
 			kText.FontSize = 30;
@@ -47,7 +47,7 @@ public class LostReasonDialog : BaseAnimationDialog
 			kText.Load();
 		}
 		_okButton = new GameObject("OkButton").AddComponent<KSpriteButton>();
-		_okButton.Layer = 8;
+		_okButton.Layer = LAYER;
 		_okButton.transform.parent = _back.transform;
 		_okButton.CollectionPath = "Atlases/Dialogs/Dialogs";
 		_okButton.NormalSpritePath = "GreenButton";

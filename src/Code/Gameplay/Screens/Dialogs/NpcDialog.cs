@@ -27,11 +27,11 @@ public class NpcDialog : OkDialog
 			Text.transform.Translate(0f, 40f, 0f);
 			_crystals = new GameObject("Crystals").AddComponent<KSprite>();
 			_crystals.transform.parent = Back.transform;
-			_crystals.Layer = 8;
+			_crystals.Layer = LAYER;
 			_crystals.transform.localPosition = new Vector3(0f, -165f, -0.1f);
 			_crystals.Load("Atlases/Dialogs/Dialogs", "tokensBundle1");
 			KText kText = new GameObject("Count").AddComponent<KText>();
-			kText.gameObject.layer = 8;
+			kText.gameObject.layer = LAYER;
 			kText.transform.parent = _crystals.transform;
 			kText.transform.localPosition = new Vector3(50f, 0f, -4f);
 			kText.HorizontalAlignment = TextLabel.HorizontalAlignment.Left;
