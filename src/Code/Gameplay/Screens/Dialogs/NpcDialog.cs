@@ -38,13 +38,13 @@ public class NpcDialog : OkDialog
 			kText.FontPath = "Fonts/RALXB";
 			kText.FontSize = 42;
 			kText.Color = Palette.Blue;
-			kText.Text = 3.ToString("+0");
+			kText.Text = GameConst.NPC_BONUS.ToString("+0");
 			kText.Load();
 			OnOpened += delegate
 			{
 				MoneyPuff.Show(MoneyPuff.Types.Crystals, 3, Help.Translate(_crystals.transform.position, 0f, 0f, -5f), Gameplay.Instance.CoinsPosition, 0f, delegate
 				{
-					RealPlayer.StarCoins += 3;
+					RealPlayer.StarCoins += GameConst.NPC_BONUS;
 				});
 			};
 		}
