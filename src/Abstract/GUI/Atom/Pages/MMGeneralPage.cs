@@ -199,8 +199,8 @@ public class MMGeneralPage : MMPage
 
 		if (!Player.RealPlayer.EnabledMyMajestyPromo) yield break;
 
-		bool questButtonVisisble = QuestControl.Instance.ButtonVisible;
-		if (questButtonVisisble)
+		bool questButtonVisible = QuestControl.Instance.ButtonVisible;
+		if (questButtonVisible)
 		{
 			QuestControl.Instance.HideButton(true);
 		}
@@ -236,7 +236,7 @@ public class MMGeneralPage : MMPage
             btn.RunAction( new ActionSequence(new ActionEaseExponentialIn(new ActionScaleTo(0f, 0.5f)), new ActionDestroy(btn.gameObject)) );
 			back.RunAction( new ActionSequence(new ActionEaseExponentialIn(new ActionScaleTo(0f, 0.5f)), new ActionDestroy(back.gameObject)) );
 
-			if (questButtonVisisble)
+			if (questButtonVisible)
 			{
 				QuestControl.Instance.ShowButton(true);
 			}
