@@ -1,14 +1,14 @@
 using Alpha;
 using UnityEngine;
 
-public class PuchaseButton : KSlicedButton
+public class PurchaseButton : KSlicedButton
 {
 	private Resource _currentResource;
 	private KSprite _icon;
     private int _cost;
 	private Vector2 _minSize;
 	
-	public PuchaseButton() : base()
+	public PurchaseButton() : base()
 	{
         
 	}

@@ -3,10 +3,10 @@ using UnityEngine;
 
 public class PurchaseDialog : PopupDialog
 {
-    public PuchaseButton BuyButton;
+    public PurchaseButton BuyButton;
 
     public static PurchaseDialog Create(string title, string text, string art, bool isRed, DialogHandler result, 
-                                        PuchaseButton.Resource currency, int cost, int multiplier, string openSfx = null)
+                                        PurchaseButton.Resource currency, int cost, int multiplier, string openSfx = null)
     {
         var dialog = new GameObject(title).AddComponent<PurchaseDialog>();
         dialog.Load(title, text, art, isRed, result, openSfx);
@@ -14,13 +14,13 @@ public class PurchaseDialog : PopupDialog
         return dialog;
     }
 
-	protected void Load(PuchaseButton.Resource currency, int cost, int multiplier)
+	protected void Load(PurchaseButton.Resource currency, int cost, int multiplier)
     {
 		if (Art != null) Art.transform.Translate(0, 120f, 0f);
 		if (TitleBack != null) TitleBack.transform.Translate(0, 30f, 0f);
 		if (Text != null) Text.transform.Translate(0f, 20f, 0f);
 		
-		BuyButton = new GameObject("PurchaseButton").AddComponent<PuchaseButton>();
+		BuyButton = new GameObject("PurchaseButton").AddComponent<PurchaseButton>();
 		BuyButton.Layer = LAYER;
 		BuyButton.transform.parent = Back.transform;
 		BuyButton.transform.localPosition = new Vector3(0, -260f, -0.1f);

@@ -102,12 +102,12 @@ public static class Dialogs
 
 	public static PurchaseDialog BuyConsul(DialogHandler result)
 	{
-		return PurchaseDialog.Create(LangLibrary.GetText("Consul.BuyTitle"), LangLibrary.GetText("Consul.BuyText"), "BuyConsul", isRed: true, result, PuchaseButton.Resource.Stars, 100, 1);
+		return PurchaseDialog.Create(LangLibrary.GetText("Consul.BuyTitle"), LangLibrary.GetText("Consul.BuyText"), "BuyConsul", isRed: true, result, PurchaseButton.Resource.Stars, 100, 1);
 	}
 
 	public static PurchaseDialog BuyMoney(int multiplier, DialogHandler result)
 	{
-		PurchaseDialog purchaseDialog = PurchaseDialog.Create(LangLibrary.GetText("NoMoney.Title"), LangLibrary.GetText("NoMoney.Text"), "NoMoney", isRed: true, result, PuchaseButton.Resource.Stars, 50, multiplier);
+		PurchaseDialog purchaseDialog = PurchaseDialog.Create(LangLibrary.GetText("NoMoney.Title"), LangLibrary.GetText("NoMoney.Text"), "NoMoney", isRed: true, result, PurchaseButton.Resource.Stars, 50, multiplier);
 		purchaseDialog.Art.transform.Translate(0f, -50f, 0f);
 		KText kText = new GameObject("Bonus").AddComponent<KText>();
 		kText.transform.parent = purchaseDialog.Art.transform;
@@ -129,7 +129,7 @@ public static class Dialogs
 
 	public static PurchaseDialog BuySecurity(DialogHandler result)
 	{
-		PurchaseDialog purchaseDialog = PurchaseDialog.Create(LangLibrary.GetText("Security.BuyTitle"), LangLibrary.GetText("Security.BuyText"), "BuySecurity", isRed: true, result, PuchaseButton.Resource.Stars, 50, 1);
+		PurchaseDialog purchaseDialog = PurchaseDialog.Create(LangLibrary.GetText("Security.BuyTitle"), LangLibrary.GetText("Security.BuyText"), "BuySecurity", isRed: true, result, PurchaseButton.Resource.Stars, 50, 1);
 		purchaseDialog.Art.transform.Translate(0f, -60f, 0f);
 		
 		return purchaseDialog;

@@ -18,7 +18,7 @@ public class BrokersBoardDialog : PurchaseDialog
 		var window = new GameObject("BrokerUpgrade").AddComponent<BrokersBoardDialog>();
 		window.Load(null, null, null, true, result, null, true);
 		window.Load(current, next);				
-		window.Load(PuchaseButton.Resource.Money, current.Upgrade, 1);
+		window.Load(PurchaseButton.Resource.Money, current.Upgrade, 1);
 		window.BuyButton.transform.localPosition = new Vector3(0f, -150, -0.1f);
 		return window;
 	}
