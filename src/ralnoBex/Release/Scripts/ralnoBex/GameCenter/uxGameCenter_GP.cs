@@ -148,7 +148,6 @@ namespace ralnoBex.GameCenter {
 		bool ParseResponse(string msg, out JsonNode json, out Request req) {
 			req = null;
 			json = null;
-			req = null;
 			if (string.IsNullOrEmpty(msg)) {
 				return false;
 			}
