@@ -131,8 +131,8 @@ namespace ralnoBex.GameCenter {
 				_leaderboardsLoaded = false;
 			}
 
-			bool achievementsSubmited = false;
-			bool leaderboardsSubmited = false;
+			bool achievementsSubmitted = false;
+			bool leaderboardsSubmitted = false;
 			//---------------
 
 			if (!_achievementsLoaded) {
@@ -197,9 +197,9 @@ namespace ralnoBex.GameCenter {
 					while (!finished) { 
 						yield return null;
 					}
-					achievementsSubmited = args!=null && args.IsSucceeded;
+					achievementsSubmitted = args!=null && args.IsSucceeded;
 				} else {
-					achievementsSubmited = true;
+					achievementsSubmitted = true;
 				}
 			}
 
@@ -225,13 +225,13 @@ namespace ralnoBex.GameCenter {
 					while (!finished) { 
 						yield return null;
 					}
-					leaderboardsSubmited = args!=null && args.IsSucceeded;
+					leaderboardsSubmitted = args!=null && args.IsSucceeded;
 				} else {
-					leaderboardsSubmited = true;
+					leaderboardsSubmitted = true;
 				}
 			}
 
-			GameCenterResultCodes rc = (_achievementsLoaded && _leaderboardsLoaded && achievementsSubmited && leaderboardsSubmited) ? GameCenterResultCodes.Ok : GameCenterResultCodes.Failed;
+			GameCenterResultCodes rc = (_achievementsLoaded && _leaderboardsLoaded && achievementsSubmitted && leaderboardsSubmitted) ? GameCenterResultCodes.Ok : GameCenterResultCodes.Failed;
 
 			_synchronizationRoutine = null;
 			_synchronizationEnded = true;
