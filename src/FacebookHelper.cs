@@ -14,12 +14,12 @@ using Action = System.Action;
 
 public static class FacebookHelper
 {
-    public static string[] READ_PERMISSIONS = new string[1]
+    public static string[] READ_PERMISSIONS = new string[]
     {
         "user_friends"
     };
 
-    public static string[] PUBLISH_PERMISSIONS = new string[1]
+    public static string[] PUBLISH_PERMISSIONS = new string[]
     {
         "publish_actions"
     };
@@ -62,7 +62,7 @@ public static class FacebookHelper
     {
         if (_loginCoroutine != null)
         {
-            Debug.LogError("FacebookHelper.Login(): you can't call tihs method twice");
+            Debug.LogError("FacebookHelper.Login(): you can't call this method twice");
             return;
         }
         _loginCoroutine = SceneController.Instance.StartCoroutine(LoginCoroutine(callback));
