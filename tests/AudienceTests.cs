@@ -265,12 +265,12 @@ namespace Tests
                 Player.RealPlayer.IsConsulTutorial = true;
                 Ask(Factions.Clergy, 1001);
                 Assert.Equal(LangLibrary.GetText("Tutorial.Consul"), Text("Tutor/Cloud/Text"));
+                HearTutor(); // then his hand points at the adviser
+                Assert.True(Shown("Hand"));
                 Tap("Question/YesButton");
                 Wait(1);
                 Assert.Equal(GameSession.States.Question, GameSession.Current.State);
 
-                HearTutor(); // then his hand points at the adviser
-                Assert.True(Shown("Hand"));
                 UseConsul();
                 Assert.False(Player.RealPlayer.IsConsulTutorial);
                 Assert.True(Shown("YesButton/ConsulHint"));

@@ -40,6 +40,12 @@ namespace Tests
             Assert.True(condition(), "still waiting after " + seconds + " s");
         }
 
+        static string Pointed()
+        {
+            Vector3 hand = TutorialHand.Instance.transform.position;
+            return Factions.OrderBy(name => (Host.Game.FindAll(name).Single().transform.position - hand).magnitude).First();
+        }
+
         static void FollowTutor(string dataPath)
         {
             Start(dataPath);
@@ -59,18 +65,19 @@ namespace Tests
             Assert.False(Shown("Tutor"));
             Assert.False(Player.RealPlayer.IsMainTutorial);
 
-            // The hand points at a faction: the player taps it and hears its petition.
-            Vector3 hand = TutorialHand.Instance.transform.position;
-            string pointed = Factions.OrderBy(name => (Host.Game.FindAll(name).Single().transform.position - hand).magnitude).First();
-            Tap(pointed);
+            // The player taps the faction that the hand points at and hears its petition.
+            Tap(Pointed());
             Wait(4);
             Assert.Equal(GameSession.States.Question, GameSession.Current.State);
             Assert.False(Shown("Hand"));
 
-            // He asks for an answer: the player answers while he speaks, and he leaves then; the report's tutor comes, then Next opens.
-            WaitUntil(() => Shown("Tutor/Cloud/Text") && Text("Tutor/Cloud/Text") == LangLibrary.GetText("Tutorial.Question"), 5);
+            // He asks for an answer: the player taps him and answers as he starts to leave; the report's tutor comes, then Next opens.
+            WaitUntil(() => Shown("Tutor/Cloud/Text") && Text("Tutor/Cloud/Text") == LangLibrary.GetText("Tutorial.Question")
+                && TouchScript.TouchManager.Instance.enabled, 5);
+            Tap("Man");
             bool answered = false;
             WaitUntil(() => answered = answered || Host.Game.Touch("Question/NoButton", TouchScript.Finger.Tap), 1);
+            Assert.True(Shown("Tutor"));
             WaitUntil(() => Screen().Contains(LangLibrary.GetText("Tutorial.Report")), 5);
             WaitUntil(() => Sprite("ContinueButton") == "NextButton", 15);
             EngineHost.Pause(true);
