@@ -58,6 +58,8 @@ namespace Tests
                     && TouchScript.TouchManager.Instance.enabled, 5);
                 if (key == "About")
                     Host.Game.Touch("Nobles", TouchScript.Finger.Tap); // the factions are locked while he speaks
+                if (key == "Audience") // the hand points at a faction; the tutor in front takes a tap on it while he speaks
+                    Assert.False(Host.Game.Touch(Pointed(), TouchScript.Finger.Tap));
                 Tap("Man");
             }
             Wait(2);

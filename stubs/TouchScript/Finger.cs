@@ -70,20 +70,36 @@ namespace TouchScript
             return TouchManager.Instance.enabled && target != null && target.activeInHierarchy && !Covered(target);
         }
 
-        // A layer before the object's own (the dialogs' modal camera) takes the touch where its collider spans the screen.
+        // A layer before the object's own (the dialogs' modal camera) takes the touch where its collider spans the screen;
+        // so does an object in front of it (a lower z, the tutor) whose collider spans the screen, its own parents and children aside.
         static bool Covered(GameObject target)
         {
             foreach (var layer in TouchManager.Instance.Layers)
             {
                 if (layer == null || !layer.enabled || !layer.gameObject.activeInHierarchy)
                     continue;
-                for (var transform = target.transform; transform != null; transform = transform.parent)
-                    if (transform == layer.transform)
-                        return false;
+                if (Within(target.transform, layer.transform))
+                    return false;
                 var collider = layer.GetComponent<Collider2D>();
                 if (collider != null && collider.enabled)
                     return true;
             }
+            foreach (var collider in Object.FindObjectsOfType<BoxCollider2D>())
+            {
+                Transform overlay = collider.transform;
+                if (collider.enabled && overlay.position.z < target.transform.position.z
+                    && Mathf.Abs(collider.size.x * overlay.lossyScale.x) >= Screen.width && Mathf.Abs(collider.size.y * overlay.lossyScale.y) >= Screen.height
+                    && !Within(target.transform, overlay) && !Within(overlay, target.transform))
+                    return true;
+            }
+            return false;
+        }
+
+        static bool Within(Transform transform, Transform ancestor)
+        {
+            for (; transform != null; transform = transform.parent)
+                if (transform == ancestor)
+                    return true;
             return false;
         }
 
